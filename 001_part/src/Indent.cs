@@ -1,0 +1,7 @@
+using UnityEngine;
+using System;
+
+[AttributeUsage(AttributeTargets.Field)]
+public class Indent : MultiPropertyAttribute
+{
+}

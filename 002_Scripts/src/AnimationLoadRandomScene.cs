@@ -1,0 +1,59 @@
+using MyBox;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Load a random scene from the list into the game.
+/// </summary>
+public class AnimationLoadRandomScene : StateMachineBehaviour
+{
+    public SceneReference[] RandomScenes;
+    public bool FullRandom;
+
+    private Animator _animator;
+
+    private void SetRandomScene()
+    {
+        if (PhotonNetwork.InRoom)
+        {
+            if (!PhotonNetwork.IsMasterClient)
+                return;
+            NetworkManager.LoadScene(RandomScenes.RandomElement());
+        }
+        else
+        {
+            SceneManager.LoadScene(RandomScenes.RandomElement());
+        }
+
+        if (FullRandom)
+            UIManager.Instance.FullRandomMapBG.SetActive(true);
+        else
+            UIManager.Instance.RandomMapBG.SetActive(true);
+    }
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        _animator = animator;
+        SetRandomScene();
+    }
+
+    private void SceneManagerOnSceneLoaded(Scene scene, LoadSceneMode sceneMode)
+    {
+        SceneManager.sceneLoaded -= SceneManagerOnSceneLoaded;
+        RemoveBG();
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        SceneManager.sceneLoaded += SceneManagerOnSceneLoaded;
+    }
+
+    private void RemoveBG()
+    {
+        if (FullRandom)
+            UIManager.Instance.FullRandomMapBG.SetActive(false);
+        else
+            UIManager.Instance.RandomMapBG.SetActive(false);
+    }
+}

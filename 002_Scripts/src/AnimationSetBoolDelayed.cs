@@ -1,0 +1,2 @@
+public class AnimationSetBoolDelayed : AnimationSetParameterDelayed<bool> {
+}

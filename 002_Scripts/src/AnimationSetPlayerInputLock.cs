@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class AnimationSetPlayerInputLock : StateMachineBehaviour {
+    public AnimationActionTime Time;
+
+    public bool InputLocked;
+
+    private PlayerController _player;
+
+    private void SetPlayerInputState(Animator animator) {
+        if (_player == null) {
+            _player = animator.GetComponent<PlayerController>();
+        }
+        
+        if(_player == null)
+        {
+            LogHelpers.LogError("There is no PlayerController on "+animator.gameObject.name,animator);
+            return;
+        }
+
+        _player.SetInputActive(!InputLocked);
+    }
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        if (Time == AnimationActionTime.OnStateEnter) {
+            SetPlayerInputState(animator);    
+        }
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        if (Time == AnimationActionTime.OnStateExit) {
+            SetPlayerInputState(animator);
+        }
+    }
+}

@@ -1,0 +1,2 @@
+public class AnimationSetTrigger : AnimationSetParameter<bool> {
+}

@@ -1,0 +1,6 @@
+public enum ApplyType
+{
+    Multiply,
+    Divide,
+    Function
+}

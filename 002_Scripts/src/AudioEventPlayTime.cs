@@ -1,0 +1,6 @@
+public enum AudioEventPlayTime
+{
+    ByScriptOnly,
+    OnStart,
+    OnEnable,
+}

@@ -1,0 +1,5 @@
+public enum BombSizeType {
+    Small,
+    Medium,
+    Large,
+}

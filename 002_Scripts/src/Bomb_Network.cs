@@ -1,0 +1,33 @@
+using System.Linq;
+using Photon.Pun;
+using UnityEngine;
+
+public class Bomb_Network : MonoBehaviour, IPunInstantiateMagicCallback
+{
+    public BombBehavior BombBehavior;
+
+    private void OnEnable()
+    {
+        if (BombBehavior.Owner == null)
+        {
+            BombBehavior.Owner = PlayerManager.Players.FirstOrDefault(p => p?.NetPlayer != PhotonNetwork.LocalPlayer)?.PlayerController;
+        }
+    }
+
+    public GameplayGlobalsConfig GppConfig => GameplayConfigManager.Config;
+
+    public void OnPhotonInstantiate(PhotonMessageInfo info)
+    {
+        if (info.Sender != PhotonNetwork.LocalPlayer )
+        {
+            var player = PlayerManager.NetPlayers[info.Sender];
+
+            var model = GppConfig.DefaultBombConfig.DefaultBomb;
+
+            BombBehavior.Model = model;
+
+            player.PlayerBombThrowing.AddBomb(BombBehavior);
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CollisionKiller : MonoBehaviour
+{
+    public PlayerController Killer;
+}

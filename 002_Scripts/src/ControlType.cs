@@ -1,0 +1,8 @@
+public enum ControlType
+{
+    None,
+    LocalController,
+    LocalBot,
+    NetworkPlayer,
+    LocalKeyboard
+}

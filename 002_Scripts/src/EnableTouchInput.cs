@@ -1,0 +1,6 @@
+using MyBox;
+using UnityEngine;
+
+public class EnableTouchInput : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+public enum GameCondition
+{
+    Classic,
+    ZeroGravity,
+    ByNight,
+    Random,
+    FullRandom
+}

@@ -1,0 +1,6 @@
+public enum GameModeEnum
+{
+    DeathMatch,
+    TeamDeathMatch,
+    LastManStanding
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAnimationEventReceiver
+{
+    void OnAnimationEventReceived(AnimatorStateInfo stateInfo, string eventName, string[] eventParameters);
+}

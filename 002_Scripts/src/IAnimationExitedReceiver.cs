@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAnimationExitedReceiver
+{
+    void AnimationExited(AnimatorStateInfo stateInfo);
+}

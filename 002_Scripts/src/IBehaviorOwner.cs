@@ -1,0 +1,5 @@
+public interface IBehaviorOwner
+{
+    Bot Bot { get; }
+    void SetState(int state);
+}

@@ -1,0 +1,8 @@
+using InControl;
+using JetBrains.Annotations;
+
+public interface IDeviceHolder
+{
+    [CanBeNull]
+    InputDevice Device { get; }
+}

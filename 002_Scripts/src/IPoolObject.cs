@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public interface IPoolObject : IInitializable, IDisposable
+{
+    GameObject Model { get; set; }
+}

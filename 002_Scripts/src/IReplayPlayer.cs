@@ -1,0 +1,8 @@
+using System;
+
+public interface IReplayPlayer
+{
+    void StopReplay();
+    void StartReplay();
+    void StartReplay(Action onEnd);
+}

@@ -1,0 +1,6 @@
+public interface IScoreDrawer
+{
+    int Score { get; }
+
+    void AddPoints(int points);
+}

@@ -1,0 +1,4 @@
+public interface IScreenLoopElement
+{
+    void OnPostTeleport();
+}

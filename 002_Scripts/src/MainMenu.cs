@@ -1,0 +1,10 @@
+using Photon.Pun;
+using UnityEngine;
+
+public class MainMenu : MonoBehaviour
+{
+    private void Start()
+    {
+        MainMenuManager.ResetGameConfig();
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Super class
+/// </summary>
+public class NetworkManager : MonoBehaviour
+{
+    public static bool IsOnlineAndSlave => false;
+
+    internal static void LoadScene(SceneReference onlineSceneNameToLoad)
+    {
+    }
+
+    internal static void LeaveRoom()
+    {
+    }
+
+    internal static GameObject Instantiate(string v, Vector3 spawnPos, Quaternion identity)
+    {
+        return null;
+    }
+
+    internal static void WaitForPlayers(Action privateSpawnPlayers, string v)
+    {
+        privateSpawnPlayers();
+    }
+}

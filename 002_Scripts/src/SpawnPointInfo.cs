@@ -1,0 +1,8 @@
+using System;
+using PickBack;
+using UnityEngine;
+
+[Serializable]
+public class SpawnPointInfo : SerializableDictionary<PlayerNumber, Transform>
+{
+}

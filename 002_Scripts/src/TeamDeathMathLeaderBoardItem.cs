@@ -1,0 +1,7 @@
+public class TeamDeathMathLeaderBoardItem : LeaderBoardItemBase
+{
+    public TeamDeathMathLeaderBoardItem(Team team)
+    {
+        Player = team.TeamDescriptor;
+    }
+}

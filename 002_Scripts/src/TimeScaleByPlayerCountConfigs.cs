@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TimeScaleByPlayerCountConfigs : ScriptableObject
+{
+    public AnimationCurve TimescaleByPlayerCount;
+    public bool EnableValidation;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIInputManager : MonoBehaviour
+{
+    private void Update()
+    {
+        UIActions.Instance.Update();
+    }
+}

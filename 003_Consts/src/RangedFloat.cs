@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct RangedFloat {
+  public float Min;
+  public float Max;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[System.Serializable]
+public struct RangedInt
+{
+  public int Min;
+  public int Max;
+}
