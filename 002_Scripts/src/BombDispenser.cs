@@ -56,7 +56,7 @@ public class BombDispenser : MonoBehaviour
         player.PlayerBombThrowing.AddBomb(newBomb);
     }
 
-    internal GameObject GetNextBombModel([NotNull] PlayerController player, [CanBeNull] BombBehavior bomb)
+    internal GameObject GetNextBombModel([NotNull] PlayerController player, [CanBeNull] BombBehavior bomb = null)
     {
         if (CustomBombs != null) {
             GameObject customBomb = CustomBombs[player.PlayerIndex];

@@ -16,7 +16,7 @@ public class ConditionalDeleteComponents : MonoBehaviour
 
     private void Awake()
     {
-        if (!PlatformKeepingComps.HasFlag(EnablePlatformType.Computer))
+        if (!PlatformKeepingComps.HasFlag(EnablePlatformType.PC))
         {
             Delete();
         }

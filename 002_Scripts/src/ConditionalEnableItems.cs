@@ -32,7 +32,7 @@ public class ConditionalEnableItems : MonoBehaviour
     private void Awake()
     {
         DevicePerformance = DeviceInfos.DevicePerformance;
-        if (Platform.HasFlag(EnablePlatformType.Computer))
+        if (Platform.HasFlag(EnablePlatformType.PC))
         {
             EnableOrDisable();
         }

@@ -3,8 +3,6 @@ using Steamworks;
 using UnityEngine;
 
 
-namespace Assets.Scripts
-{
     public static class AchievementHelpers
     {
         public static readonly string[] AchievementsArray = typeof(Achievement)
@@ -40,4 +38,3 @@ namespace Assets.Scripts
             return SteamUserStats.GetAchievement(achievement, out achieved);
         }
     }
-}

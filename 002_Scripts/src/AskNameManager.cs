@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// While enabled, builds a name from the keys typed on the keyboard (Backspace erases): Return (or the device's
+/// validate-name button) validates, Escape (or the device's back button on an empty name) cancels; then it disables
+/// itself and calls back.
+/// </summary>
+public class AskNameManager : MonoBehaviour
+{
+    public int MaxLength = 10;
+
+    /// <summary>
+    /// Optional: shown while asking.
+    /// </summary>
+    public GameObject Panel;
+
+    /// <summary>
+    /// Optional: the name being typed.
+    /// </summary>
+    public Text NameText;
+
+    private static readonly KeyCode[] s_printableKeys = ((KeyCode[])Enum.GetValues(typeof(KeyCode)))
+        .Where(k => (k >= KeyCode.Space && k <= KeyCode.Z) || (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9))
+        .ToArray();
+
+    private string _name = string.Empty;
+    private int _enabledFrame = -1;
+
+    public UIAction Device { get; set; }
+    public Action<string> AskValidated { get; set; }
+    public Action AskCancelled { get; set; }
+
+    public string Name => _name;
+
+    private void OnEnable()
+    {
+        _name = string.Empty;
+        _enabledFrame = Time.frameCount;
+        if (Panel != null)
+            Panel.SetActive(true);
+        UpdateText();
+    }
+
+    private void OnDisable()
+    {
+        if (Panel != null)
+            Panel.SetActive(false);
+    }
+
+    private void Update()
+    {
+        // The press that opened the question must not answer it.
+        if (Time.frameCount == _enabledFrame)
+            return;
+
+        if (Input.GetKeyDown(KeyCode.Backspace) && _name.Length > 0)
+        {
+            _name = _name.Substring(0, _name.Length - 1);
+        }
+        foreach (char c in TypedCharacters())
+        {
+            if (_name.Length < MaxLength && (_name.Length > 0 || c != ' '))
+                _name += c;
+        }
+        UpdateText();
+
+        if (Input.GetKeyDown(KeyCode.Escape) || (Device != null && Device.BackInput.WasPressed && _name.Length == 0))
+        {
+            Finish(false);
+        }
+        else if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)
+                 || (Device != null && Device.ValidateNewNameInput.WasPressed))
+        {
+            if (_name.Trim().Length > 0)
+                Finish(true);
+        }
+    }
+
+    /// <summary>
+    /// The printable characters whose key went down this frame (letters in upper case while Shift is held).
+    /// </summary>
+    private static IEnumerable<char> TypedCharacters()
+    {
+        bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+        foreach (KeyCode key in s_printableKeys)
+        {
+            if (!Input.GetKeyDown(key))
+                continue;
+            if (key >= KeyCode.Keypad0 && key <= KeyCode.Keypad9)
+                yield return (char)('0' + (key - KeyCode.Keypad0));
+            else if (key >= KeyCode.A && key <= KeyCode.Z && shift)
+                yield return char.ToUpperInvariant((char)key);
+            else
+                yield return (char)key;
+        }
+    }
+
+    private void Finish(bool validated)
+    {
+        string name = _name.Trim();
+        enabled = false;
+        if (validated)
+            AskValidated?.Invoke(name);
+        else
+            AskCancelled?.Invoke();
+    }
+
+    private void UpdateText()
+    {
+        if (NameText != null)
+            NameText.text = _name;
+    }
+}

@@ -1,8 +1,0 @@
-using System;
-
-public interface IReplayPlayer
-{
-    void StopReplay();
-    void StartReplay();
-    void StartReplay(Action onEnd);
-}
