@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Owns the party and round lifecycle.
-/// A party starts when the first arena is loaded (PartyStarts); each arena load starts a round (RoundStarts);
-/// StartFight (an animation event of the UI) opens the scoring (ScoringStart); when the game mode says that the opponents
+/// A party starts when the first arena is loaded (PartyStarts); StartFight (an animation event of the UI, once the
+/// arena's players are spawned) starts the round (RoundStarts) and opens the scoring (ScoringStart); when the game mode says that the opponents
 /// can no longer play, the fight ends (FightEnded), the scoring closes after RoundConfig.CountScoreAfterDuration (ScoringEnd),
 /// then RoundEnded(partyEnd, draw), and PartyEnds(players, winners) when a winner reached the round count.
 /// Loading a scene without arena leaves the party (LeaveParty).
@@ -92,7 +92,6 @@ public class PartyManager : MonoBehaviour
         _players.Clear();
         _fighting = false;
         PlayerController.DeathDisabled = true;
-        RoundStarts?.Invoke();
     }
 
     private void StartParty()
@@ -135,6 +134,7 @@ public class PartyManager : MonoBehaviour
     {
         _fighting = true;
         PlayerController.DeathDisabled = false;
+        RoundStarts?.Invoke();
         ScoringStart?.Invoke();
     }
 

@@ -135,15 +135,13 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>Destroys everything and forgets the scenes, for a fresh start in the same process.</summary>
+        /// <summary>Destroys every object but the prefab assets and forgets the scenes, for a fresh start in the same process.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_objects.Where(g => g.transform.parent == null).ToArray())
+            foreach (GameObject go in s_objects.Where(g => g.transform.parent == null && !g.IsAsset).ToArray())
             {
                 DestroyNow(go);
             }
-            s_objects.Clear();
-            s_components.Clear();
             s_coroutines.Clear();
             s_pendingAwake.Clear();
             s_destroyQueue.Clear();
@@ -685,7 +683,7 @@ namespace UnityEngine
         }
 
         private static bool IsSerialized(FieldInfo field) =>
-            !field.IsInitOnly && !field.IsLiteral && !field.IsNotSerialized
+            !field.IsInitOnly && !field.IsLiteral && field.GetCustomAttribute<NonSerializedAttribute>() == null
             && (field.IsPublic || field.GetCustomAttributes().Any(a => a.GetType().Name == "SerializeField"))
             && !typeof(Delegate).IsAssignableFrom(field.FieldType);
 
@@ -723,7 +721,7 @@ namespace UnityEngine
                 result = copy;
                 return true;
             }
-            bool serializable = type.IsSerializable || type.GetCustomAttribute<SerializableAttribute>() != null;
+            bool serializable = type.GetCustomAttribute<SerializableAttribute>() != null;
             bool collection = type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>));
             if (!serializable && !collection && !anyClass)
             {

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using InControl;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace OctaFight.Host
+{
+    public sealed class HostOptions
+    {
+        public string Command = "party";
+        public int Bots = 4;
+        public GameModeEnum Mode = GameModeEnum.DeathMatch;
+        public int? Rounds;
+        public int Seed = 1;
+        public int Arena;
+        public float MaxSeconds = 900f;
+
+        public static HostOptions Parse(string[] args)
+        {
+            var options = new HostOptions();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string Next() => i + 1 < args.Length ? args[++i] : throw new ArgumentException($"{args[i]} needs a value");
+                switch (args[i])
+                {
+                    case "--bots": options.Bots = int.Parse(Next()); break;
+                    case "--mode": options.Mode = Enum.Parse<GameModeEnum>(Next(), true); break;
+                    case "--rounds": options.Rounds = int.Parse(Next()); break;
+                    case "--seed": options.Seed = int.Parse(Next()); break;
+                    case "--arena": options.Arena = int.Parse(Next()) - 1; break;
+                    case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
+                    default:
+                        if (args[i].StartsWith("--"))
+                        {
+                            throw new ArgumentException($"unknown option {args[i]}");
+                        }
+                        options.Command = args[i];
+                        break;
+                }
+            }
+            return options;
+        }
+    }
+
+    /// <summary>
+    /// The start: builds the assets once, resets the engine, registers the scenes, loads the first one, and runs the frames.
+    /// </summary>
+    public static class HostGame
+    {
+        public const float FrameTime = 1f / 60f;
+        private static HostAssets s_assets;
+
+        public static HostAssets Assets => s_assets ??= CreateAssets();
+
+        private static HostAssets CreateAssets()
+        {
+            Layers.Setup();
+            var assets = new HostAssets();
+            Prefabs.Create(assets);
+            Configs.Create(assets);
+            Managers.Create(assets, GameModeEnum.DeathMatch);
+            return assets;
+        }
+
+        /// <summary>A fresh start: the engine and the game's statics as when the application launches, then the MainMenu scene.</summary>
+        public static void Boot(HostOptions options)
+        {
+            HostAssets assets = Assets;
+            EngineRuntime.Reset();
+            Input.Reset();
+            InputManager.Reset();
+            PhotonNetwork.Reset();
+            Screen.Reset();
+            for (int i = 0; i < PlayerManager.MaxPlayerCount; i++)
+            {
+                PlayerManager.Players[i] = null;
+                PlayerManager.PlayerCustomizations[i] = null;
+            }
+            PartyManager.IsRevengeParty = false;
+            PartyManager.IsBetweenEndScoringAndEndParty = false;
+            UnityEngine.Random.InitState(options.Seed);
+            assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
+            Scenes.Register(assets);
+            SceneManager.LoadScene(0);
+            EngineRuntime.Frame(FrameTime);
+        }
+
+        /// <summary>Bots as the lobby would have made them; TeamDeathMatch gives two shared colours (two teams).</summary>
+        public static void AddBots(HostOptions options)
+        {
+            for (int i = 0; i < options.Bots; i++)
+            {
+                PlayerManager.Players[i] = new PlayerDescriptor(ControlType.LocalBot, i)
+                {
+                    Enabled = true,
+                    CuveIndex = i,
+                    PlayerActions = new PlayerActions(null, false),
+                    UiAction = new UIAction(null, false)
+                };
+                int colour = options.Mode == GameModeEnum.TeamDeathMatch ? i % 2 : i;
+                PlayerManager.PlayerCustomizations[i] = new PlayerCustomization(PlayerManager.Customizations[colour]);
+            }
+        }
+
+        public static string UiState => UIManager.Instance.Animator.currentStateName;
+
+        /// <summary>Runs frames until the condition holds or the time limit (unscaled seconds) is reached.</summary>
+        public static bool RunUntil(Func<bool> done, float maxSeconds)
+        {
+            float end = Time.unscaledTime + maxSeconds;
+            while (!done())
+            {
+                if (Time.unscaledTime >= end || Application.QuitRequested)
+                {
+                    return false;
+                }
+                EngineRuntime.Frame(FrameTime);
+            }
+            return true;
+        }
+
+        /// <summary>The party command: bots fight a whole party, from the first arena to the winner.</summary>
+        public static PartyReport RunParty(HostOptions options, TextWriter output)
+        {
+            Boot(options);
+            using var report = new PartyReport(output);
+            AddBots(options);
+            if (options.Rounds.HasValue)
+            {
+                ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds.Value;
+            }
+            MainMenuManager.ResetGameConfig();
+            report.Line($"party: {options.Bots} bots, {options.Mode}, {ScriptableObjectReferences.Instance.RoundConfig.RoundCount} rounds to win, seed {options.Seed}");
+            UIManager.Instance.Animator.SetInteger("Arena", options.Arena);
+            UIManager.Instance.Animator.SetTrigger(UiController.Play);
+            report.Finished = RunUntil(() => UiState == "PartyOver", options.MaxSeconds);
+            if (!report.Finished)
+            {
+                report.Line($"party not finished after {options.MaxSeconds} s (UI state {UiState})");
+            }
+            EngineRuntime.Quit();
+            return report;
+        }
+    }
+}
