@@ -123,20 +123,23 @@ namespace OctaFight.Host
             return true;
         }
 
+        /// <summary>What the lobby and the menus leave when a party of bots begins: players, rules, then the UI goes to the arena.</summary>
+        public static void StartParty(HostOptions options)
+        {
+            AddBots(options);
+            ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds;
+            MainMenuManager.ResetGameConfig();
+            UIManager.Instance.Animator.SetInteger("Arena", options.Arena);
+            UIManager.Instance.Animator.SetTrigger(UiController.Play);
+        }
+
         /// <summary>The party command: bots fight a whole party, from the first arena to the winner.</summary>
         public static PartyReport RunParty(HostOptions options, TextWriter output)
         {
             Boot(options);
             using var report = new PartyReport(output);
-            AddBots(options);
-            if (options.Rounds.HasValue)
-            {
-                ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds.Value;
-            }
-            MainMenuManager.ResetGameConfig();
+            StartParty(options);
             report.Line($"party: {options.Bots} bots, {options.Mode}, {ScriptableObjectReferences.Instance.RoundConfig.RoundCount} rounds to win, seed {options.Seed}");
-            UIManager.Instance.Animator.SetInteger("Arena", options.Arena);
-            UIManager.Instance.Animator.SetTrigger(UiController.Play);
             report.Finished = RunUntil(() => UiState == "PartyOver", options.MaxSeconds);
             if (!report.Finished)
             {

@@ -8,8 +8,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Owns the party and round lifecycle.
 /// A party starts when the first arena is loaded (PartyStarts); StartFight (an animation event of the UI, once the
-/// arena's players are spawned) starts the round (RoundStarts) and opens the scoring (ScoringStart); when the game mode says that the opponents
-/// can no longer play, the fight ends (FightEnded), the scoring closes after RoundConfig.CountScoreAfterDuration (ScoringEnd),
+/// arena's players are spawned) starts the round (RoundStarts) and opens the scoring (ScoringStart); when the game mode
+/// says that the opponents can no longer play, the fight ends (FightEnded), the scoring closes after RoundConfig.CountScoreAfterDuration (ScoringEnd),
 /// then RoundEnded(partyEnd, draw), and PartyEnds(players, winners) when a winner reached the round count.
 /// Loading a scene without arena leaves the party (LeaveParty).
 /// </summary>
@@ -60,6 +60,7 @@ public class PartyManager : MonoBehaviour
         LevelInfo.LevelLoaded -= OnLevelLoaded;
         SceneManager.sceneLoaded -= OnSceneLoaded;
         PlayerController.PlayerDied -= OnPlayerDied;
+        _gameMode?.Dispose();
         if (Instance == this)
         {
             Instance = null;

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Linq;
+using OctaFight.Host;
+using UnityEngine;
+
+namespace OctaFight.Tests
+{
+    /// <summary>Runs the start in-process with its save file in a fresh temporary folder.</summary>
+    public abstract class HostTest
+    {
+        protected HostTest()
+        {
+            PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "octafight-tests", Guid.NewGuid() + ".txt");
+        }
+
+        /// <summary>Boots, starts a party of bots and runs until the fight starts; the bots are then switched off.</summary>
+        protected static PlayerController[] StartFight(HostOptions options, bool botsOn = false)
+        {
+            HostGame.Boot(options);
+            HostGame.StartParty(options);
+            HostGame.RunUntil(() => HostGame.UiState == "Fight", 30f);
+            PlayerController[] players = PlayerManager.IngamePlayers.ToArray();
+            foreach (Bot bot in players.Select(p => p.GetComponent<Bot>()))
+            {
+                bot.enabled = botsOn;
+            }
+            return players;
+        }
+
+        protected static void PlaceOnGround(PlayerController player, float x)
+        {
+            player.Rigidbody.position = new Vector2(x, -3.5f);
+            player.Rigidbody.velocity = Vector2.zero;
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using OctaFight.Host;
+using UnityEngine;
+using Xunit;
+
+namespace OctaFight.Tests
+{
+    public class PartyTests : HostTest
+    {
+        [Fact]
+        public void StartUpCreatesEachManagerOnceAndKeepsThemAcrossScenes()
+        {
+            HostGame.Boot(new HostOptions());
+
+            void AssertOnce()
+            {
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<UIManager>());
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<PartyManager>());
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<ScriptableObjectReferences>());
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<DeviceDispenser>());
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<InControl.InControlManager>());
+            }
+
+            AssertOnce();
+            Assert.Same(HostGame.Assets.GlobalGameConfig, GlobalGameConfig.Instance);
+            Assert.Same(HostGame.Assets.TranslationManager, TranslationManager.Instance);
+            Assert.Same(HostGame.Assets.ShopConfig, ShopConfig.Reference);
+            Assert.Same(UIManager.Instance, GameManagers.UIManager);
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Arena1);
+            EngineRuntime.Run(0.5f);
+            AssertOnce();
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void APartyOfBotsEndsWithAWinnerAfterTheConfiguredRounds()
+        {
+            int coinsBefore = PlayerPrefs.GetInt("Coins");
+            PartyReport report = HostGame.RunParty(new HostOptions { Bots = 3, Rounds = 1, Seed = 4 }, null);
+
+            Assert.True(report.Finished);
+            IAbstractPlayerDescriptor winner = ScoreManagerBase.Instance.Winners.Single();
+            Assert.Equal(1, ScoreManagerBase.Instance.GetScore(winner.PlayerIndex));
+            Assert.Equal(new[] { PartyReport.Name(winner) }, report.Winners);
+            Assert.True(MedalManager.GetMedalCount(winner.PlayerIndex) >= 1);
+            Assert.True(UIManager.Instance.CoinReward.LastReward > 0);
+            Assert.Equal(coinsBefore + UIManager.Instance.CoinReward.LastReward, SaveManager.Coins);
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Theory]
+        [InlineData(GameModeEnum.DeathMatch, new[] { 1, 0, 0, 1 })]
+        [InlineData(GameModeEnum.LastManStanding, new[] { 0, 0, 0, 1 })]
+        [InlineData(GameModeEnum.TeamDeathMatch, new[] { 1, 0 })]
+        public void EachGameModeScoresItsOwnRule(GameModeEnum mode, int[] expected)
+        {
+            PlayerController[] p = StartFight(new HostOptions { Bots = 4, Mode = mode, Rounds = 3 });
+            var roundEnded = false;
+            Action<bool, bool> onRoundEnded = (_, _) => roundEnded = true;
+            PartyManager.RoundEnded += onRoundEnded;
+
+            // p1 kills p2, p3 blows themselves up (no negative score), p4 kills p1 and stands last; teams are (p1, p3) and (p2, p4).
+            p[1].Die(p[0]);
+            p[2].Die(p[2]);
+            if (mode == GameModeEnum.TeamDeathMatch)
+            {
+                p[3].Die(p[0]);
+            }
+            else
+            {
+                p[0].Die(p[3]);
+            }
+            HostGame.RunUntil(() => roundEnded, 5f);
+            PartyManager.RoundEnded -= onRoundEnded;
+
+            Assert.True(roundEnded);
+            Assert.Equal(expected, expected.Select((_, i) => ScoreManagerBase.Instance.GetScore(i)).ToArray());
+        }
+
+        [Fact]
+        public void AnExplosionKillsThePlayersInsideItsRadiusOnly()
+        {
+            PlayerController[] p = StartFight(new HostOptions { Bots = 3, Rounds = 3 });
+            BombBehavior bomb = null;
+            Action<PlayerController, BombBehavior> onSent = (_, b) => bomb = b;
+            PlayerBombThrowing.BombSent += onSent;
+            p[0].PlayerBombThrowing.ThrowBomb(Vector2.up);
+            PlayerBombThrowing.BombSent -= onSent;
+            PlaceOnGround(p[0], -5f);
+            PlaceOnGround(p[1], 0.3f);
+            PlaceOnGround(p[2], 4f);
+            bomb.RigidBody.position = new Vector2(0f, -3.4f);
+
+            bomb.Explode();
+
+            Assert.True(p[1].IsDead);
+            Assert.Same(p[0], p[1].KilledBy);
+            Assert.False(p[0].IsDead);
+            Assert.False(p[2].IsDead);
+        }
+
+        [Fact]
+        public void ABattleBotThrowsBombs()
+        {
+            StartFight(new HostOptions { Bots = 2, Rounds = 3 }, botsOn: true);
+            PlayerController thrower = null;
+            Action<PlayerController, BombBehavior> onSent = (player, _) => thrower = player;
+            PlayerBombThrowing.BombSent += onSent;
+
+            HostGame.RunUntil(() => thrower != null, 40f);
+            PlayerBombThrowing.BombSent -= onSent;
+
+            Assert.NotNull(thrower);
+            Assert.Equal(ControlType.LocalBot, thrower.PlayerDescriptor.ControlType);
+        }
+    }
+}
