@@ -18,6 +18,7 @@ namespace OctaFight.Host
         public int Seed = 1;
         public int Arena;
         public float MaxSeconds = 900f;
+        public string InputPath;
 
         public static HostOptions Parse(string[] args)
         {
@@ -32,6 +33,7 @@ namespace OctaFight.Host
                     case "--rounds": options.Rounds = int.Parse(Next()); break;
                     case "--seed": options.Seed = int.Parse(Next()); break;
                     case "--arena": options.Arena = int.Parse(Next()) - 1; break;
+                    case "--input": options.InputPath = Next(); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
                         if (args[i].StartsWith("--"))
@@ -55,6 +57,9 @@ namespace OctaFight.Host
         private static HostAssets s_assets;
 
         public static HostAssets Assets => s_assets ??= CreateAssets();
+
+        /// <summary>The input script of the run (the devices), applied before each frame.</summary>
+        public static InputScript Script { get; set; }
 
         private static HostAssets CreateAssets()
         {
@@ -84,7 +89,8 @@ namespace OctaFight.Host
             PartyManager.IsBetweenEndScoringAndEndParty = false;
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
-            Scenes.Register(assets);
+            Script = options.InputPath == null ? null : InputScript.Load(options.InputPath);
+            Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);
         }
@@ -118,6 +124,7 @@ namespace OctaFight.Host
                 {
                     return false;
                 }
+                Script?.Apply(Time.unscaledTime);
                 EngineRuntime.Frame(FrameTime);
             }
             return true;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using InControl;
 using Photon.Pun;
@@ -71,6 +72,10 @@ namespace OctaFight.Host
             ui.FullRandomMapBG = Build.Child(root, "FullRandomMapBG");
             ui.RandomMapBG = Build.Child(root, "RandomMapBG");
             ui.TextTranslates = new TakeLanguageFont[0];
+            root.AddComponent<UIInputManager>();
+            var input = root.AddComponent<UIAnimatorInputManager>();
+            input.Animator = ui.Animator;
+            input.InputToReceive = Enum.GetValues(typeof(UIInput)).Cast<UIInput>().Aggregate((a, b) => a | b);
 
             var scores = Build.Child(root, "Scores", typeof(RectTransform)).AddComponent<ScoreTextManager>();
             scores.ScoreTextAlingment = TextAlignment.CenterCenter;
@@ -85,6 +90,7 @@ namespace OctaFight.Host
             var deaths = Build.Child(root, "DeathCounter", typeof(RectTransform), typeof(Canvas)).AddComponent<DeathCounter>();
             deaths.Canvas = deaths.GetComponent<Canvas>();
             deaths.DeathImages = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Build.Image(deaths.gameObject, $"Skull{i}")).ToArray();
+            Features.Ui.ToList().ForEach(add => add(root, assets));
             return root;
         }
 

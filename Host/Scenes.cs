@@ -15,9 +15,17 @@ namespace OctaFight.Host
         public const string Arena1 = "Scenes/Arena1.unity";
         public const string Arena2 = "Scenes/Arena2.unity";
 
-        public static void Register(HostAssets assets)
+        /// <summary>The scenes of a run; <paramref name="menus"/>: the MainMenu holds the lobby and menus (the party command skips them).</summary>
+        public static void Register(HostAssets assets, bool menus)
         {
-            SceneManager.RegisterScene(MainMenu, () => Setup(assets));
+            SceneManager.RegisterScene(MainMenu, () =>
+            {
+                Setup(assets);
+                if (menus)
+                {
+                    Features.MainMenu.ToList().ForEach(add => add(assets));
+                }
+            });
             SceneManager.RegisterScene(Arena1, () => Arena(assets, new[] { new Rect(-6.45f, -4.1f, 12.9f, 0.5f), new Rect(-4.5f, -1.4f, 3f, 0.3f), new Rect(1.5f, -1.4f, 3f, 0.3f), new Rect(-1.5f, 0.9f, 3f, 0.3f) }));
             SceneManager.RegisterScene(Arena2, () => Arena(assets, new[] { new Rect(-6.45f, -4.1f, 5f, 0.5f), new Rect(1.45f, -4.1f, 5f, 0.5f), new Rect(-2f, -2f, 4f, 0.3f), new Rect(-6f, 0.2f, 3f, 0.3f), new Rect(3f, 0.2f, 3f, 0.3f) }));
         }
@@ -67,6 +75,7 @@ namespace OctaFight.Host
                 go.transform.position = new Vector3(block.center.x, block.center.y, 0);
                 go.AddComponent<BoxCollider2D>().size = new Vector2(block.width, block.height);
             }
+            Features.Arena.ToList().ForEach(add => add(assets));
         }
     }
 }

@@ -19,6 +19,10 @@ namespace OctaFight.Host
                 .AddBool("Draw").AddBool("PauseDisabled").AddBool("AllPlayersSpawned").AddBool("Lock")
                 .AddBool("WaitingAnotherPlayer").AddTrigger("WaitingAnotherPlayerTrigger").AddBool("CustomBombs").AddBool("ItemValidation")
                 .AddInt("Arena");
+            foreach (string input in System.Enum.GetNames(typeof(UIInput)))
+            {
+                c.AddTrigger(input);
+            }
 
             AnimatorStateDef menu = c.AddState("Menu");
             AnimatorStateDef loadArena = c.AddState("LoadArena", 0.1f, false, Build.Behaviour<AnimationLoadSceneIndex>(b =>
@@ -53,6 +57,10 @@ namespace OctaFight.Host
             c.AddTransition(roundEnd, nextRound, exitTime: 1f);
             c.AddTransition(nextRound, spawn, 1f, AnimatorCondition.IfNot("Lock"));
             c.AddTransition(partyEnd, partyOver, exitTime: 1f);
+            foreach (var add in Features.States)
+            {
+                add(c, assets, menu);
+            }
             return c;
         }
     }

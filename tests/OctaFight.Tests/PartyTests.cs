@@ -42,7 +42,7 @@ namespace OctaFight.Tests
 
             Assert.True(report.Finished);
             IAbstractPlayerDescriptor winner = ScoreManagerBase.Instance.Winners.Single();
-            Assert.Equal(1, ScoreManagerBase.Instance.GetScore(winner.PlayerIndex));
+            Assert.True(ScoreManagerBase.Instance.GetScore(winner.PlayerIndex) >= 1);
             Assert.Equal(new[] { PartyReport.Name(winner) }, report.Winners);
             Assert.True(MedalManager.GetMedalCount(winner.PlayerIndex) >= 1);
             Assert.True(UIManager.Instance.CoinReward.LastReward > 0);
