@@ -18,6 +18,7 @@ namespace OctaFight.Host
         public int Seed = 1;
         public int Arena;
         public float MaxSeconds = 900f;
+        public float Linger = 3f;
         public string InputPath;
 
         public static HostOptions Parse(string[] args)
@@ -34,6 +35,7 @@ namespace OctaFight.Host
                     case "--seed": options.Seed = int.Parse(Next()); break;
                     case "--arena": options.Arena = int.Parse(Next()) - 1; break;
                     case "--input": options.InputPath = Next(); break;
+                    case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
                         if (args[i].StartsWith("--"))
@@ -57,6 +59,11 @@ namespace OctaFight.Host
         private static HostAssets s_assets;
 
         public static HostAssets Assets => s_assets ??= CreateAssets();
+
+        /// <summary>Where the start prints what happens (null: nowhere).</summary>
+        public static TextWriter Output { get; set; }
+
+        public static void Log(string text) => Output?.WriteLine($"[{Time.time,7:0.00}] {text}");
 
         /// <summary>The input script of the run (the devices), applied before each frame.</summary>
         public static InputScript Script { get; set; }
@@ -143,8 +150,9 @@ namespace OctaFight.Host
         /// <summary>The party command: bots fight a whole party, from the first arena to the winner.</summary>
         public static PartyReport RunParty(HostOptions options, TextWriter output)
         {
+            Output = output;
             Boot(options);
-            using var report = new PartyReport(output);
+            using var report = new PartyReport();
             StartParty(options);
             report.Line($"party: {options.Bots} bots, {options.Mode}, {ScriptableObjectReferences.Instance.RoundConfig.RoundCount} rounds to win, seed {options.Seed}");
             report.Finished = RunUntil(() => UiState == "PartyOver", options.MaxSeconds);
@@ -152,6 +160,20 @@ namespace OctaFight.Host
             {
                 report.Line($"party not finished after {options.MaxSeconds} s (UI state {UiState})");
             }
+            EngineRuntime.Quit();
+            return report;
+        }
+
+        /// <summary>The menu command: the MainMenu scene with its menus, driven by the input script, until the script is over
+        /// (plus <see cref="HostOptions.Linger"/> seconds), the game quits or a party it started is over.</summary>
+        public static PartyReport RunMenu(HostOptions options, TextWriter output)
+        {
+            Output = output;
+            Boot(options);
+            using var report = new PartyReport();
+            float end = (Script?.LastTime ?? 0) + options.Linger;
+            report.Finished = RunUntil(() => UiState == "PartyOver" || (Script == null || Script.Done) && Time.unscaledTime >= end && !PartyManager.Instance.PartyStarted, options.MaxSeconds)
+                              || Application.QuitRequested;
             EngineRuntime.Quit();
             return report;
         }

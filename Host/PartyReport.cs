@@ -11,7 +11,6 @@ namespace OctaFight.Host
     /// </summary>
     public sealed class PartyReport : IDisposable
     {
-        private readonly TextWriter _output;
         private readonly HashSet<PlayerController> _spawned = new HashSet<PlayerController>();
 
         public readonly List<string> Lines = new List<string>();
@@ -22,9 +21,8 @@ namespace OctaFight.Host
         public int RoundsPlayed;
         public bool Finished;
 
-        public PartyReport(TextWriter output)
+        public PartyReport()
         {
-            _output = output;
             PartyManager.RoundStarts += OnRoundStarts;
             PartyManager.RoundEnded += OnRoundEnded;
             PartyManager.PartyEnds += OnPartyEnds;
@@ -44,7 +42,7 @@ namespace OctaFight.Host
         public void Line(string text)
         {
             Lines.Add(text);
-            _output?.WriteLine($"[{Time.time,7:0.00}] {text}");
+            HostGame.Log(text);
         }
 
         public static string Name(IAbstractPlayerDescriptor player) => player == null ? "?" : $"{player.Name} (p{player.PlayerIndex + 1})";

@@ -4,7 +4,7 @@ namespace OctaFight.Host
 {
     /// <summary>
     /// The start: `dotnet run --project Host -- party [--bots N] [--mode DeathMatch|TeamDeathMatch|LastManStanding]
-    /// [--rounds R] [--seed S] [--arena 1|2] [--max-seconds T]`.
+    /// [--rounds R] [--seed S] [--arena 1|2] [--max-seconds T]`; `menu --input FILE [--linger S]`: the main menu driven by an input script.
     /// </summary>
     public static class Program
     {
@@ -25,8 +25,10 @@ namespace OctaFight.Host
             {
                 case "party":
                     return HostGame.RunParty(options, Console.Out).Finished ? 0 : 1;
+                case "menu":
+                    return HostGame.RunMenu(options, Console.Out).Finished ? 0 : 1;
                 default:
-                    Console.Error.WriteLine($"unknown command {options.Command} (party)");
+                    Console.Error.WriteLine($"unknown command {options.Command} (party, menu)");
                     return 2;
             }
         }
