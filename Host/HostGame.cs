@@ -94,6 +94,7 @@ namespace OctaFight.Host
             }
             PartyManager.IsRevengeParty = false;
             PartyManager.IsBetweenEndScoringAndEndParty = false;
+            Replay.Reset();
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
             Script = options.InputPath == null ? null : InputScript.Load(options.InputPath);

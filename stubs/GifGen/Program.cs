@@ -3,8 +3,6 @@
 // in <Documents>/OctaFight Gifs, using the SixLabors.ImageSharp package. Not the original program's code.
 // Arguments (all optional; the game passes none): --delay <centiseconds> (default 4), --input <folder>, --output <folder>.
 // Exit code: 0 = GIF written, 1 = no frame found, 2 = bad arguments.
-// Wrapped in GIFGEN (defined by GifGen.csproj) because stubs/Stubs.csproj compiles every .cs file under stubs/.
-#if GIFGEN
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -89,4 +87,3 @@ namespace GifGen
         }
     }
 }
-#endif
