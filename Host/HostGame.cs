@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using InControl;
 using Photon.Pun;
 using UnityEngine;
@@ -83,6 +84,7 @@ namespace OctaFight.Host
         {
             HostAssets assets = Assets;
             EngineRuntime.Reset();
+            ClearStaticEvents();
             Input.Reset();
             InputManager.Reset();
             PhotonNetwork.Reset();
@@ -101,6 +103,17 @@ namespace OctaFight.Host
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);
+        }
+
+        /// <summary>A fresh process has no subscription to the game's static events: drop those of the previous run.</summary>
+        private static void ClearStaticEvents()
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (FieldInfo field in typeof(PartyManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                         .SelectMany(t => t.GetFields(statics)).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral))
+            {
+                field.SetValue(null, null);
+            }
         }
 
         /// <summary>Bots as the lobby would have made them; TeamDeathMatch gives two shared colours (two teams).</summary>

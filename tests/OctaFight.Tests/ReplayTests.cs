@@ -48,6 +48,7 @@ namespace OctaFight.Tests
         public void TheRecorderKeepsTheLastDurationTimesFrameRateFramesInOrder()
         {
             StartFight(new HostOptions { Bots = 2, Rounds = 3 });
+            PlayerController.DeathDisabled = true;
             ReplayRecorder recorder = ReplayRecorder.Instance;
             HostGame.RunUntil(() => false, 1f);
             Assert.InRange(recorder.Frames.Count(), 29, 31);
