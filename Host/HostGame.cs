@@ -93,6 +93,9 @@ namespace OctaFight.Host
                 PlayerManager.PlayerCustomizations[i] = null;
             }
             PartyManager.IsRevengeParty = false;
+            UIActions.Instance = null;
+            ProfileManager.Instance = null;
+            typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             PartyManager.IsBetweenEndScoringAndEndParty = false;
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
@@ -170,6 +173,7 @@ namespace OctaFight.Host
         {
             Output = output;
             Boot(options);
+            ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds;
             using var report = new PartyReport();
             float end = (Script?.LastTime ?? 0) + options.Linger;
             report.Finished = RunUntil(() => UiState == "PartyOver" || (Script == null || Script.Done) && Time.unscaledTime >= end && !PartyManager.Instance.PartyStarted, options.MaxSeconds)

@@ -23,6 +23,7 @@ namespace OctaFight.Host
 
         public PartyReport()
         {
+            PartyManager.PartyStarts += OnPartyStarts;
             PartyManager.RoundStarts += OnRoundStarts;
             PartyManager.RoundEnded += OnRoundEnded;
             PartyManager.PartyEnds += OnPartyEnds;
@@ -32,6 +33,7 @@ namespace OctaFight.Host
 
         public void Dispose()
         {
+            PartyManager.PartyStarts -= OnPartyStarts;
             PartyManager.RoundStarts -= OnRoundStarts;
             PartyManager.RoundEnded -= OnRoundEnded;
             PartyManager.PartyEnds -= OnPartyEnds;
@@ -50,6 +52,13 @@ namespace OctaFight.Host
         private static string Name(PlayerController player) => player == null ? "the arena" : Name(player.PlayerDescriptor);
 
         private static string At(Vector3 position) => $"({position.x:0.0}, {position.y:0.0})";
+
+        private void OnPartyStarts()
+        {
+            IEnumerable<PlayerDescriptor> players = PlayerManager.Players.Where(p => p != null && p.Enabled && p.IsPlaying);
+            Line("the party begins: " + string.Join(", ", players.Select(p =>
+                $"{Name(p)} {p.PlayerCustomization.Colors.Name} {p.InputDevice?.Name ?? (p.UseKeyboard ? "keyboard" : p.ControlType.ToString())}")));
+        }
 
         private void OnRoundStarts()
         {
