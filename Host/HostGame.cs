@@ -95,6 +95,9 @@ namespace OctaFight.Host
                 PlayerManager.PlayerCustomizations[i] = null;
             }
             PartyManager.IsRevengeParty = false;
+            UIActions.Instance = null;
+            ProfileManager.Instance = null;
+            typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             PartyManager.IsBetweenEndScoringAndEndParty = false;
             Replay.Reset();
             UnityEngine.Random.InitState(options.Seed);
@@ -184,6 +187,7 @@ namespace OctaFight.Host
         {
             Output = output;
             Boot(options);
+            ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds;
             using var report = new PartyReport();
             float end = (Script?.LastTime ?? 0) + options.Linger;
             report.Finished = RunUntil(() => UiState == "PartyOver" || (Script == null || Script.Done) && Time.unscaledTime >= end && !PartyManager.Instance.PartyStarted, options.MaxSeconds)
