@@ -68,6 +68,9 @@ namespace OctaFight.Host
         /// <summary>The input script of the run (the devices), applied before each frame.</summary>
         public static InputScript Script { get; set; }
 
+        /// <summary>The options of the run (the last Boot's).</summary>
+        public static HostOptions Options { get; private set; }
+
         private static HostAssets CreateAssets()
         {
             Layers.Setup();
@@ -82,6 +85,7 @@ namespace OctaFight.Host
         public static void Boot(HostOptions options)
         {
             HostAssets assets = Assets;
+            Options = options;
             EngineRuntime.Reset();
             Input.Reset();
             InputManager.Reset();

@@ -1,30 +1,213 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Photon.Pun;
+using Photon.Realtime;
+using Steamworks;
 using UnityEngine;
+using static UnityEngine.AnimatorCondition;
+using Param = AnimatorConsts;
 
 namespace OctaFight.Host
 {
     /// <summary>
-    /// What the scenes, prefabs and UI controller hold for online play and the Steam invite (J18).
+    /// Online play and the Steam invite (J18): the `online` command's MainMenu holds a small lobby; its input script's
+    /// `photon` lines play the room: `T photon join|leave|release NAME` (the first join is this client; remote players'
+    /// clients instantiate their players; release: a remote player's RPC), `T photon play` (the UI goes to the --arena).
     /// </summary>
     public static class Online
     {
-        /// <summary>Objects of the UI prefab (made inside the prefab scope).</summary>
+        private static GameObject[] s_bombs;
+        private static RuntimeAnimatorController s_cuve;
+
         public static void AddUi(GameObject ui, HostAssets assets)
         {
+            var status = Build.Child<OnlineStatus>(ui, "OnlineStatus");
+            status.Text = Build.Text(status.gameObject, "Text", "{0} online, {1} room(s), {2} in rooms, {3}, {4} in this room");
         }
 
-        /// <summary>States and transitions of the UI's controller; <paramref name="menu"/> is the main menu state.</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
+            AnimatorStateDef leave = controller.AddState("LeaveRoom", 0.1f, false, Build.Behaviour<AnimationNetworkLeaveRoom>());
+            AnimatorStateDef invite = controller.AddState("RemotePlayInvite", 0.1f, false, Build.Behaviour<AnimationSteamRemotePlayInvite>());
+            controller.AddTransition(menu, leave, If(nameof(UIInput.BackInput)));
+            controller.AddTransition(menu, invite, If(nameof(UIInput.AlternativeInput)));
+            controller.AddTransition(leave, menu, exitTime: 1f);
+            controller.AddTransition(invite, menu, exitTime: 1f);
         }
 
-        /// <summary>Objects of the MainMenu scene (the menu and online commands).</summary>
+        /// <summary>The online command's lobby; the network prefabs "Player" and "&lt;bomb&gt;Net" (with Bomb_Network).</summary>
         public static void AddToMainMenu(HostAssets assets)
         {
+            if (HostGame.Options?.Command != "online")
+            {
+                return;
+            }
+            s_bombs ??= EngineRuntime.CreatePrefab(() =>
+            {
+                var root = new GameObject("NetworkPrefabs");
+                return assets.Bombs.Values.Select(bomb =>
+                {
+                    GameObject net = UnityEngine.Object.Instantiate(bomb, root.transform);
+                    net.name = bomb.name + "Net";
+                    net.AddComponent<Bomb_Network>().BombBehavior = net.GetComponent<BombBehavior>();
+                    return net;
+                }).ToArray();
+            });
+            PhotonNetwork.RegisterPrefab("Player", assets.PlayerPrefab);
+            s_bombs.ToList().ForEach(b => PhotonNetwork.RegisterPrefab(b.name, b));
+
+            var spawn = new GameObject("SpawnManager").AddComponent<SpawnManager>();
+            spawn.SpawnTarget = new GameObject("Players").transform;
+            var dispenser = new GameObject("BombDispenser").AddComponent<BombDispenser>();
+            dispenser.FullRandomConfig = assets.FullRandomConfig;
+            dispenser.DefaultBombConfig = assets.DefaultBombConfig;
+            var lobby = new GameObject("Lobby");
+            var manager = lobby.AddComponent<MainMenuManager>();
+            manager.Gate = Build.Child<VacuumPortal>(lobby, "Gate");
+            manager.Gate.Animator = Animated(manager.Gate.gameObject);
+            manager.Cuves = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Cuve(lobby, i, assets)).ToArray();
+            var network = lobby.AddComponent<MainMenuManager_Network>();
+            network.MainMenuManager = manager;
+            network.InstantiateParent = spawn.SpawnTarget;
         }
 
-        /// <summary>Objects of every arena scene.</summary>
         public static void AddToArena(HostAssets assets)
         {
+        }
+
+        private static PlayerCuve Cuve(GameObject lobby, int index, HostAssets assets)
+        {
+            GameObject go = Build.Child(lobby, $"Cuve{index + 1}");
+            go.transform.position = new Vector3(-5.6f + 1.6f * index, -2.5f, 0f);
+            var cuve = go.AddComponent<PlayerCuve>();
+            cuve.Animator = Animated(go);
+            cuve.PhotonView = go.AddComponent<PhotonView>();
+            cuve.PhotonView.ViewID = 11 + index;
+            cuve.TargetFX = Prefabs.Particles(go, "TargetFX", true);
+            ParticleSystem.ColorOverLifetimeModule colors = cuve.TargetFX.colorOverLifetime;
+            colors.color = new ParticleSystem.MinMaxGradient(new Gradient());
+            cuve.SelectionSwitcher = Build.Child<SelectionSwitcher>(go, "Switcher");
+            cuve.SelectionSwitcher.Animator = Animated(cuve.SelectionSwitcher.gameObject);
+            cuve.PlayerPosition = Build.Child(go, "PlayerPosition").transform;
+            Prefabs.Set(cuve, "_playerName", Build.Child<TextMesh>(go, "Name"));
+            Prefabs.Set(cuve, "_cuveGlass", Prefabs.Sprite(go, "Glass", 0.5f, 2));
+            Prefabs.Set(cuve, "_index", index);
+            PlayerNameSelector names = cuve.PlayerNameSelector = Build.Child<PlayerNameSelector>(go, "NameSelector");
+            names.Cuve = cuve;
+            names.PhotonView = names.gameObject.AddComponent<PhotonView>();
+            names.NameConfig = assets.NameConfig;
+            names.Animator = Animated(names.gameObject);
+            names.SelectionSwitcher = cuve.SelectionSwitcher;
+            return cuve;
+        }
+
+        /// <summary>The lobby's controller: parameters of cuves, switchers and gate; a cuve's release calls EnablePlayerGameObject.</summary>
+        private static Animator Animated(GameObject go)
+        {
+            if (s_cuve == null)
+            {
+                var c = s_cuve = new RuntimeAnimatorController("Cuve");
+                c.AddBool(nameof(Param.Enabled)).AddBool(nameof(Param.Exploded)).AddBool(nameof(Param.IsBot)).AddTrigger(nameof(Param.CuveExplosion))
+                    .AddTrigger(nameof(Param.SwitchHorizontal)).AddTrigger(nameof(Param.SwitchVertical)).AddBool(nameof(Param.PortalOpen)).AddBool(nameof(Param.AllPlayersInPortal));
+                c.AddTransition(c.AddState("Idle"), c.AddState("Release", 0.5f, false).AddEvent(1f, nameof(PlayerCuve.EnablePlayerGameObject)), If(nameof(Param.CuveExplosion)));
+            }
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = s_cuve;
+            return animator;
+        }
+
+        public static void Step(string verb, string name, HostOptions options)
+        {
+            Player player = PhotonNetwork.CurrentRoom?.Players.Values.FirstOrDefault(p => p.NickName == name);
+            switch (verb)
+            {
+                case "join" when !PhotonNetwork.InRoom:
+                    PhotonNetwork.JoinLocalRoom(name, new Hashtable { ["PlayerIndex"] = 0 }, seed: options.Seed);
+                    break;
+                case "join":
+                    int index = Enumerable.Range(0, PlayerManager.MaxPlayerCount).First(i => PhotonNetwork.CurrentRoom.Players.Values.All(p => (int)p.CustomProperties["PlayerIndex"] != i));
+                    player = PhotonNetwork.AddRemotePlayer(name, new Hashtable { ["PlayerIndex"] = index });
+                    PhotonNetwork.InstantiateAs(player, "Player", MainMenuManager.Instance.Cuves[index].PlayerPosition.position, Quaternion.identity);
+                    break;
+                case "leave":
+                    PhotonNetwork.RemoveRemotePlayer(player);
+                    break;
+                case "release":
+                    PhotonNetwork.RpcFrom(player, MainMenuManager.Instance.Cuves.First(c => c.NetPlayer == player).PhotonView, "AskCuveExplosion", RpcTarget.All);
+                    break;
+                case "play":
+                    UIManager.Instance.Animator.SetInteger("Arena", options.Arena);
+                    UIManager.Instance.Animator.SetTrigger(UiController.Play);
+                    break;
+                default:
+                    throw new FormatException($"photon step '{verb}': expected join, leave, release or play");
+            }
+            string cuves = string.Join(", ", MainMenuManager.Instance.Cuves.Where(c => c.Enabled)
+                .Select(c => $"{c.Index + 1} {c.PlayerName.text} ({c.NetPlayer?.NickName}{(c.NetPlayer?.IsLocal == true ? ", local" : "")})"));
+            HostGame.Log($"photon {verb} {name}".TrimEnd() + $"; cuves: {cuves}");
+        }
+
+        /// <summary>In an arena, once this client's player is there, remote clients instantiate their players and bombs.</summary>
+        public static void SpawnRemotes()
+        {
+            bool Spawned(Player p) => PlayerManager.NetPlayers.TryGetValue(p, out PlayerController player) && player != null;
+            if (SpawnManager.Instance?.LevelInfo == null || !PhotonNetwork.InRoom || !Spawned(PhotonNetwork.LocalPlayer))
+            {
+                return;
+            }
+            foreach (Player remote in PhotonNetwork.CurrentRoom.Players.Values.Where(p => !p.IsLocal && !Spawned(p) && PlayerManager.Players.Any(d => d?.NetPlayer == p)))
+            {
+                PhotonNetwork.InstantiateAs(remote, "Player", Vector3.zero, Quaternion.identity);
+                int bombs = GameplayConfigManager.Config.DefaultBombConfig.DefaultBombCount;
+                for (int i = 0; i < bombs; i++)
+                {
+                    PhotonNetwork.InstantiateAs(remote, PartyConfig.Bomb.name + "Net", new Vector3(-100f, -100f, 0f), Quaternion.identity);
+                }
+                HostGame.Log($"{remote.NickName}'s client instantiates its player and {bombs} {PartyConfig.Bomb.name}Net");
+            }
+        }
+
+        /// <summary>The online command: runs until the script is over (+ --linger s) or the party is; prints room, RPCs, status, overlay.</summary>
+        public static PartyReport Run(HostOptions options, TextWriter output)
+        {
+            string[] lines = options.InputPath == null ? new string[0] : File.ReadAllLines(options.InputPath);
+            bool IsPhoton(string line) => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(1) == "photon";
+            var steps = lines.Where(IsPhoton).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                .Select(p => (time: float.Parse(p[0], CultureInfo.InvariantCulture), verb: p[2], name: p.ElementAtOrDefault(3))).OrderBy(s => s.time).ToList();
+            HostGame.Output = output;
+            options.InputPath = null;
+            HostGame.Boot(options);
+            HostGame.Script = new InputScript(lines.Where(l => !IsPhoton(l)));
+            using var report = new PartyReport();
+            float end = Math.Max(HostGame.Script.LastTime, steps.LastOrDefault().time) + options.Linger;
+            int next = 0, rpcs = 0, overlays = SteamFriends.OverlayRequests.Count;
+            string status = null;
+            report.Finished = HostGame.RunUntil(() =>
+            {
+                for (; next < steps.Count && steps[next].time <= Time.unscaledTime; next++)
+                {
+                    Step(steps[next].verb, steps[next].name, options);
+                }
+                SpawnRemotes();
+                foreach (string[] rpc in PhotonNetwork.RpcLog.Skip(rpcs).Select(r => r.Split(' ', 4)))
+                {
+                    HostGame.Log($"rpc {rpc[1]} ({rpc[2]}) from {rpc[3]} to {PhotonView.Find(int.Parse(rpc[0]))?.name ?? rpc[0]}");
+                }
+                rpcs = PhotonNetwork.RpcLog.Count;
+                SteamFriends.OverlayRequests.Skip(overlays).ToList().ForEach(dialog => HostGame.Log($"steam overlay: {dialog}"));
+                overlays = SteamFriends.OverlayRequests.Count;
+                string text = UnityEngine.Object.FindObjectOfType<OnlineStatus>()?.Text.text;
+                if (text != status)
+                {
+                    HostGame.Log($"online status: {status = text}");
+                }
+                return HostGame.UiState == "PartyOver" || next >= steps.Count && HostGame.Script.Done && Time.unscaledTime >= end;
+            }, options.MaxSeconds);
+            EngineRuntime.Quit();
+            return report;
         }
     }
 }

@@ -27,6 +27,8 @@ namespace OctaFight.Host
                     return HostGame.RunParty(options, Console.Out).Finished ? 0 : 1;
                 case "menu":
                     return HostGame.RunMenu(options, Console.Out).Finished ? 0 : 1;
+                case "online":
+                    return Online.Run(options, Console.Out).Finished ? 0 : 1;
                 default:
                     Console.Error.WriteLine($"unknown command {options.Command} (party, menu)");
                     return 2;

@@ -269,6 +269,7 @@ public class MainMenuManager : MonoBehaviour
         {
             cuve.Disable();
             cuve.NetPlayer = null;
+            PlayerManager.SetPlayer(null, cuve.Index);
         }
     }
 

@@ -11,10 +11,12 @@ public class NetworkManager : MonoBehaviour
 
     internal static void LoadScene(SceneReference onlineSceneNameToLoad)
     {
+        SceneManager.LoadScene(onlineSceneNameToLoad);
     }
 
     internal static void LeaveRoom()
     {
+        Photon.Pun.PhotonNetwork.LeaveRoom();
     }
 
     internal static GameObject Instantiate(string v, Vector3 spawnPos, Quaternion identity)

@@ -134,7 +134,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
 
     protected override void OnDisable()
     {
-        PlayerActions.Destroy();
+        PlayerActions?.Destroy();
     }
 
     public bool IsReady { get; private set; }

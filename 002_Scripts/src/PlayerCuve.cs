@@ -317,6 +317,7 @@ public class PlayerCuve : MonoBehaviour, IDeviceHolder, ICuve
             PlayerManager.SetPlayer(PlayerDescriptor, PlayerDescriptor.PlayerIndex);
         }
 
+        PlayerDescriptor.PlayerActions ??= new PlayerActions(Device, UseKeyboard);
         PlayerDescriptor.NetPlayer = NetPlayer;
         PlayerDescriptor.Enabled = true;
         Player.PlayerDescriptor = PlayerDescriptor;

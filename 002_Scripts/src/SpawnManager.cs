@@ -141,9 +141,9 @@ public class SpawnManager : MonoBehaviour
                
                 yield return Yielders.Get(_spawnPlayerDelay);
             }
-
-            UIManager.Instance.Animator.SetBool(AnimatorConsts.AllPlayersSpawned, true);
         }
+
+        UIManager.Instance.Animator.SetBool(AnimatorConsts.AllPlayersSpawned, true);
     }
 
     void SetupNewPlayer(int spawnIndex, PlayerDescriptor playerDesc, PlayerController controller)
