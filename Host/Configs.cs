@@ -80,7 +80,7 @@ namespace OctaFight.Host
                 c.GlobalPhysicsFactor = 1f;
                 c.WallJumpFactor = new Vector2(0.3f, 0.5f);
                 c.KillingImpulseThreshold = 80f;
-                c.BumpersAndTriggersAreGrab = false;
+                c.BumpersAndTriggersAreGrab = true;
                 c.RightBumpersAndTriggersAreTriggerBomb = true;
                 c.JoystickThresholdUI = 0.5f;
             });

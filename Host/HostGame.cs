@@ -20,6 +20,8 @@ namespace OctaFight.Host
         public float MaxSeconds = 900f;
         public float Linger = 3f;
         public string InputPath;
+        public string[] Humans = Array.Empty<string>();
+        public string Bomb;
 
         public static HostOptions Parse(string[] args)
         {
@@ -33,7 +35,9 @@ namespace OctaFight.Host
                     case "--mode": options.Mode = Enum.Parse<GameModeEnum>(Next(), true); break;
                     case "--rounds": options.Rounds = int.Parse(Next()); break;
                     case "--seed": options.Seed = int.Parse(Next()); break;
-                    case "--arena": options.Arena = int.Parse(Next()) - 1; break;
+                    case "--arena": string arena = Next(); options.Arena = arena == "elements" ? Elements.ArenaIndex : int.Parse(arena) - 1; break;
+                    case "--humans": options.Humans = Next().Split(','); break;
+                    case "--bomb": options.Bomb = Next(); break;
                     case "--input": options.InputPath = Next(); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
@@ -105,7 +109,7 @@ namespace OctaFight.Host
         /// <summary>Bots as the lobby would have made them; TeamDeathMatch gives two shared colours (two teams).</summary>
         public static void AddBots(HostOptions options)
         {
-            for (int i = 0; i < options.Bots; i++)
+            for (int i = options.Humans.Length; i < options.Humans.Length + options.Bots; i++)
             {
                 PlayerManager.Players[i] = new PlayerDescriptor(ControlType.LocalBot, i)
                 {
@@ -140,9 +144,11 @@ namespace OctaFight.Host
         /// <summary>What the lobby and the menus leave when a party of bots begins: players, rules, then the UI goes to the arena.</summary>
         public static void StartParty(HostOptions options)
         {
+            Elements.AddHumans(options);
             AddBots(options);
             ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds;
             MainMenuManager.ResetGameConfig();
+            PartyConfig.Bomb = options.Bomb == null ? PartyConfig.Bomb : Assets.Bombs[options.Bomb];
             UIManager.Instance.Animator.SetInteger("Arena", options.Arena);
             UIManager.Instance.Animator.SetTrigger(UiController.Play);
         }

@@ -78,6 +78,22 @@ namespace OctaFight.Host
             Prefabs.Set(player, "_playerBombThrowing", throwing);
             Prefabs.Set(player, "_jump", new PlayerJump { JumpForce = 350f, MinJumpFactor = 0.5f, MinJumpDuration = 0.15f, MomentumGravityScale = 0.9f });
 
+            // platform grab: the catch box over the head finds platforms; the hinge holds the hands (its anchor) on the grabbed point
+            var hinge = go.AddComponent<HingeJoint2D>();
+            hinge.enabled = false;
+            hinge.autoConfigureConnectedAnchor = false;
+            hinge.anchor = new Vector2(0f, Height + 0.05f);
+            GameObject catchGo = Prefabs.Child(go, "CatchBox", 0f, Height + 0.05f);
+            catchGo.layer = Layers.CatchBox;
+            var catchCollider = catchGo.AddComponent<BoxCollider2D>();
+            catchCollider.size = new Vector2(Width, 0.1f);
+            catchCollider.isTrigger = true;
+            player.CatchBox = catchGo.AddComponent<CatchBox>();
+            Prefabs.Set(player.CatchBox, "_transform", catchGo.transform);
+            Prefabs.Set(player.CatchBox, "_collider", catchCollider);
+            // release: ReleaseJumpForceByMotorSpeed * ReleaseForceFactor for one step, ~5 u/s
+            player.CatchBox.Character = new PlayerPlatform { CatchBox = player.CatchBox, ReleaseJumpForceByMotorSpeed = AnimationCurve.Linear(0f, 2.5f, 10f, 4f) };
+
             player.Model = new InheritableId { Id = "Player" };
             player.Color = Color.white;
             // forces are applied for one 0.02 s step: PlayerSpeed * 0.02 N each step = +0.6 u/s per step on 1 kg

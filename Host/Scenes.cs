@@ -28,6 +28,7 @@ namespace OctaFight.Host
             });
             SceneManager.RegisterScene(Arena1, () => Arena(assets, new[] { new Rect(-6.45f, -4.1f, 12.9f, 0.5f), new Rect(-4.5f, -1.4f, 3f, 0.3f), new Rect(1.5f, -1.4f, 3f, 0.3f), new Rect(-1.5f, 0.9f, 3f, 0.3f) }));
             SceneManager.RegisterScene(Arena2, () => Arena(assets, new[] { new Rect(-6.45f, -4.1f, 5f, 0.5f), new Rect(1.45f, -4.1f, 5f, 0.5f), new Rect(-2f, -2f, 4f, 0.3f), new Rect(-6f, 0.2f, 3f, 0.3f), new Rect(3f, 0.2f, 3f, 0.3f) }));
+            SceneManager.RegisterScene(Elements.Scene, () => Arena(assets, Elements.Blocks));
         }
 
         /// <summary>Every scene holds a SetupSceneIfNeeded, which instantiates the managers the first time.</summary>

@@ -27,7 +27,7 @@ namespace OctaFight.Host
             AnimatorStateDef menu = c.AddState("Menu");
             AnimatorStateDef loadArena = c.AddState("LoadArena", 0.1f, false, Build.Behaviour<AnimationLoadSceneIndex>(b =>
             {
-                b.SceneNameToLoad = new[] { new SceneReference(Scenes.Arena1), new SceneReference(Scenes.Arena2) };
+                b.SceneNameToLoad = new[] { new SceneReference(Scenes.Arena1), new SceneReference(Scenes.Arena2), new SceneReference(Elements.Scene) };
                 b.ParameterIndex = "Arena";
             }));
             AnimatorStateDef spawn = c.AddState("Spawn", 1f, false,

@@ -96,5 +96,10 @@ public class DeviceDispenser : MonoBehaviour
                 _playerWaiting.Add(playerDescriptor);
             }
         }
+        else if (playerDescriptor.InputDevice != null)
+        {
+            player.SetDevice(playerDescriptor.InputDevice);
+            _distributedDevices[playerDescriptor.InputDevice] = playerDescriptor;
+        }
     }
 }

@@ -18,7 +18,7 @@ public class PlayerActions : PlayerActionSet
     public PlayerAction Down;
     public PlayerTwoAxisAction Move;
 
-    public PlayerActions(PlayerActions other) : this(!other.IncludeDevices.Any(d => d != null))
+    public PlayerActions(PlayerActions other) : this(other.Jump.Bindings.Any(b => b is KeyBindingSource))
     {
         IncludeDevices.AddRange(other.IncludeDevices);
     }
@@ -81,6 +81,14 @@ public class PlayerActions : PlayerActionSet
             TriggerBomb.AddDefaultBinding(InputControlType.RightTrigger);
             if (keyboard)
                 TriggerBomb.AddDefaultBinding(Key.Control); 
+        }
+
+        if (GameplayConfigManager.Config.BumpersAndTriggersAreGrab)
+        {
+            Grab.AddDefaultBinding(InputControlType.LeftBumper);
+            Grab.AddDefaultBinding(InputControlType.RightBumper);
+            Grab.AddDefaultBinding(InputControlType.LeftTrigger);
+            Grab.AddDefaultBinding(InputControlType.RightTrigger);
         }
 
         if (keyboard)

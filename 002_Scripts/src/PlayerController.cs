@@ -12,6 +12,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
     [ConditionalField(nameof(Model), true)] public InheritableId Model;
     public CopyPosition CopyPosition;
     public PlayerDescriptor PlayerDescriptor;
+    public CatchBox CatchBox;
 
     public Color Color;
 
@@ -149,6 +150,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
         _contactAnalyzer = new PlayerContactAnalyzer(this);
 
         _jump.Initialize(this, _contactAnalyzer);
+        CatchBox?.Character.Initialize(this, _animator, PlayerActions);
 
         IsReady = true;
 
@@ -290,6 +292,8 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
             {
                 _jumpPressed.Set();
             }
+
+            CatchBox?.Character.UpdatePlatformInput();
         }
     }
 

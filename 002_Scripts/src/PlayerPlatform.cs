@@ -100,7 +100,7 @@ public class PlayerPlatform
         MotorSpeed = _playerController.Rigidbody.velocity.magnitude;
     }
 
-    private void UpdatePlatformInput()
+    internal void UpdatePlatformInput()
     {
         _animator.SetFloat(AnimatorConsts.RotationSpeed, MotorSpeed);
         

@@ -10,6 +10,7 @@
 //   3. transitions are checked, Any State ones first, then the current state's, in declaration order; the first whose
 //      conditions hold fires: it consumes the triggers it used, OnStateExit on the old state, OnStateEnter on the new one.
 //      Triggers that no transition used stay set until ResetTrigger (Unity's rule).
+// After each step, OnAnimatorMove is called on the enabled MonoBehaviours of the animator's object (as Unity does).
 // Play(...) called from a behaviour or an animation event of this animator is applied right after that callback round
 // (and the step's transitions are skipped); called from elsewhere it switches at once (exit old, enter new).
 // Disabling the animator or its object drops its state and parameter values (back to the defaults) unless
@@ -427,6 +428,7 @@ namespace UnityEngine
                 return;
             }
             Step(deltaTime * _speed);
+            AnimatorMove();
         }
 
         /// <summary>Called once per frame by the core loop for every active and enabled animator.</summary>
@@ -438,6 +440,23 @@ namespace UnityEngine
             }
             float deltaTime = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
             Step(deltaTime * _speed);
+            AnimatorMove();
+        }
+
+        /// <summary>As Unity after each update of an animator with a controller: OnAnimatorMove on its object's enabled MonoBehaviours.</summary>
+        private void AnimatorMove()
+        {
+            if (_controller == null || IsDestroyed)
+            {
+                return;
+            }
+            foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+            {
+                if (behaviour.isActiveAndEnabled)
+                {
+                    EngineRuntime.CallMessage(behaviour, "OnAnimatorMove", null, false);
+                }
+            }
         }
 
         /// <summary>CullCompletely: no update unless an enabled Renderer is on this object or below (a UI panel has none).</summary>

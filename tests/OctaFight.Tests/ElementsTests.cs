@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Linq;
+using OctaFight.Host;
+using UnityEngine;
+using Xunit;
+using static OctaFight.Tests.PlayerControlTests;
+
+namespace OctaFight.Tests
+{
+    /// <summary>J6 (special bombs) and J7 (the elements arena), with a keyboard p1 and a pad p2.</summary>
+    public class ElementsTests : HostTest
+    {
+        private static BombBehavior Throw(PlayerController player, Vector2 direction)
+        {
+            BombBehavior bomb = null;
+            Action<PlayerController, BombBehavior> onSent = (_, b) => bomb = b;
+            PlayerBombThrowing.BombSent += onSent;
+            player.PlayerBombThrowing.ThrowBomb(direction);
+            PlayerBombThrowing.BombSent -= onSent;
+            return bomb;
+        }
+
+        [Theory]
+        [InlineData("Sticky", "StickyBomb of blue (p2) sticks to red (p1)", "red (p1) is killed by blue (p2)")]
+        [InlineData("Fragmentation", "MiniBomb of blue (p2) flies out", "MiniBomb of blue (p2) explodes")]
+        [InlineData("TeleGuided", "TeleGuidedBomb of blue (p2) flies up (its owner cannot move)", "TeleGuidedBomb of blue (p2) flies down (its owner cannot move)")]
+        [InlineData("AutoAim", "AutoAimBomb of blue (p2) turns towards red (p1)", "bomb of blue (p2) explodes")]
+        public void EachSpecialBombDoesItsPart(string bomb, string first, string then)
+        {
+            var output = new StringWriter();
+            HostGame.Output = output;
+            using var report = new PartyReport();
+            try
+            {
+                StartHumans("1", bomb, 0, "2.3 keyboard RightArrow 1", "2.75 keyboard RightArrow 0",
+                    "3.5 pad1 Action3 1", "3.55 pad1 LeftStickX 1", "3.55 pad1 LeftStickY 0.3", "3.6 pad1 Action3 0", "3.6 pad1 LeftStickX 0", "3.6 pad1 LeftStickY 0",
+                    "3.65 pad1 DPadUp 1", "3.8 pad1 DPadUp 0", "3.9 pad1 DPadDown 1", "4.0 pad1 DPadDown 0", "3.9 keyboard RightArrow 1", "4.3 keyboard RightArrow 0");
+                Run(4.5f);
+            }
+            finally
+            {
+                HostGame.Output = null;
+            }
+
+            string[] lines = output.ToString().Split('\n').Select(l => l.Substring(Math.Min(l.Length, 10)).Trim()).ToArray();
+            int at = Array.IndexOf(lines, first);
+            Assert.True(at >= 0, output.ToString());
+            Assert.Contains(lines.Skip(at), l => l.StartsWith(then));
+            Assert.Equal(bomb == "Fragmentation" ? 4 : 1, lines.Count(l => l == first));
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void SpecialBombsFollowStickAimAndSteerByTheirRules()
+        {
+            PlayerController[] p = StartHumans("1", "Sticky");
+            PlaceOnGround(p[0], -3f);
+            PlaceOnGround(p[1], 3f);
+            BombBehavior sticky = Throw(p[0], Vector2.right);
+            sticky.RigidBody.position = p[0].Rigidbody.position + new Vector2(0f, 0.4f);
+            sticky.RigidBody.velocity = Vector2.zero;
+            Run(0.1f);
+            Assert.False(sticky.RigidBody.isKinematic, "never sticks to its owner");
+            sticky.RigidBody.position = p[1].Rigidbody.position + new Vector2(-0.25f, 0.15f);
+            sticky.RigidBody.velocity = Vector2.right;
+            Run(0.1f);
+            Assert.True(sticky.RigidBody.isKinematic);
+            Vector2 offset = sticky.RigidBody.position - p[1].Rigidbody.position;
+            p[1].Rigidbody.position += new Vector2(-1f, 0.5f);
+            Run(0.05f);
+            Assert.Equal(0f, (sticky.RigidBody.position - p[1].Rigidbody.position - offset).magnitude, 3);
+
+            FragmentationBombBehavior fragmentation = UnityEngine.Object.Instantiate(HostGame.Assets.Bombs["Fragmentation"]).GetComponent<FragmentationBombBehavior>();
+            fragmentation.Owner = p[0];
+            fragmentation.gameObject.SetActive(true);
+            fragmentation.Initialize();
+            fragmentation.RigidBody.position = new Vector2(0f, 0f);
+            fragmentation.Explode();
+            BombBehavior[] minis = UnityEngine.Object.FindObjectsOfType<BombBehavior>().Where(b => b.name.StartsWith("MiniBomb")).ToArray();
+            Assert.Equal(fragmentation.MiniBombCount, minis.Length);
+            Assert.All(minis, m => Assert.Equal(fragmentation.ParentInitDistance, m.RigidBody.position.magnitude, 3));
+            Assert.All(minis, m => Assert.Same(p[0], m.Owner));
+
+            var aim = UnityEngine.Object.Instantiate(HostGame.Assets.Bombs["AutoAim"]).GetComponent<AutoAimBomb>();
+            aim.Owner = p[0];
+            aim.gameObject.SetActive(true);
+            aim.Initialize();
+            aim.RigidBody.position = new Vector2(-2f, -3f);
+            Run(0.5f);
+            Assert.Null(aim.Target);
+            aim.RigidBody.position = p[1].Rigidbody.position + new Vector2(-2f, 1f);
+            Run(0.1f);
+            Assert.Same(p[1].transform, aim.Target);
+            aim.Dispose();
+        }
+
+        [Fact]
+        public void ATeleGuidedBombIsSteeredByItsOwnersPadWhileTheOwnerCannotMove()
+        {
+            PlayerController pad = StartHumans("1", "TeleGuided")[1];
+            BombBehavior bomb = Throw(pad, Vector2.right);
+            Assert.False(pad.CanMove);
+            Press("DPadUp");
+            Assert.Equal(Vector2.up * ((TeleGuidedBomb)bomb).Speed, bomb.RigidBody.velocity);
+            Press("DPadUp", 0f);
+            Press("LeftStickX", -1f);
+            Assert.Equal(Vector2.left * ((TeleGuidedBomb)bomb).Speed, bomb.RigidBody.velocity);
+            bomb.Explode();
+            Assert.True(pad.CanMove);
+        }
+
+        [Fact]
+        public void InTheElementsArenaAPlayerPicksUpABombWrapsGoesThroughAPortalAndCrushesTheOther()
+        {
+            using var report = new PartyReport();
+            BombBehavior thrown = null;
+            Action<PlayerController, BombBehavior> onSent = (_, b) => thrown = b;
+            PlayerBombThrowing.BombSent += onSent;
+            PlayerController[] p = StartHumans("elements", null, 0, "2.3 pad1 LeftStickX 1", "2.75 pad1 Action1 1", "2.85 pad1 Action1 0", "3.0 pad1 Action1 1",
+                "3.1 pad1 Action1 0", "3.9 pad1 LeftStickX 0", "4.0 keyboard RightArrow 1", "4.55 keyboard RightArrow 0", "4.55 keyboard LeftArrow 1",
+                "6.0 keyboard LeftArrow 0", "6.3 keyboard Control 1", "6.4 keyboard Control 0");
+            int layer = -1;
+            HostGame.RunUntil(() => (layer = Math.Max(layer, p[0].gameObject.layer)) < 0, 4.7f);
+
+            Assert.Equal(Layers.PlayerGrabbing, layer);
+            Run(2f);
+            PlayerBombThrowing.BombSent -= onSent;
+
+            Assert.Equal(new[] { ("blue (p2)", "red (p1)") }, report.Deaths);
+            Assert.Equal("FragmentationBomb", thrown.Model.name);
+            Assert.InRange(p[0].Rigidbody.position.y, 1.1f, 3f);
+            Assert.Equal(Layers.Player, p[0].gameObject.layer);
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void ArenaElementsFollowTheirRules()
+        {
+            PlayerController[] p = StartHumans("elements");
+            var gpe = UnityEngine.Object.FindObjectOfType<GPE_Bomb>();
+            GameObject given = gpe.BombToGive;
+            PlaceOnGround(p[0], -5.5f);
+            Assert.True(HostGame.RunUntil(() => gpe.BombToGive == null, 0.2f));
+            float taken = Time.time;
+            HostGame.RunUntil(() => gpe.BombToGive != null, 12f);
+            Assert.Same(given, gpe.BombToGive);
+            Assert.InRange(Time.time - taken, GameplayConfigManager.Config.BombGPERespawnDelay - 0.05f, GameplayConfigManager.Config.BombGPERespawnDelay + 0.1f);
+
+            // the ring: staying is safe, leaving kills
+            p[1].Rigidbody.position = new Vector2(0f, 1.2f);
+            Run(0.5f);
+            Assert.False(p[1].IsDead);
+            p[1].Rigidbody.position = new Vector2(2f, 1.2f);
+            Run(0.1f);
+            Assert.True(p[1].IsDead);
+
+            // the layer setter sets its layer, then gives back the one before
+            PlaceOnGround(p[0], -3f);
+            Run(0.1f);
+            Assert.Equal(Layers.PlayerGrabbing, p[0].gameObject.layer);
+            PlaceOnGround(p[0], -1f);
+            Run(0.1f);
+            Assert.Equal(Layers.Player, p[0].gameObject.layer);
+
+            // a portal sends a body to its target, which does not send it back while it stays there
+            var portal = UnityEngine.Object.FindObjectOfType<PortalTeleporter>();
+            p[0].Rigidbody.position = portal.transform.position;
+            Run(0.3f);
+            Assert.Equal(portal.Target.transform.position.x, p[0].Rigidbody.position.x, 3);
+
+            // the screen loop: a bomb leaving the screen comes back at the other edge
+            BombBehavior bomb = Throw(p[0], Vector2.up);
+            bomb.RigidBody.position = new Vector2(6.3f, 0f);
+            bomb.RigidBody.velocity = new Vector2(5f, 0f);
+            bomb.RigidBody.gravityScale = 0f;
+            HostGame.RunUntil(() => bomb.RigidBody.position.x < 0f, 1f);
+            Assert.Equal(UnityEngine.Object.FindObjectOfType<ScreenLoop>().GetComponent<Collider2D>().bounds.min.x, bomb.RigidBody.position.x, 1);
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+    }
+}
