@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using InControl;
 using Photon.Pun;
 using UnityEngine;
@@ -92,7 +91,6 @@ namespace OctaFight.Host
             HostAssets assets = Assets;
             Options = options;
             EngineRuntime.Reset();
-            ClearStaticEvents();
             Input.Reset();
             InputManager.Reset();
             PhotonNetwork.Reset();
@@ -114,17 +112,6 @@ namespace OctaFight.Host
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);
-        }
-
-        /// <summary>A fresh process has no subscription to the game's static events: drop those of the previous run.</summary>
-        private static void ClearStaticEvents()
-        {
-            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            foreach (FieldInfo field in typeof(PartyManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-                         .SelectMany(t => t.GetFields(statics)).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral))
-            {
-                field.SetValue(null, null);
-            }
         }
 
         /// <summary>Bots as the lobby would have made them; TeamDeathMatch gives two shared colours (two teams).</summary>

@@ -43,6 +43,10 @@ namespace OctaFight.Host
 
         public static void AddToMainMenu(HostAssets assets)
         {
+            if (HostGame.Options?.Command == "online")
+            {
+                return;
+            }
             new GameObject("GameplayConfigManager").AddComponent<GameplayConfigManager>().GameplayGlobalsConfig = assets.GameplayGlobalsConfig;
             var spawn = new GameObject("SpawnManager").AddComponent<SpawnManager>();
             spawn.SpawnTarget = new GameObject("Players").transform;
@@ -59,7 +63,6 @@ namespace OctaFight.Host
             manager.AutoAddPlayers = true;
             manager.Gate = Gate();
             manager.Cuves = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Cuve(assets, i)).ToArray();
-            s_gateReader.TargetAnimator.gameObject = manager.Gate.gameObject;
 
             var display = new GameObject("OctaDisplay").AddComponent<OctaDisplayManager>();
             display.Cuves = manager.Cuves;
@@ -78,9 +81,11 @@ namespace OctaFight.Host
             return animator;
         }
 
-        private static VacuumPortal Gate()
+        /// <summary>The gate, whose AllPlayersInPortal the UI's Lobby state reads.</summary>
+        internal static VacuumPortal Gate()
         {
             var go = new GameObject("Gate");
+            s_gateReader.TargetAnimator.gameObject = go;
             go.transform.position = GatePosition;
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(0.8f, 0.5f);

@@ -32,8 +32,12 @@ namespace OctaFight.Host
         {
             AnimatorStateDef leave = controller.AddState("LeaveRoom", 0.1f, false, Build.Behaviour<AnimationNetworkLeaveRoom>());
             AnimatorStateDef invite = controller.AddState("RemotePlayInvite", 0.1f, false, Build.Behaviour<AnimationSteamRemotePlayInvite>());
-            controller.AddTransition(menu, leave, If(nameof(UIInput.BackInput)));
-            controller.AddTransition(menu, invite, If(nameof(UIInput.AlternativeInput)));
+            controller.AddTransition(controller.GetState("Lobby"), controller.GetState("LoadArena"), If(UiController.Play));
+            foreach (AnimatorStateDef from in new[] { menu, controller.GetState("Lobby") })
+            {
+                controller.AddTransition(from, leave, If(nameof(UIInput.BackInput)));
+                controller.AddTransition(from, invite, If(nameof(UIInput.AlternativeInput)));
+            }
             controller.AddTransition(leave, menu, exitTime: 1f);
             controller.AddTransition(invite, menu, exitTime: 1f);
         }
@@ -66,8 +70,7 @@ namespace OctaFight.Host
             dispenser.DefaultBombConfig = assets.DefaultBombConfig;
             var lobby = new GameObject("Lobby");
             var manager = lobby.AddComponent<MainMenuManager>();
-            manager.Gate = Build.Child<VacuumPortal>(lobby, "Gate");
-            manager.Gate.Animator = Animated(manager.Gate.gameObject);
+            manager.Gate = Lobby.Gate();
             manager.Cuves = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Cuve(lobby, i, assets)).ToArray();
             var network = lobby.AddComponent<MainMenuManager_Network>();
             network.MainMenuManager = manager;
