@@ -20,6 +20,7 @@ namespace OctaFight.Host
         public float MaxSeconds = 900f;
         public float Linger = 3f;
         public string InputPath;
+        public string Resolution;
 
         public static HostOptions Parse(string[] args)
         {
@@ -35,6 +36,7 @@ namespace OctaFight.Host
                     case "--seed": options.Seed = int.Parse(Next()); break;
                     case "--arena": options.Arena = int.Parse(Next()) - 1; break;
                     case "--input": options.InputPath = Next(); break;
+                    case "--resolution": options.Resolution = Next(); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
@@ -97,6 +99,7 @@ namespace OctaFight.Host
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
             Script = options.InputPath == null ? null : InputScript.Load(options.InputPath);
+            MenuBehaviours.Boot(options);
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);

@@ -35,6 +35,13 @@ public class TriggerWatcher : StateMachineBehaviour
         _set = new List<TriggerInfo>(_watched.Length);
     }
 
+    public override void OnStateExit(Animator animator,
+        AnimatorStateInfo stateInfo,
+        int layerIndex)
+    {
+        InputTriggered -= SetTriggerInfo;
+    }
+
     public override void OnStateUpdate(Animator animator,
         AnimatorStateInfo stateInfo,
         int layerIndex)

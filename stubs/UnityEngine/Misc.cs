@@ -398,8 +398,7 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
-            s_width = width;
-            s_height = height;
+            RectTransform.KeepAnchoredPositions(() => (s_width, s_height) = (width, height));
             s_fullScreen = fullscreen;
             ResolutionChanged?.Invoke();
         }

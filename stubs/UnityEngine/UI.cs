@@ -166,6 +166,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The screen's size changes (the root canvases' size): every RectTransform keeps its anchored position, as in Unity.</summary>
+        internal static void KeepAnchoredPositions(Action resize)
+        {
+            var kept = EngineRuntime.LiveObjects().Select(g => g.transform).OfType<RectTransform>().Select(t => (t, t.anchoredPosition)).ToList();
+            resize();
+            kept.ForEach(k => k.t.anchoredPosition = k.anchoredPosition);
+        }
+
         private Rect ParentRect() => parent is RectTransform p ? p.rect : new Rect(0f, 0f, 0f, 0f);
 
         private Vector2 AnchorReference()
