@@ -22,6 +22,7 @@ namespace OctaFight.Host
         public string InputPath;
         public string[] Humans = Array.Empty<string>();
         public string Bomb;
+        public string Resolution;
 
         public static HostOptions Parse(string[] args)
         {
@@ -39,6 +40,7 @@ namespace OctaFight.Host
                     case "--humans": options.Humans = Next().Split(','); break;
                     case "--bomb": options.Bomb = Next(); break;
                     case "--input": options.InputPath = Next(); break;
+                    case "--resolution": options.Resolution = Next(); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
@@ -109,6 +111,7 @@ namespace OctaFight.Host
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
             Script = options.InputPath == null ? null : InputScript.Load(options.InputPath);
+            MenuBehaviours.Boot(options);
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);
