@@ -74,7 +74,8 @@ namespace OctaFight.Host
             c.AddTransition(pause, fight, If("BackInput"), IfNot("Lock"));
 
             partyEnd.AddBehaviour(B<AnimationLock>(l => (l.LockTime, l.ResetTrigger) = (0.2f, B<AnimationResetInputTrigger>(r => r.Trigger = UIInput.RevengeInput))));
-            AnimatorStateDef revenge = c.AddState("Revenge", 0.1f, false, Say("revenge: the same players again"), B<AnimationSetRevenge>(r => r.Value = true));
+            AnimatorStateDef revenge = c.AddState("Revenge", 0.1f, false, Say("revenge: the same players again"), B<AnimationSetRevenge>(r => r.Value = true),
+                B<AnimationUnlockAchievement>(a => a.AchievementName = Achievement.ColdDish));
             c.AddTransition(partyEnd, revenge, If("RevengeInput"), IfNot("Lock"));
             c.AddTransition(revenge, c.GetState("NextRound"), exitTime: 1f);
         }
