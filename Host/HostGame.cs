@@ -105,6 +105,7 @@ namespace OctaFight.Host
             PartyManager.IsRevengeParty = false;
             UIActions.Instance = null;
             ProfileManager.Instance = null;
+            ProfileMenu.Boot();
             typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             PartyManager.IsBetweenEndScoringAndEndParty = false;
             Replay.Reset();
