@@ -5,7 +5,7 @@ using static UnityEngine.AnimatorCondition;
 
 namespace OctaFight.Host
 {
-    /// <summary>Shop and achievements (J11, J14): Lobby -(ReplayInput)-> Shop0..ShopN (left/right: ItemIndex)
+    /// <summary>Shop and achievements (J11, J14): Lobby -(PauseInput)-> Shop0..ShopN (left/right: ItemIndex)
     /// -(InputNext)-> Buy (BuyShopItem, coin counter) -> the same item; back: Lobby. Prints items, purchases, achievements.</summary>
     public static class ShopMenu
     {
@@ -23,7 +23,7 @@ namespace OctaFight.Host
             int n = assets.ShopConfig.BuyableShopItems.Length;
             AnimatorStateDef[] items = Enumerable.Range(0, n).Select(i => c.AddState("Shop" + i, 1f, true,
                 Build.Behaviour<AnimationSetInt>(b => (b.ParameterName, b.Value) = (ItemIndex, i)))).ToArray();
-            c.AddTransition(lobby, items[0], If(nameof(UIInput.ReplayInput)));
+            c.AddTransition(lobby, items[0], If(nameof(UIInput.PauseInput)));
             for (int i = 0; i < n; i++)
             {
                 c.AddTransition(items[i], items[(i + 1) % n], If(nameof(UIInput.OnRightInput)));

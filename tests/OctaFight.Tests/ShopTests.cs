@@ -17,7 +17,7 @@ namespace OctaFight.Tests
         {
             HostGame.Boot(new HostOptions { Command = "menu" });
             SaveManager.Coins = coins;
-            HostGame.Script = new InputScript(steps.Select((s, i) => $"{i + 1} {s}").Prepend("0.2 keyboard R 1").Prepend("0.3 keyboard R 0"));
+            HostGame.Script = new InputScript(steps.Select((s, i) => $"{i + 1} {s}").Prepend("0.2 keyboard Escape 1").Prepend("0.3 keyboard R 0"));
             HostGame.RunUntil(() => false, steps.Length + 1.5f);
             HostGame.Script = null;
         }
