@@ -25,18 +25,6 @@ namespace OctaFight.Host
 
         private static RuntimeAnimatorController s_crusher;
 
-        public static void AddUi(GameObject ui, HostAssets assets)
-        {
-        }
-
-        public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
-        {
-        }
-
-        public static void AddToMainMenu(HostAssets assets)
-        {
-        }
-
         /// <summary>The humans first (p1, p2...), as PlayerCuve.Explode makes them: a pad player holds its device (the script's
         /// pads due now are attached first), a keyboard player none.</summary>
         public static void AddHumans(HostOptions options)

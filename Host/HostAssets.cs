@@ -36,12 +36,12 @@ namespace OctaFight.Host
     /// <summary>The features' parts of the prefabs, controllers and scenes (each feature keeps them in its own file).</summary>
     public static class Features
     {
-        public static readonly System.Action<GameObject, HostAssets>[] Ui = { Elements.AddUi, Lobby.AddUi, SetupMenu.AddUi, ShopMenu.AddUi, SettingsMenu.AddUi, ProfileMenu.AddUi, Replay.AddUi, MenuBehaviours.AddUi, Online.AddUi };
+        public static readonly System.Action<GameObject, HostAssets>[] Ui = { SetupMenu.AddUi, ShopMenu.AddUi, SettingsMenu.AddUi, ProfileMenu.AddUi, MenuBehaviours.AddUi, Online.AddUi };
 
-        public static readonly System.Action<RuntimeAnimatorController, HostAssets, AnimatorStateDef>[] States = { Elements.AddStates, Lobby.AddStates, SetupMenu.AddStates, ShopMenu.AddStates, SettingsMenu.AddStates, ProfileMenu.AddStates, Replay.AddStates, MenuBehaviours.AddStates, Online.AddStates };
+        public static readonly System.Action<RuntimeAnimatorController, HostAssets, AnimatorStateDef>[] States = { Lobby.AddStates, SetupMenu.AddStates, ShopMenu.AddStates, SettingsMenu.AddStates, ProfileMenu.AddStates, Replay.AddStates, MenuBehaviours.AddStates, Online.AddStates };
 
-        public static readonly System.Action<HostAssets>[] MainMenu = { Elements.AddToMainMenu, Lobby.AddToMainMenu, SetupMenu.AddToMainMenu, ShopMenu.AddToMainMenu, SettingsMenu.AddToMainMenu, ProfileMenu.AddToMainMenu, Replay.AddToMainMenu, MenuBehaviours.AddToMainMenu, Online.AddToMainMenu };
+        public static readonly System.Action<HostAssets>[] MainMenu = { Lobby.AddToMainMenu, SetupMenu.AddToMainMenu, SettingsMenu.AddToMainMenu, ProfileMenu.AddToMainMenu, MenuBehaviours.AddToMainMenu, Online.AddToMainMenu };
 
-        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, Lobby.AddToArena, SetupMenu.AddToArena, ShopMenu.AddToArena, SettingsMenu.AddToArena, ProfileMenu.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena, Online.AddToArena };
+        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, SetupMenu.AddToArena, SettingsMenu.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena };
     }
 }

@@ -21,10 +21,6 @@ namespace OctaFight.Host
 
         public static float CuveX(int index) => -5.25f + 1.5f * index;
 
-        public static void AddUi(GameObject ui, HostAssets assets)
-        {
-        }
-
         /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> LoadArena.</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
@@ -68,10 +64,6 @@ namespace OctaFight.Host
             display.Cuves = manager.Cuves;
             display.Animator = Animator(display.gameObject, s_displayController ??= DisplayController());
             display.gameObject.AddComponent<LobbyLog>().Manager = manager;
-        }
-
-        public static void AddToArena(HostAssets assets)
-        {
         }
 
         private static Animator Animator(GameObject go, RuntimeAnimatorController controller)

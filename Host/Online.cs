@@ -77,10 +77,6 @@ namespace OctaFight.Host
             network.InstantiateParent = spawn.SpawnTarget;
         }
 
-        public static void AddToArena(HostAssets assets)
-        {
-        }
-
         private static PlayerCuve Cuve(GameObject lobby, int index, HostAssets assets)
         {
             GameObject go = Build.Child(lobby, $"Cuve{index + 1}");

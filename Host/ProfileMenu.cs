@@ -50,10 +50,6 @@ namespace OctaFight.Host
 
         public static void AddToMainMenu(HostAssets assets) => HostGame.Log($"profiles: {List()}");
 
-        public static void AddToArena(HostAssets assets)
-        {
-        }
-
         private static Say Say(string enter) => Build.Behaviour<Say>(s => s.Enter = enter);
 
         /// <summary>The profile menu's list: printed on entry, Up/Down selects the profile that DeleteProfile deletes.</summary>

@@ -23,10 +23,6 @@ namespace OctaFight.Host
             AnimationSaveGif.GifCreated = false;
         }
 
-        public static void AddUi(GameObject ui, HostAssets assets)
-        {
-        }
-
         /// <summary>Hung off RoundEnd: past its end it waits for the replay, the share (SaveGif) or the skip (StopReplay).</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
@@ -44,10 +40,6 @@ namespace OctaFight.Host
             controller.AddTransition(roundEnd, stopReplay, 1f, AnimatorCondition.If(nameof(UIInput.InputNext)));
             controller.AddTransition(saveGif, nextRound, AnimatorCondition.IfNot("Replay"));
             controller.AddTransition(stopReplay, nextRound, AnimatorCondition.IfNot("Replay"));
-        }
-
-        public static void AddToMainMenu(HostAssets assets)
-        {
         }
 
         /// <summary>Main camera (CameraUpscaler) with its low-def child camera, the recorder and the player.</summary>

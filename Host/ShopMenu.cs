@@ -34,14 +34,6 @@ namespace OctaFight.Host
             }
         }
 
-        public static void AddToMainMenu(HostAssets assets)
-        {
-        }
-
-        public static void AddToArena(HostAssets assets)
-        {
-        }
-
         private sealed class ShopLog : MonoBehaviour
         {
             private bool _bought;
