@@ -107,6 +107,8 @@ namespace OctaFight.Host
             ProfileManager.Instance = null;
             typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             PartyManager.IsBetweenEndScoringAndEndParty = false;
+            PlayerController.DeathDisabled = false;
+            typeof(PlayerController).GetProperty(nameof(PlayerController.InputLocked)).SetValue(null, false);
             Replay.Reset();
             UnityEngine.Random.InitState(options.Seed);
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;

@@ -41,10 +41,12 @@ namespace OctaFight.Tests
             PartyReport report = HostGame.RunParty(new HostOptions { Bots = 3, Rounds = 1, Seed = 4 }, null);
 
             Assert.True(report.Finished);
-            IAbstractPlayerDescriptor winner = ScoreManagerBase.Instance.Winners.Single();
-            Assert.True(ScoreManagerBase.Instance.GetScore(winner.PlayerIndex) >= 1);
-            Assert.Equal(new[] { PartyReport.Name(winner) }, report.Winners);
-            Assert.True(MedalManager.GetMedalCount(winner.PlayerIndex) >= 1);
+            // the bots' aim is not seeded (AIUtils): a tie of winners with the top score is a legal end
+            IAbstractPlayerDescriptor[] winners = ScoreManagerBase.Instance.Winners.ToArray();
+            Assert.NotEmpty(winners);
+            int top = Enumerable.Range(0, 3).Max(ScoreManagerBase.Instance.GetScore);
+            Assert.All(winners, w => Assert.True(ScoreManagerBase.Instance.GetScore(w.PlayerIndex) == top && top >= 1 && MedalManager.GetMedalCount(w.PlayerIndex) >= 1));
+            Assert.Equal(winners.Select(PartyReport.Name), report.Winners);
             Assert.True(UIManager.Instance.CoinReward.LastReward > 0);
             Assert.Equal(coinsBefore + UIManager.Instance.CoinReward.LastReward, SaveManager.Coins);
             Assert.Equal(0, EngineRuntime.ExceptionCount);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -41,19 +42,33 @@ namespace OctaFight.Tests
             Run(seconds);
         }
 
+        /// <summary>Steps `time control value` (a key, else a pad1 control) at times from now, then runs to <paramref name="seconds"/>.</summary>
+        private static void Play(float seconds, params string[] steps)
+        {
+            float start = Time.unscaledTime;
+            foreach (string[] step in steps.Select(s => s.Split(' ')))
+            {
+                Run(start + float.Parse(step[0], CultureInfo.InvariantCulture) - Time.unscaledTime);
+                Press(step[1], float.Parse(step[2], CultureInfo.InvariantCulture), 0f);
+            }
+            Run(start + seconds - Time.unscaledTime);
+        }
+
         [Fact]
         public void AKeyboardAndAPadPlayerRunThrowAndKillEachOther()
         {
             using var report = new PartyReport();
-            PlayerController[] p = StartHumans("1", null, 0,
-                "2.3 keyboard RightArrow 1", "2.75 keyboard RightArrow 0",
-                "3.5 pad1 Action3 1", "3.55 pad1 LeftStickX 1", "3.6 pad1 Action3 0", "3.6 pad1 LeftStickX 0", "3.8 pad1 Action3 1", "3.9 pad1 Action3 0",
-                "8.5 keyboard LeftArrow 1", "9.05 keyboard LeftArrow 0",
-                "9.8 keyboard Control 1", "9.85 keyboard RightArrow 1", "9.9 keyboard Control 0", "9.9 keyboard RightArrow 0", "10.1 keyboard Control 1", "10.2 keyboard Control 0");
+            PlayerController[] p = StartHumans("1");
             Assert.Same(HostGame.Script.Pads["pad1"], p[1].Device);
             Assert.Null(p[0].Device);
 
-            Run(11f);
+            // from each fight's start (input unlocked): p2 (pad) kills p1, then p1 (keyboard) kills p2
+            Play(3f, "0.15 RightArrow 1", "0.6 RightArrow 0", "1.35 Action3 1", "1.4 LeftStickX 1", "1.45 Action3 0", "1.45 LeftStickX 0",
+                "1.65 Action3 1", "1.75 Action3 0");
+            HostGame.RunUntil(() => HostGame.UiState != "Fight", 10f);
+            HostGame.RunUntil(() => HostGame.UiState == "Fight", 30f);
+            Play(3f, "0 LeftArrow 1", "0.55 LeftArrow 0", "1.3 Control 1", "1.35 RightArrow 1", "1.4 Control 0", "1.4 RightArrow 0",
+                "1.6 Control 1", "1.7 Control 0");
 
             Assert.Equal(new[] { ("red (p1)", "blue (p2)"), ("blue (p2)", "red (p1)") }, report.Deaths);
             Assert.Equal(2, report.Throws);
