@@ -5,16 +5,16 @@
 // One step (FrameUpdate once per frame from the core loop, or Update(deltaTime) by hand):
 //   1. a Play asked while the animator could not take it is applied; with no current state the default state is entered
 //      (OnStateEnter of its behaviours);
-//   2. the state's time advances (deltaTime * animator speed * state speed * multiplier parameter / length), OnStateUpdate
+//   2. the state's time advances (deltaTime * state speed * multiplier parameter / length), OnStateUpdate
 //      is called, then the animation events whose normalized time was crossed are sent with SendMessage;
 //   3. transitions are checked, Any State ones first, then the current state's, in declaration order; the first whose
 //      conditions hold fires: it consumes the triggers it used, OnStateExit on the old state, OnStateEnter on the new one.
 //      Triggers that no transition used stay set until ResetTrigger (Unity's rule).
-// After each step, OnAnimatorMove is called on the enabled MonoBehaviours of the animator's object (as Unity does).
 // Play(...) called from a behaviour or an animation event of this animator is applied right after that callback round
 // (and the step's transitions are skipped); called from elsewhere it switches at once (exit old, enter new).
 // Disabling the animator or its object drops its state and parameter values (back to the defaults) unless
 // keepAnimatorControllerStateOnDisable; OnStateExit is not called then, nor on destroy (as Unity).
+// After each step, OnAnimatorMove is called on the enabled MonoBehaviours of the animator's object (as Unity does).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -29,7 +29,6 @@ namespace UnityEngine
         private const int MaxPlaysInARow = 8;
         private const int MaxEventLoopsPerStep = 64;
 
-        private static readonly uint[] s_crcTable = MakeCrcTable();
         private static readonly ConcurrentDictionary<int, string> s_namesByHash = new ConcurrentDictionary<int, string>();
 
         private RuntimeAnimatorController _controller;
@@ -41,25 +40,11 @@ namespace UnityEngine
         private bool _eventsFromEntryTime;
         private Dictionary<AnimatorStateDef, StateMachineBehaviour[]> _behaviourInstances;
         private Dictionary<StateMachineBehaviour, StateMachineBehaviour> _instanceByTemplate;
-        private PendingPlay _pendingPlay;
+        private (AnimatorStateDef State, float NormalizedTime)? _pendingPlay;
         private int _callbackDepth;
         private bool _stepping;
         private int _generation;
         private HashSet<string> _warnings = new HashSet<string>();
-        private float _speed = 1f;
-
-        private sealed class PendingPlay
-        {
-            public PendingPlay(AnimatorStateDef state, float normalizedTime)
-            {
-                State = state;
-                NormalizedTime = normalizedTime;
-            }
-
-            public AnimatorStateDef State { get; }
-
-            public float NormalizedTime { get; }
-        }
 
         private enum Callback
         {
@@ -68,9 +53,9 @@ namespace UnityEngine
             Exit
         }
 
-        // ------------------------------------------------------------------ settings
+        // ---- settings ----
 
-        /// <summary>The controller (an asset, shared). Setting another one starts over from its default state and values.</summary>
+        // The controller (an asset, shared). Setting another one starts over from its default state and values.
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => _controller;
@@ -87,137 +72,67 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Playback speed multiplier of the whole animator.</summary>
-        public float speed
-        {
-            get => _speed;
-            set => _speed = value;
-        }
-
         public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
 
         public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
 
         public bool keepAnimatorControllerStateOnDisable { get; set; }
 
-        /// <summary>Only the base layer exists here.</summary>
-        public int layerCount => _controller == null ? 0 : 1;
-
-        /// <summary>Stand-in extra for the start and tests: the current state's name (null before the first step).</summary>
+        // Stand-in extra for the start and tests: the current state's name (null before the first step).
         public string currentStateName => _currentState?.Name;
 
-        // ------------------------------------------------------------------ hashes
+        // ---- hashes ----
 
-        /// <summary>CRC32 of the UTF-8 name: the same number for the same string, in every run.</summary>
+        // CRC32 of the UTF-8 name: the same number for the same string, in every run.
         public static int StringToHash(string name)
         {
             if (string.IsNullOrEmpty(name))
             {
                 return 0;
             }
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in Encoding.UTF8.GetBytes(name))
-            {
-                crc = s_crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            }
-            int hash = unchecked((int)(crc ^ 0xFFFFFFFFu));
+            byte[] bytes = Encoding.UTF8.GetBytes(name);
+            int hash = unchecked((int)(ImageConversion.Crc32(0xFFFFFFFFu, bytes, 0, bytes.Length) ^ 0xFFFFFFFFu));
             s_namesByHash.TryAdd(hash, name);
             return hash;
-        }
-
-        private static uint[] MakeCrcTable()
-        {
-            var table = new uint[256];
-            for (uint i = 0; i < 256; i++)
-            {
-                uint c = i;
-                for (int k = 0; k < 8; k++)
-                {
-                    c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                }
-                table[i] = c;
-            }
-            return table;
         }
 
         private static string NameOfHash(int hash) =>
             s_namesByHash.TryGetValue(hash, out string name) ? $"{name}' (hash {hash})" : $"Hash {hash}'";
 
-        // ------------------------------------------------------------------ parameters
+        // ---- parameters ----
 
         public AnimatorControllerParameter[] parameters =>
             _controller == null ? Array.Empty<AnimatorControllerParameter>() : _controller.CopyParameters();
 
         public int parameterCount => _controller?.ParameterCount ?? 0;
 
-        public AnimatorControllerParameter GetParameter(int index)
-        {
-            if (_controller == null || index < 0 || index >= _controller.ParameterCount)
-            {
-                throw new IndexOutOfRangeException($"Index {index} is out of bounds of the animator's parameters.");
-            }
-            return _controller.GetParameterDef(index).Copy();
-        }
-
         public bool GetBool(string name) => TryFind(name, out int i) && IsBoolLike(i) && _boolValues[i];
 
         public bool GetBool(int id) => TryFind(id, out int i) && IsBoolLike(i) && _boolValues[i];
 
-        public void SetBool(string name, bool value)
-        {
-            if (TryFind(name, out int i) && IsBoolLike(i))
-            {
-                _boolValues[i] = value;
-            }
-        }
+        public void SetBool(string name, bool value) => Store(TryFind(name, out int i) && IsBoolLike(i), _boolValues, i, value);
 
-        public void SetBool(int id, bool value)
-        {
-            if (TryFind(id, out int i) && IsBoolLike(i))
-            {
-                _boolValues[i] = value;
-            }
-        }
+        public void SetBool(int id, bool value) => Store(TryFind(id, out int i) && IsBoolLike(i), _boolValues, i, value);
 
         public float GetFloat(string name) => TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Float) ? _floatValues[i] : 0f;
 
         public float GetFloat(int id) => TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Float) ? _floatValues[i] : 0f;
 
-        public void SetFloat(string name, float value)
-        {
-            if (TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Float))
-            {
-                _floatValues[i] = value;
-            }
-        }
+        public void SetFloat(string name, float value) =>
+            Store(TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Float), _floatValues, i, value);
 
-        public void SetFloat(int id, float value)
-        {
-            if (TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Float))
-            {
-                _floatValues[i] = value;
-            }
-        }
+        public void SetFloat(int id, float value) =>
+            Store(TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Float), _floatValues, i, value);
 
         public int GetInteger(string name) => TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Int) ? _intValues[i] : 0;
 
         public int GetInteger(int id) => TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Int) ? _intValues[i] : 0;
 
-        public void SetInteger(string name, int value)
-        {
-            if (TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Int))
-            {
-                _intValues[i] = value;
-            }
-        }
+        public void SetInteger(string name, int value) =>
+            Store(TryFind(name, out int i) && IsType(i, AnimatorControllerParameterType.Int), _intValues, i, value);
 
-        public void SetInteger(int id, int value)
-        {
-            if (TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Int))
-            {
-                _intValues[i] = value;
-            }
-        }
+        public void SetInteger(int id, int value) =>
+            Store(TryFind(id, out int i) && IsType(i, AnimatorControllerParameterType.Int), _intValues, i, value);
 
         public void SetTrigger(string name) => SetBool(name, true);
 
@@ -225,7 +140,14 @@ namespace UnityEngine
 
         public void ResetTrigger(string name) => SetBool(name, false);
 
-        public void ResetTrigger(int id) => SetBool(id, false);
+        // The arrays are read after the lookup, which may have grown them.
+        private static void Store<T>(bool found, T[] values, int index, T value)
+        {
+            if (found)
+            {
+                values[index] = value;
+            }
+        }
 
         private bool TryFind(string name, out int index)
         {
@@ -268,29 +190,23 @@ namespace UnityEngine
             return true;
         }
 
-        private bool IsBoolLike(int index)
+        private bool IsBoolLike(int index) =>
+            IsType(index, AnimatorControllerParameterType.Bool, AnimatorControllerParameterType.Trigger, "Bool/Trigger");
+
+        private bool IsType(int index, AnimatorControllerParameterType wanted) => IsType(index, wanted, wanted, wanted.ToString());
+
+        private bool IsType(int index, AnimatorControllerParameterType wanted, AnimatorControllerParameterType orWanted, string used)
         {
             AnimatorControllerParameterType type = _controller.GetParameterDef(index).type;
-            if (type == AnimatorControllerParameterType.Bool || type == AnimatorControllerParameterType.Trigger)
+            if (type == wanted || type == orWanted)
             {
                 return true;
             }
-            Warn($"Parameter type mismatch: '{_controller.GetParameterDef(index).name}' is a {type}, used as a Bool/Trigger.");
+            Warn($"Parameter type mismatch: '{_controller.GetParameterDef(index).name}' is a {type}, used as a {used}.");
             return false;
         }
 
-        private bool IsType(int index, AnimatorControllerParameterType wanted)
-        {
-            AnimatorControllerParameterType type = _controller.GetParameterDef(index).type;
-            if (type == wanted)
-            {
-                return true;
-            }
-            Warn($"Parameter type mismatch: '{_controller.GetParameterDef(index).name}' is a {type}, used as a {wanted}.");
-            return false;
-        }
-
-        /// <summary>Grows the value arrays when the controller got parameters after this animator was bound.</summary>
+        // Grows the value arrays when the controller got parameters after this animator was bound.
         private void EnsureParameterStorage()
         {
             int count = _controller.ParameterCount;
@@ -325,28 +241,11 @@ namespace UnityEngine
             }
         }
 
-        // ------------------------------------------------------------------ states
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            if (_currentState != null)
-            {
-                return MakeStateInfo(_currentState, _normalizedTime);
-            }
-            AnimatorStateDef next = _pendingPlay?.State ?? _controller?.DefaultState;
-            return next != null ? MakeStateInfo(next, 0f) : default;
-        }
-
-        /// <summary>Transitions are instant here: never in a transition.</summary>
-        public bool IsInTransition(int layerIndex) => false;
-
-        public bool HasState(int layerIndex, int stateID) => _controller?.FindState(stateID) != null;
-
-        /// <summary>Plays the state (name or "Base Layer.name"). normalizedTime -Infinity: from the start, or go on if it is the current state.</summary>
+        // Plays the state (name or "Base Layer.name"). normalizedTime -Infinity: from the start, or go on if it is the current state.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
             Play(StringToHash(stateName), layer, normalizedTime);
 
-        /// <summary>Plays the state with this hash; hash 0 means the current state (only its time changes).</summary>
+        // Plays the state with this hash; hash 0 means the current state (only its time changes).
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (!HasController())
@@ -368,82 +267,47 @@ namespace UnityEngine
                 Warn($"Animator.GotoState: State could not be found ('{NameOfHash(stateNameHash)})");
                 return;
             }
-            _pendingPlay = new PendingPlay(state, normalizedTime);
+            _pendingPlay = (state, normalizedTime);
             if (_callbackDepth == 0 && !_stepping && isActiveAndEnabled)
             {
                 ApplyPendingPlays();
             }
         }
 
-        /// <summary>Back to the default state (entered on the next step) with default parameter values.</summary>
-        public void Rebind() => ResetToDefaults();
-
-        /// <summary>The first behaviour of type T of this animator (its own copies), or null.</summary>
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            if (_controller == null)
+            if (_currentState != null)
             {
-                return null;
+                return MakeStateInfo(_currentState, _normalizedTime);
             }
-            foreach (AnimatorStateDef state in _controller.States)
-            {
-                foreach (StateMachineBehaviour behaviour in GetStateBehaviours(state))
-                {
-                    if (behaviour is T found)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return null;
+            AnimatorStateDef next = _pendingPlay?.State ?? _controller?.DefaultState;
+            return next != null ? MakeStateInfo(next, 0f) : default;
         }
 
-        /// <summary>All behaviours of type T of this animator (its own copies), in state order.</summary>
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            var found = new List<T>();
-            if (_controller != null)
-            {
-                foreach (AnimatorStateDef state in _controller.States)
-                {
-                    foreach (StateMachineBehaviour behaviour in GetStateBehaviours(state))
-                    {
-                        if (behaviour is T t)
-                        {
-                            found.Add(t);
-                        }
-                    }
-                }
-            }
-            return found.ToArray();
-        }
+        // ---- stepping ----
 
-        // ------------------------------------------------------------------ stepping
-
-        /// <summary>Steps the animator by hand by deltaTime seconds (times speed), as Unity's Animator.Update.</summary>
+        // Steps the animator by hand by deltaTime seconds, as Unity's Animator.Update.
         public void Update(float deltaTime)
         {
             if (IsDestroyed || gameObject == null || !gameObject.activeInHierarchy || IsCulled())
             {
                 return;
             }
-            Step(deltaTime * _speed);
+            Step(deltaTime);
             AnimatorMove();
         }
 
-        /// <summary>Called once per frame by the core loop for every active and enabled animator.</summary>
+        // Called once per frame by the core loop for every active and enabled animator.
         internal void FrameUpdate()
         {
             if (!isActiveAndEnabled || IsCulled())
             {
                 return;
             }
-            float deltaTime = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            Step(deltaTime * _speed);
+            Step(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
             AnimatorMove();
         }
 
-        /// <summary>As Unity after each update of an animator with a controller: OnAnimatorMove on its object's enabled MonoBehaviours.</summary>
         private void AnimatorMove()
         {
             if (_controller == null || IsDestroyed)
@@ -459,7 +323,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>CullCompletely: no update unless an enabled Renderer is on this object or below (a UI panel has none).</summary>
+        // CullCompletely: no update unless an enabled Renderer is on this object or below (a UI panel has none).
         private bool IsCulled()
         {
             if (cullingMode != AnimatorCullingMode.CullCompletely)
@@ -527,23 +391,20 @@ namespace UnityEngine
                     }
                 }
 
-                for (int n = 0; n < _controller.MaxTransitionsPerStep; n++)
+                // One transition per step, as Unity takes one per layer and update.
+                AnimatorTransitionDef transition = FindTransition();
+                if (transition != null)
                 {
-                    AnimatorTransitionDef transition = FindTransition();
-                    if (transition == null)
-                    {
-                        break;
-                    }
                     ConsumeTriggers(transition);
                     ExitCurrentState();
                     if (Interrupted(generation))
                     {
                         return;
                     }
-                    EnterState(transition.Destination, transition.Offset);
-                    if (Interrupted(generation) || ApplyPendingPlays() || Interrupted(generation))
+                    EnterState(transition.Destination, 0f);
+                    if (!Interrupted(generation))
                     {
-                        return;
+                        ApplyPendingPlays();
                     }
                 }
             }
@@ -553,7 +414,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True when the animator was destroyed or reset (disabled, new controller) during a callback.</summary>
+        // True when the animator was destroyed or reset (disabled, new controller) during a callback.
         private bool Interrupted(int generation) => IsDestroyed || generation != _generation;
 
         private float SpeedMultiplier(AnimatorStateDef state)
@@ -572,14 +433,14 @@ namespace UnityEngine
             return 1f;
         }
 
-        /// <summary>Applies the Play asked last; a Play asked by the entered state's behaviours is applied in turn (bounded).</summary>
+        // Applies the Play asked last; a Play asked by the entered state's behaviours is applied in turn (bounded).
         private bool ApplyPendingPlays()
         {
             bool applied = false;
             int generation = _generation;
             for (int n = 0; n < MaxPlaysInARow && _pendingPlay != null; n++)
             {
-                PendingPlay play = _pendingPlay;
+                var play = _pendingPlay.Value;
                 _pendingPlay = null;
                 applied = true;
                 bool restart = !float.IsNegativeInfinity(play.NormalizedTime);
@@ -836,11 +697,14 @@ namespace UnityEngine
             }
         }
 
-        private AnimatorStateInfo MakeStateInfo(AnimatorStateDef state, float normalizedTime) =>
-            new AnimatorStateInfo(state.Name, state.NameHash, state.FullPathHash, state.TagHash, normalizedTime,
-                state.EffectiveLength, state.Speed, SpeedMultiplier(state), state.Loop);
+        // The speed multiplier is read as for Unity's state info (a wrong multiplier parameter is warned about here too).
+        private AnimatorStateInfo MakeStateInfo(AnimatorStateDef state, float normalizedTime)
+        {
+            SpeedMultiplier(state);
+            return new AnimatorStateInfo(state.Name, normalizedTime);
+        }
 
-        // ------------------------------------------------------------------ behaviour instances
+        // ---- behaviour instances ----
 
         private StateMachineBehaviour[] GetStateBehaviours(AnimatorStateDef state)
         {
@@ -865,8 +729,8 @@ namespace UnityEngine
             return instances;
         }
 
-        /// <summary>Makes this animator's own copies of every behaviour of the controller (as Unity does when it binds the
-        /// controller), then points references between behaviours of the controller to this animator's copies.</summary>
+        // Makes this animator's own copies of every behaviour of the controller (as Unity does when it binds the
+        // controller), then points references between behaviours of the controller to this animator's copies.
         private void InstantiateBehaviours()
         {
             _behaviourInstances = new Dictionary<AnimatorStateDef, StateMachineBehaviour[]>();
@@ -950,10 +814,10 @@ namespace UnityEngine
             }
         }
 
-        // ------------------------------------------------------------------ life cycle (core hooks)
+        // ---- life cycle (core hooks) ----
 
-        /// <summary>Back to "no state yet" (the default state is entered on the next step) with default parameter values.
-        /// No OnStateExit is called (Unity does not call it when an animator is disabled or rebound).</summary>
+        // Back to "no state yet" (the default state is entered on the next step) with default parameter values.
+        // No OnStateExit is called (Unity does not call it when an animator is disabled or rebound).
         private void ResetToDefaults()
         {
             _generation++;
@@ -980,12 +844,7 @@ namespace UnityEngine
             }
         }
 
-        internal override void OnBecameActiveAndEnabled()
-        {
-            base.OnBecameActiveAndEnabled();
-        }
-
-        /// <summary>A copy made by Instantiate: own parameter values (copied), no state and no behaviour copies yet.</summary>
+        // A copy made by Instantiate: own parameter values (copied), no state and no behaviour copies yet.
         internal override void OnCloned(Component source)
         {
             base.OnCloned(source);

@@ -5,17 +5,15 @@
 // Builder (one controller is an asset: it can be shared by any number of Animators, each keeps its own values and state):
 //   var c = new RuntimeAnimatorController("UI");
 //   c.AddTrigger("Pause").AddBool("Draw").AddInt("Language", 0).AddFloat("Cooldown", 1f);
-//   c.AddParameter("Pause", AnimatorControllerParameterType.Trigger);          // or with a default: (name, type, float|int|bool)
-//   AnimatorStateDef idle = c.AddState("Idle");                                // first state added = default state
-//   AnimatorStateDef fight = c.AddState("Fight", 2f, false, someBehaviour);    // (name, length s, loop, behaviour templates...)
-//   fight.AddEvent(1f, "StartFight");                                          // SendMessage at normalized time 1 (optional arg)
-//   fight.WithSpeed(1f, "FightSpeed").WithTag("InGame");                       // speed, optional multiplier float parameter, tag
-//   c.DefaultState = idle;
-//   c.AddTransition(idle, fight, AnimatorCondition.If("Start"));               // conditions: all must hold
-//   c.AddTransition(fight, idle, exitTime: 1f);                                // has exit time: needs normalizedTime >= 1
-//   c.AddTransition(fight, idle, 0.5f, AnimatorCondition.Equals("Lives", 0));
-//   c.AddAnyStateTransition(idle, AnimatorCondition.If("Pause"));              // CanTransitionToSelf = true as in Unity
-//   conditions: If(p) (bool true / trigger set), IfNot(p), Equals(p, int), NotEqual(p, int), Greater(p, x), Less(p, x).
+//   c.AddParameter("Pause", AnimatorControllerParameterType.Trigger);  // or with a default: (name, type, float|int|bool)
+//   AnimatorStateDef idle = c.AddState("Idle");  // first state added = default state
+//   AnimatorStateDef fight = c.AddState("Fight", 2f, false, someBehaviour);  // (name, length s, loop, behaviour templates...)
+//   fight.AddEvent(1f, "StartFight");  // SendMessage at normalized time 1 (optional arg)
+//   fight.WithSpeed(1f, "FightSpeed");  // speed, optional multiplier float parameter
+//   c.AddTransition(idle, fight, AnimatorCondition.If("Start"));  // conditions: all must hold
+//   c.AddTransition(fight, idle, exitTime: 1f);  // has exit time: needs normalizedTime >= 1
+//   c.AddAnyStateTransition(idle, AnimatorCondition.If("Pause"));  // CanTransitionToSelf = true as in Unity
+//   conditions: If(p) (bool true / trigger set), IfNot(p), Equals(p, int), or new AnimatorCondition(mode, p, threshold).
 // A transition with neither conditions nor exit time never fires (Unity ignores it too). Transitions are instant.
 using System;
 using System.Collections.Generic;
@@ -32,7 +30,7 @@ namespace UnityEngine
         NotEqual = 7
     }
 
-    /// <summary>A condition of a transition on one parameter (as in Unity's editor: mode, parameter, threshold).</summary>
+    // A condition of a transition on one parameter (as in Unity's editor: mode, parameter, threshold).
     public struct AnimatorCondition
     {
         public AnimatorCondition(AnimatorConditionMode mode, string parameter, float threshold = 0f)
@@ -48,32 +46,18 @@ namespace UnityEngine
 
         public float threshold { get; }
 
-        /// <summary>A bool parameter is true, or a trigger is set (the transition then consumes the trigger).</summary>
+        // A bool parameter is true, or a trigger is set (the transition then consumes the trigger).
         public static AnimatorCondition If(string parameter) => new AnimatorCondition(AnimatorConditionMode.If, parameter);
 
-        /// <summary>A bool parameter is false (or a trigger is not set).</summary>
+        // A bool parameter is false (or a trigger is not set).
         public static AnimatorCondition IfNot(string parameter) => new AnimatorCondition(AnimatorConditionMode.IfNot, parameter);
 
-        /// <summary>An int or float parameter is greater than the value.</summary>
-        public static AnimatorCondition Greater(string parameter, float value) =>
-            new AnimatorCondition(AnimatorConditionMode.Greater, parameter, value);
-
-        /// <summary>An int or float parameter is less than the value.</summary>
-        public static AnimatorCondition Less(string parameter, float value) =>
-            new AnimatorCondition(AnimatorConditionMode.Less, parameter, value);
-
-        /// <summary>An int parameter equals the value.</summary>
-        public static AnimatorCondition Equals(string parameter, int value) =>
-            new AnimatorCondition(AnimatorConditionMode.Equals, parameter, value);
-
-        /// <summary>An int parameter differs from the value.</summary>
-        public static AnimatorCondition NotEqual(string parameter, int value) =>
-            new AnimatorCondition(AnimatorConditionMode.NotEqual, parameter, value);
+        public static AnimatorCondition Equals(string parameter, int value) => new AnimatorCondition(AnimatorConditionMode.Equals, parameter, value);
 
         public override string ToString() => $"{mode} {parameter} {threshold}";
     }
 
-    /// <summary>An animation event of a state: at a normalized time, SendMessage(FunctionName, Argument) on the animator's object.</summary>
+    // An animation event of a state: at a normalized time, SendMessage(FunctionName, Argument) on the animator's object.
     public sealed class AnimatorEventDef
     {
         internal AnimatorEventDef(float normalizedTime, string functionName, object argument)
@@ -90,14 +74,12 @@ namespace UnityEngine
         public object Argument { get; }
     }
 
-    /// <summary>A state of a controller (layer 0 only): length, looping, speed, behaviour templates, events, outgoing transitions.</summary>
+    // A state of a controller (layer 0 only): length, looping, speed, behaviour templates, events, outgoing transitions.
     public sealed class AnimatorStateDef
     {
         private readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
         private readonly List<AnimatorEventDef> _events = new List<AnimatorEventDef>();
         private readonly List<AnimatorTransitionDef> _transitions = new List<AnimatorTransitionDef>();
-        private float _length = 1f;
-        private string _tag = "";
 
         internal AnimatorStateDef(RuntimeAnimatorController controller, string name, float length, bool loop)
         {
@@ -105,7 +87,7 @@ namespace UnityEngine
             Name = name;
             NameHash = Animator.StringToHash(name);
             FullPathHash = Animator.StringToHash(RuntimeAnimatorController.BaseLayerName + "." + name);
-            Length = length;
+            EffectiveLength = length > 0f ? length : 1f;
             Loop = loop;
         }
 
@@ -113,39 +95,20 @@ namespace UnityEngine
 
         public string Name { get; }
 
-        /// <summary>Hash of the name (AnimatorStateInfo.shortNameHash).</summary>
         public int NameHash { get; }
 
-        /// <summary>Hash of "Base Layer.name" (AnimatorStateInfo.fullPathHash).</summary>
+        // Hash of "Base Layer.name".
         public int FullPathHash { get; }
 
-        /// <summary>Length in seconds at speed 1 (the clip's length). 0 or less counts as 1 s, as an empty state.</summary>
-        public float Length
-        {
-            get => _length;
-            set => _length = value;
-        }
-
-        internal float EffectiveLength => _length > 0f ? _length : 1f;
+        // Length in seconds at speed 1 (the clip's length). 0 or less counts as 1 s, as an empty state.
+        internal float EffectiveLength { get; }
 
         public bool Loop { get; set; }
 
         public float Speed { get; set; } = 1f;
 
-        /// <summary>Name of a float parameter that multiplies Speed (Unity's "Multiplier"), or null.</summary>
+        // Name of a float parameter that multiplies Speed (Unity's "Multiplier"), or null.
         public string SpeedParameter { get; set; }
-
-        public string Tag
-        {
-            get => _tag;
-            set
-            {
-                _tag = value ?? "";
-                TagHash = Animator.StringToHash(_tag);
-            }
-        }
-
-        internal int TagHash { get; private set; }
 
         public IReadOnlyList<StateMachineBehaviour> Behaviours => _behaviours;
 
@@ -153,7 +116,7 @@ namespace UnityEngine
 
         public IReadOnlyList<AnimatorTransitionDef> Transitions => _transitions;
 
-        /// <summary>Adds a behaviour template (each Animator calls its own copy of it). Add them before animators use the state.</summary>
+        // Adds a behaviour template (each Animator calls its own copy of it). Add them before animators use the state.
         public AnimatorStateDef AddBehaviour(StateMachineBehaviour behaviour)
         {
             if (behaviour == null)
@@ -164,8 +127,8 @@ namespace UnityEngine
             return this;
         }
 
-        /// <summary>An animation event: when the state's normalized time reaches it (each loop when looping), the animator's
-        /// object gets SendMessage(functionName, argument, DontRequireReceiver).</summary>
+        // An animation event: when the state's normalized time reaches it (each loop when looping), the animator's
+        // object gets SendMessage(functionName, argument, DontRequireReceiver).
         public AnimatorStateDef AddEvent(float normalizedTime, string functionName, object argument = null)
         {
             if (string.IsNullOrEmpty(functionName))
@@ -184,22 +147,12 @@ namespace UnityEngine
             return this;
         }
 
-        public AnimatorStateDef WithTag(string tag)
-        {
-            Tag = tag;
-            return this;
-        }
-
-        /// <summary>Same as controller.AddTransition(this, destination, conditions).</summary>
-        public AnimatorTransitionDef AddTransition(AnimatorStateDef destination, params AnimatorCondition[] conditions) =>
-            Controller.AddTransition(this, destination, conditions);
-
         internal void AddOutgoing(AnimatorTransitionDef transition) => _transitions.Add(transition);
 
         public override string ToString() => Name;
     }
 
-    /// <summary>An instant transition to Destination from Source (null = Any State).</summary>
+    // An instant transition to Destination from Source (null = Any State).
     public sealed class AnimatorTransitionDef
     {
         private readonly List<AnimatorCondition> _conditions = new List<AnimatorCondition>();
@@ -216,20 +169,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The state it leaves, or null for an Any State transition.</summary>
         public AnimatorStateDef Source { get; }
 
         public AnimatorStateDef Destination { get; }
 
-        /// <summary>When set, the transition needs the current state's normalizedTime >= ExitTime.</summary>
+        // When set, the transition needs the current state's normalizedTime >= ExitTime.
         public float? ExitTime { get; set; }
 
         public bool HasExitTime => ExitTime.HasValue;
 
-        /// <summary>Normalized time at which the destination starts.</summary>
-        public float Offset { get; set; }
-
-        /// <summary>Any State transitions only: may it fire when the destination is already the current state (Unity's default: true).</summary>
+        // Any State transitions only: may it fire when the destination is already the current state (Unity's default: true).
         public bool CanTransitionToSelf { get; set; } = true;
 
         public IReadOnlyList<AnimatorCondition> Conditions => _conditions;
@@ -237,19 +186,6 @@ namespace UnityEngine
         public AnimatorTransitionDef AddCondition(AnimatorCondition condition)
         {
             _conditions.Add(condition);
-            return this;
-        }
-
-        /// <summary>Unity editor's order: (mode, threshold, parameter).</summary>
-        public AnimatorTransitionDef AddCondition(AnimatorConditionMode mode, float threshold, string parameter)
-        {
-            _conditions.Add(new AnimatorCondition(mode, parameter, threshold));
-            return this;
-        }
-
-        public AnimatorTransitionDef WithOffset(float normalizedOffset)
-        {
-            Offset = normalizedOffset;
             return this;
         }
 
@@ -262,10 +198,8 @@ namespace UnityEngine
         public override string ToString() => $"{Source?.Name ?? "Any State"} -> {Destination.Name}";
     }
 
-    /// <summary>
-    /// The controller asset built by the start: parameters (with defaults), states and transitions of the base layer.
-    /// Shared by the Animators that use it; per-animator values and state live in each Animator.
-    /// </summary>
+    // The controller asset built by the start: parameters (with defaults), states and transitions of the base layer.
+    // Shared by the Animators that use it; per-animator values and state live in each Animator.
     public class RuntimeAnimatorController : Object
     {
         internal const string BaseLayerName = "Base Layer";
@@ -276,34 +210,13 @@ namespace UnityEngine
         private readonly List<AnimatorStateDef> _states = new List<AnimatorStateDef>();
         private readonly Dictionary<int, AnimatorStateDef> _stateByHash = new Dictionary<int, AnimatorStateDef>();
         private readonly List<AnimatorTransitionDef> _anyStateTransitions = new List<AnimatorTransitionDef>();
-        private AnimatorStateDef _defaultState;
-        private int _maxTransitionsPerStep = 1;
 
         public RuntimeAnimatorController(string name = "AnimatorController")
         {
             this.name = name;
         }
 
-        /// <summary>The state entered first (and after a reset). Defaults to the first state added.</summary>
-        public AnimatorStateDef DefaultState
-        {
-            get => _defaultState ?? (_states.Count > 0 ? _states[0] : null);
-            set
-            {
-                if (value != null && value.Controller != this)
-                {
-                    throw new ArgumentException("The default state belongs to another controller.");
-                }
-                _defaultState = value;
-            }
-        }
-
-        /// <summary>How many transitions one animator step may take in a row (1, as Unity: one transition per layer and update).</summary>
-        public int MaxTransitionsPerStep
-        {
-            get => _maxTransitionsPerStep;
-            set => _maxTransitionsPerStep = Math.Max(1, value);
-        }
+        public AnimatorStateDef DefaultState => _states.Count > 0 ? _states[0] : null;
 
         public IReadOnlyList<AnimatorStateDef> States => _states;
 
@@ -336,8 +249,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController AddTrigger(string name) =>
             AddParameter(name, AnimatorControllerParameterType.Trigger);
-
-        public bool HasParameter(string name) => name != null && _parameterIndexByName.ContainsKey(name);
 
         private RuntimeAnimatorController AddParameterDef(string name, AnimatorControllerParameterType type, float defaultFloat,
             int defaultInt, bool defaultBool)
@@ -386,7 +297,7 @@ namespace UnityEngine
 
         // ---- states ----
 
-        /// <summary>Adds a state of `length` seconds; `behaviours` are templates (each Animator calls its own copies).</summary>
+        // Adds a state of `length` seconds; `behaviours` are templates (each Animator calls its own copies).
         public AnimatorStateDef AddState(string name, float length = 1f, bool loop = false, params StateMachineBehaviour[] behaviours)
         {
             if (string.IsNullOrEmpty(name))
@@ -411,22 +322,19 @@ namespace UnityEngine
             return state;
         }
 
-        /// <summary>Adds a state of 1 second, not looping, with these behaviour templates.</summary>
         public AnimatorStateDef AddState(string name, params StateMachineBehaviour[] behaviours) =>
             AddState(name, 1f, false, behaviours);
 
-        /// <summary>The state with this name (or "Base Layer.name"), or null.</summary>
         public AnimatorStateDef GetState(string name) => name == null ? null : FindState(Animator.StringToHash(name));
 
         internal AnimatorStateDef FindState(int hash) => _stateByHash.TryGetValue(hash, out AnimatorStateDef state) ? state : null;
 
         // ---- transitions ----
 
-        /// <summary>A transition taken when all conditions hold (at least one condition, or use an exit time).</summary>
+        // A transition taken when all conditions hold (at least one condition, or use an exit time).
         public AnimatorTransitionDef AddTransition(AnimatorStateDef from, AnimatorStateDef to, params AnimatorCondition[] conditions) =>
             AddTransition(from, to, null, conditions);
 
-        /// <summary>A transition; with an exit time it also needs the state's normalizedTime >= exitTime.</summary>
         public AnimatorTransitionDef AddTransition(AnimatorStateDef from, AnimatorStateDef to, float? exitTime,
             params AnimatorCondition[] conditions)
         {
@@ -437,7 +345,6 @@ namespace UnityEngine
             return transition;
         }
 
-        /// <summary>A transition from any state (checked before the current state's own transitions).</summary>
         public AnimatorTransitionDef AddAnyStateTransition(AnimatorStateDef to, params AnimatorCondition[] conditions)
         {
             CheckOwnState(to, nameof(to));

@@ -7,33 +7,25 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D
-    {
-        Force = 0,
-        Impulse = 1,
-    }
-
     public enum RigidbodyType2D
     {
         Dynamic = 0,
         Kinematic = 1,
-        Static = 2,
+        Static = 2
     }
 
     public enum RigidbodyInterpolation2D
     {
         None = 0,
-        Interpolate = 1,
-        Extrapolate = 2,
+        Interpolate = 1
     }
 
-    /// <summary>3D physics: only the gravity setting is kept (nothing simulates in 3D).</summary>
+    // 3D physics: only the gravity setting is kept (nothing simulates in 3D).
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
     }
 
-    /// <summary>An axis-aligned world box.</summary>
     internal struct PhysicsBox
     {
         public float MinX;
@@ -57,7 +49,7 @@ namespace UnityEngine
 
         public float Half(int axis) => (Max(axis) - Min(axis)) * 0.5f;
 
-        /// <summary>Length of the overlap with another box on one axis (negative = gap).</summary>
+        // Length of the overlap with another box on one axis (negative = gap).
         public float Overlap(PhysicsBox other, int axis) =>
             MathF.Min(Max(axis), other.Max(axis)) - MathF.Max(Min(axis), other.Min(axis));
 
@@ -71,9 +63,8 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
-        /// <summary>Overlaps smaller than this are ignored by the sweeps (floating-point noise).</summary>
+        // Overlaps smaller than this are ignored by the sweeps (floating-point noise).
         private const float Epsilon = 1e-4f;
 
         private static readonly uint[] s_layerMasks = Enumerable.Repeat(uint.MaxValue, 32).ToArray();
@@ -82,7 +73,7 @@ namespace UnityEngine
 
         public static bool queriesHitTriggers { get; set; } = true;
 
-        /// <summary>Colliders closer than this count as touching (contacts persist while resting).</summary>
+        // Colliders closer than this count as touching (contacts persist while resting).
         public static float defaultContactOffset { get; set; } = 0.01f;
 
         // ---- layer collision matrix ----
@@ -91,18 +82,6 @@ namespace UnityEngine
         {
             SetBit(layer1 & 31, layer2 & 31, !ignore);
             SetBit(layer2 & 31, layer1 & 31, !ignore);
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => !LayersCollide(layer1, layer2);
-
-        public static int GetLayerCollisionMask(int layer) => (int)s_layerMasks[layer & 31];
-
-        public static void SetLayerCollisionMask(int layer, int layerMask)
-        {
-            for (int other = 0; other < 32; other++)
-            {
-                IgnoreLayerCollision(layer, other, (layerMask & (1 << other)) == 0);
-            }
         }
 
         internal static bool LayersCollide(int layer1, int layer2) => (s_layerMasks[layer1 & 31] & (1u << (layer2 & 31))) != 0;
@@ -121,11 +100,9 @@ namespace UnityEngine
 
         // ---- the step ----
 
-        /// <summary>
-        /// One physics step: pending exit messages, velocities (gravity, forces, drag), kinematic moves, dynamic moves
-        /// (X then Y, stopped by solid colliders, then pushed out of overlaps), rotations, joints, then contacts,
-        /// trigger overlaps and the Enter/Stay/Exit messages.
-        /// </summary>
+        // One physics step: pending exit messages, velocities (gravity, forces, angular drag), kinematic moves, dynamic moves
+        // (X then Y, stopped by solid colliders, then pushed out of overlaps), rotations, joints, then contacts,
+        // trigger overlaps and the Enter/Stay/Exit messages.
         public static void Simulate(float step)
         {
             if (step <= 0f)
@@ -161,7 +138,7 @@ namespace UnityEngine
             UpdatePairs(world);
         }
 
-        /// <summary>A snapshot of the simulated colliders and bodies for one step.</summary>
+        // A snapshot of the simulated colliders and bodies for one step.
         private sealed class World
         {
             public readonly List<Entry> Entries = new List<Entry>();
@@ -222,11 +199,11 @@ namespace UnityEngine
                 }
             }
 
-            /// <summary>Can <paramref name="obstacle"/> stop the collider <paramref name="own"/> of a dynamic body?</summary>
+            // Can obstacle stop the collider own of a dynamic body?
             private static bool Blocks(Entry own, Entry obstacle) =>
                 !obstacle.Trigger && !ReferenceEquals(obstacle.Body, own.Body) && LayersCollide(own.Layer, obstacle.Layer);
 
-            /// <summary>Moves a dynamic body along one axis, stopping at the first solid collider in the way.</summary>
+            // Moves a dynamic body along one axis, stopping at the first solid collider in the way.
             public void MoveAxis(Rigidbody2D body, int axis, float delta)
             {
                 if (delta == 0f)
@@ -273,7 +250,7 @@ namespace UnityEngine
                 }
             }
 
-            /// <summary>Pushes a dynamic body out of the solid colliders it sinks into (half the way against another dynamic body).</summary>
+            // Pushes a dynamic body out of the solid colliders it sinks into (half the way against another dynamic body).
             public void Depenetrate(Rigidbody2D body)
             {
                 foreach (Entry own in SolidsOf(body).ToArray())
@@ -307,10 +284,8 @@ namespace UnityEngine
                 }
             }
 
-            /// <summary>
-            /// Velocity after a hit along <paramref name="axis"/>: stopped (or moving with a kinematic obstacle);
-            /// two dynamic bodies share their momentum on that axis.
-            /// </summary>
+            // Velocity after a hit along axis: stopped (or moving with a kinematic obstacle); two dynamic bodies share
+            // their momentum on that axis.
             private static void StopAgainst(Rigidbody2D body, Rigidbody2D other, int axis, float direction)
             {
                 Vector2 velocity = body.velocity;
@@ -321,8 +296,7 @@ namespace UnityEngine
                 }
                 if (other != null && other.bodyType == RigidbodyType2D.Dynamic)
                 {
-                    float mass = body.EffectiveMass;
-                    float otherMass = other.EffectiveMass;
+                    float mass = body.EffectiveMass, otherMass = other.EffectiveMass;
                     float shared = (mass * velocity[axis] + otherMass * otherSpeed) / (mass + otherMass);
                     Vector2 otherVelocity = other.velocity;
                     otherVelocity[axis] = shared;
@@ -362,7 +336,7 @@ namespace UnityEngine
 
         // ---- queries ----
 
-        /// <summary>Colliders a query can see: enabled, simulated, on a layer of the mask, triggers if queriesHitTriggers.</summary>
+        // Colliders a query can see: enabled, simulated, on a layer of the mask, triggers if queriesHitTriggers.
         private static IEnumerable<Collider2D> QueryColliders(int layerMask)
         {
             foreach (Collider2D collider in EngineRuntime.AllLive<Collider2D>().ToArray())
@@ -393,21 +367,15 @@ namespace UnityEngine
             return count;
         }
 
-        /// <summary>Colliders overlapping a box of <paramref name="size"/> around <paramref name="point"/>, turned by <paramref name="angle"/> degrees.</summary>
+        // Colliders overlapping a box of size around point, turned by angle degrees.
         public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(QueryColliders(layerMask).Where(c => BoxOverlaps(point, size * 0.5f, angle, c.WorldBox())), results);
 
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) =>
-            QueryColliders(layerMask).Where(c => BoxOverlaps(point, size * 0.5f, angle, c.WorldBox())).ToArray();
-
-        /// <summary>Colliders whose box comes closer than <paramref name="radius"/> to <paramref name="point"/>.</summary>
+        // Colliders whose box comes closer than radius to point.
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(QueryColliders(layerMask).Where(c => CircleOverlaps(point, radius, c.WorldBox())), results);
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
-            QueryColliders(layerMask).Where(c => CircleOverlaps(point, radius, c.WorldBox())).ToArray();
-
-        /// <summary>Hits along a ray, nearest first; a ray starting inside a collider hits it at distance 0.</summary>
+        // Hits along a ray, nearest first; a ray starting inside a collider hits it at distance 0.
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers)
         {
@@ -420,9 +388,6 @@ namespace UnityEngine
             return count;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            RaycastAllHits(origin, direction, distance, layerMask).FirstOrDefault();
-
         private static List<RaycastHit2D> RaycastAllHits(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var hits = new List<RaycastHit2D>();
@@ -433,22 +398,20 @@ namespace UnityEngine
             direction = direction.normalized;
             foreach (Collider2D collider in QueryColliders(layerMask))
             {
-                if (RayBox(origin, direction, distance, collider.WorldBox(), out float at, out Vector2 normal))
+                if (RayBox(origin, direction, distance, collider.WorldBox(), out float at))
                 {
-                    float fraction = float.IsInfinity(distance) || distance == 0f ? 0f : at / distance;
-                    hits.Add(new RaycastHit2D(collider, origin + direction * at, normal, at, fraction));
+                    hits.Add(new RaycastHit2D(collider, at));
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
         }
 
-        /// <summary>Slab test; the normal is the face crossed (or the reverse of the ray when it starts inside).</summary>
-        private static bool RayBox(Vector2 origin, Vector2 direction, float distance, PhysicsBox box, out float at, out Vector2 normal)
+        // Slab test: at = where the ray enters the box (0 when it starts inside).
+        private static bool RayBox(Vector2 origin, Vector2 direction, float distance, PhysicsBox box, out float at)
         {
             float enter = float.NegativeInfinity;
             float exit = float.PositiveInfinity;
-            normal = Vector2.zero;
             at = 0f;
             for (int axis = 0; axis < 2; axis++)
             {
@@ -469,8 +432,6 @@ namespace UnityEngine
                 if (t1 > enter)
                 {
                     enter = t1;
-                    normal = Vector2.zero;
-                    normal[axis] = -MathF.Sign(direction[axis]);
                 }
                 exit = MathF.Min(exit, t2);
             }
@@ -480,14 +441,13 @@ namespace UnityEngine
             }
             if (enter < 0f)
             {
-                normal = -direction;
                 return true;
             }
             at = enter;
             return enter <= distance;
         }
 
-        /// <summary>Separating-axis test between a turned box and an axis-aligned box (touching is not overlapping).</summary>
+        // Separating-axis test between a turned box and an axis-aligned box (touching is not overlapping).
         private static bool BoxOverlaps(Vector2 center, Vector2 half, float angle, PhysicsBox box)
         {
             float radians = angle * Mathf.Deg2Rad;

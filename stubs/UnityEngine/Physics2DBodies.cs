@@ -14,11 +14,8 @@ namespace UnityEngine
         private float _angularVelocity;
         private float _rotation;
         private Vector2 _force;
-        private Vector2 _impulse;
         private float _torque;
-        private float _angularImpulse;
         private Vector2? _movePosition;
-        private float? _moveRotation;
         private List<ContactPoint2D> _contacts = new List<ContactPoint2D>();
 
         public RigidbodyType2D bodyType
@@ -41,7 +38,7 @@ namespace UnityEngine
             set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
 
-        /// <summary>A body that is not simulated leaves the world: no moves, contacts or messages (exits are sent).</summary>
+        // A body that is not simulated leaves the world: no moves, contacts or messages (exits are sent).
         public bool simulated
         {
             get => _simulated;
@@ -71,7 +68,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Degrees per second.</summary>
+        // Degrees per second.
         public float angularVelocity
         {
             get => _angularVelocity;
@@ -86,23 +83,20 @@ namespace UnityEngine
 
         public float mass { get; set; } = 1f;
 
-        public float drag { get; set; }
-
         public float angularDrag { get; set; } = 0.05f;
 
         public float gravityScale { get; set; } = 1f;
 
-        /// <summary>Kept only: nothing is drawn between steps here.</summary>
+        // Kept only: nothing is drawn between steps here.
         public RigidbodyInterpolation2D interpolation { get; set; }
 
-        /// <summary>The transform's position (reads and writes it at once).</summary>
         public Vector2 position
         {
             get => transform.position;
             set => transform.position = new Vector3(value.x, value.y, transform.position.z);
         }
 
-        /// <summary>Degrees around Z, written to the transform; not wrapped to 0..360 while the transform agrees.</summary>
+        // Degrees around Z, written to the transform; not wrapped to 0..360 while the transform agrees.
         public float rotation
         {
             get
@@ -122,64 +116,37 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Applied at the next step: Force as force * step / mass, Impulse as impulse / mass.</summary>
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        // Applied at the next step as force * step / mass.
+        public void AddForce(Vector2 force)
         {
-            if (_bodyType != RigidbodyType2D.Dynamic)
-            {
-                return;
-            }
-            if (mode == ForceMode2D.Force)
+            if (_bodyType == RigidbodyType2D.Dynamic)
             {
                 _force += force;
             }
-            else
-            {
-                _impulse += force;
-            }
         }
 
-        /// <summary>AddForce plus the torque of the force around the body's position.</summary>
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        // AddForce plus the torque of the force around the body's position.
+        public void AddForceAtPosition(Vector2 force, Vector2 position)
         {
             if (_bodyType != RigidbodyType2D.Dynamic)
             {
                 return;
             }
-            AddForce(force, mode);
+            AddForce(force);
             Vector2 arm = position - this.position;
-            float torque = arm.x * force.y - arm.y * force.x;
-            if (mode == ForceMode2D.Force)
-            {
-                _torque += torque;
-            }
-            else
-            {
-                _angularImpulse += torque;
-            }
+            _torque += arm.x * force.y - arm.y * force.x;
         }
 
-        /// <summary>The body goes to <paramref name="position"/> during the next step (dynamic bodies still collide).</summary>
+        // The body goes to position during the next step (dynamic bodies still collide).
         public void MovePosition(Vector2 position) => _movePosition = position;
 
-        public void MoveRotation(float angle) => _moveRotation = angle;
-
-        /// <summary>The contact points of the last step on this body's colliders (collider = the other collider).</summary>
-        public int GetContacts(ContactPoint2D[] contacts)
-        {
-            int count = Math.Min(contacts.Length, _contacts.Count);
-            _contacts.CopyTo(0, contacts, 0, count);
-            return count;
-        }
+        public int GetContacts(ContactPoint2D[] contacts) => Collider2D.CopyContacts(_contacts, contacts);
 
         internal List<ContactPoint2D> ContactList => _contacts;
 
-        /// <summary>The velocity after forces and before collisions of the current step.</summary>
-        internal Vector2 StepVelocity { get; private set; }
-
         internal float EffectiveMass => mass > 1e-4f ? mass : 1e-4f;
 
-        /// <summary>Box inertia of the body's solid colliders.</summary>
+        // Box inertia of the body's solid colliders.
         private float Inertia
         {
             get
@@ -198,8 +165,7 @@ namespace UnityEngine
                     box.MaxX = MathF.Max(box.MaxX, other.MaxX);
                     box.MaxY = MathF.Max(box.MaxY, other.MaxY);
                 }
-                float width = box.MaxX - box.MinX;
-                float height = box.MaxY - box.MinY;
+                float width = box.MaxX - box.MinX, height = box.MaxY - box.MinY;
                 return MathF.Max(EffectiveMass * (width * width + height * height) / 12f, 1e-4f);
             }
         }
@@ -209,20 +175,18 @@ namespace UnityEngine
             if (_bodyType == RigidbodyType2D.Dynamic && !_movePosition.HasValue)
             {
                 float inverseMass = 1f / EffectiveMass;
-                _velocity += (Physics2D.gravity * gravityScale + _force * inverseMass) * step + _impulse * inverseMass;
-                _velocity *= 1f / (1f + drag * step);
-                if (_torque != 0f || _angularImpulse != 0f)
+                _velocity += (Physics2D.gravity * gravityScale + _force * inverseMass) * step;
+                if (_torque != 0f)
                 {
-                    _angularVelocity += (_torque * step + _angularImpulse) / Inertia * Mathf.Rad2Deg;
+                    _angularVelocity += _torque * step / Inertia * Mathf.Rad2Deg;
                 }
                 _angularVelocity *= 1f / (1f + angularDrag * step);
             }
-            _force = _impulse = Vector2.zero;
-            _torque = _angularImpulse = 0f;
-            StepVelocity = _velocity;
+            _force = Vector2.zero;
+            _torque = 0f;
         }
 
-        /// <summary>Where the body wants to go this step: to its MovePosition target, else velocity * step.</summary>
+        // Where the body wants to go this step: to its MovePosition target, else velocity * step.
         internal Vector2 TakeDisplacement(float step)
         {
             if (_movePosition.HasValue)
@@ -236,12 +200,7 @@ namespace UnityEngine
 
         internal void IntegrateRotation(float step)
         {
-            if (_moveRotation.HasValue)
-            {
-                rotation = _moveRotation.Value;
-                _moveRotation = null;
-            }
-            else if (_angularVelocity != 0f)
+            if (_angularVelocity != 0f)
             {
                 rotation += _angularVelocity * step;
             }
@@ -253,7 +212,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A collider; every shape is an axis-aligned box here (rotation is ignored).</summary>
+    // A collider; every shape is an axis-aligned box here (rotation is ignored).
     public class Collider2D : Behaviour
     {
         private List<ContactPoint2D> _contacts = new List<ContactPoint2D>();
@@ -262,7 +221,7 @@ namespace UnityEngine
 
         public Vector2 offset { get; set; }
 
-        /// <summary>The Rigidbody2D on this object or the nearest parent.</summary>
+        // The Rigidbody2D on this object or the nearest parent.
         public Rigidbody2D attachedRigidbody
         {
             get
@@ -279,7 +238,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>World box around position + offset * lossyScale.</summary>
+        // World box around position + offset * lossyScale.
         public Bounds bounds
         {
             get
@@ -290,17 +249,19 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The contact points of the last step on this collider (collider = the other collider).</summary>
-        public int GetContacts(ContactPoint2D[] contacts)
+        // The contact points of the last step on this collider (collider = the other collider).
+        public int GetContacts(ContactPoint2D[] contacts) => CopyContacts(_contacts, contacts);
+
+        internal static int CopyContacts(List<ContactPoint2D> from, ContactPoint2D[] to)
         {
-            int count = Math.Min(contacts.Length, _contacts.Count);
-            _contacts.CopyTo(0, contacts, 0, count);
+            int count = Math.Min(to.Length, from.Count);
+            from.CopyTo(0, to, 0, count);
             return count;
         }
 
         internal List<ContactPoint2D> ContactList => _contacts;
 
-        /// <summary>Half size of the shape in world units.</summary>
+        // Half size of the shape in world units.
         internal virtual Vector2 HalfExtents(Vector3 lossyScale) => Vector2.zero;
 
         internal PhysicsBox WorldBox()
@@ -329,7 +290,7 @@ namespace UnityEngine
             new Vector2(MathF.Abs(size.x * lossyScale.x) * 0.5f, MathF.Abs(size.y * lossyScale.y) * 0.5f);
     }
 
-    /// <summary>A circle, simulated as its bounding box.</summary>
+    // A circle, simulated as its bounding box.
     public class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
@@ -343,37 +304,29 @@ namespace UnityEngine
 
     public class Joint2D : Behaviour
     {
-        public Rigidbody2D connectedBody { get; set; }
-
         public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
 
-    /// <summary>
-    /// Holds its body so that <see cref="anchor"/> (local to the body) stays on <see cref="connectedAnchor"/>
-    /// (a world point without connectedBody, else local to it): a plain position constraint applied after each step.
-    /// </summary>
+    // Holds its body so that anchor (local to the body) stays on connectedAnchor (a world point): a plain position
+    // constraint applied after each step.
     public class AnchoredJoint2D : Joint2D
     {
         public Vector2 anchor { get; set; }
 
         public Vector2 connectedAnchor { get; set; }
 
-        /// <summary>When true, connectedAnchor is set to where the anchor is at the moment the joint becomes enabled.</summary>
+        // When true, connectedAnchor is set to where the anchor is at the moment the joint becomes enabled.
         public bool autoConfigureConnectedAnchor { get; set; } = true;
-
-        private Vector2 ConnectedWorld => connectedBody != null ? (Vector2)connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor;
 
         internal override void OnBecameActiveAndEnabled()
         {
-            if (!autoConfigureConnectedAnchor || attachedRigidbody == null)
+            if (autoConfigureConnectedAnchor && attachedRigidbody != null)
             {
-                return;
+                connectedAnchor = transform.TransformPoint(anchor);
             }
-            Vector3 world = transform.TransformPoint(anchor);
-            connectedAnchor = connectedBody != null ? (Vector2)connectedBody.transform.InverseTransformPoint(world) : (Vector2)world;
         }
 
-        /// <summary>Moves the body back onto the connected anchor and removes the velocity that pulled it away.</summary>
+        // Moves the body back onto the connected anchor and removes the velocity that pulled it away.
         internal void Solve()
         {
             Rigidbody2D body = attachedRigidbody;
@@ -381,7 +334,7 @@ namespace UnityEngine
             {
                 return;
             }
-            Vector2 drift = (Vector2)transform.TransformPoint(anchor) - ConnectedWorld;
+            Vector2 drift = (Vector2)transform.TransformPoint(anchor) - connectedAnchor;
             if (drift.sqrMagnitude < 1e-12f)
             {
                 return;

@@ -6,119 +6,62 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A contact seen from one side: collider/rigidbody = the other side, normal points from it towards this side.</summary>
+    // A contact seen from one side: collider/rigidbody = the other side, normal points from it towards this side.
     public struct ContactPoint2D
     {
-        internal ContactPoint2D(Vector2 point, Vector2 normal, float separation, Vector2 relativeVelocity,
-            Collider2D collider, Collider2D otherCollider, Rigidbody2D rigidbody, Rigidbody2D otherRigidbody)
+        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D otherCollider, Rigidbody2D rigidbody)
         {
             this.point = point;
             this.normal = normal;
-            this.separation = separation;
-            this.relativeVelocity = relativeVelocity;
             this.collider = collider;
             this.otherCollider = otherCollider;
             this.rigidbody = rigidbody;
-            this.otherRigidbody = otherRigidbody;
         }
 
         public Vector2 point { get; }
 
         public Vector2 normal { get; }
 
-        /// <summary>Distance between the two faces (negative when they overlap).</summary>
-        public float separation { get; }
-
-        /// <summary>Velocity of the other body relative to this one, before the step's collisions.</summary>
-        public Vector2 relativeVelocity { get; }
-
         public Collider2D collider { get; }
 
         public Collider2D otherCollider { get; }
 
         public Rigidbody2D rigidbody { get; }
-
-        public Rigidbody2D otherRigidbody { get; }
     }
 
-    /// <summary>What OnCollision*2D receives: collider/rigidbody/gameObject = the other side.</summary>
+    // What OnCollision*2D receives: collider/rigidbody/gameObject = the other side.
     public class Collision2D
     {
-        private readonly ContactPoint2D[] _contacts;
-
-        internal Collision2D(Collider2D collider, Collider2D otherCollider, Rigidbody2D rigidbody, Rigidbody2D otherRigidbody,
-            ContactPoint2D[] contacts, Vector2 relativeVelocity)
+        internal Collision2D(Collider2D collider, Rigidbody2D rigidbody)
         {
             this.collider = collider;
-            this.otherCollider = otherCollider;
             this.rigidbody = rigidbody;
-            this.otherRigidbody = otherRigidbody;
-            _contacts = contacts;
-            this.relativeVelocity = relativeVelocity;
         }
 
         public Collider2D collider { get; }
 
-        public Collider2D otherCollider { get; }
-
         public Rigidbody2D rigidbody { get; }
 
-        public Rigidbody2D otherRigidbody { get; }
-
-        /// <summary>The other body's object, or the other collider's when it has no body.</summary>
+        // The other body's object, or the other collider's when it has no body.
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-
-        public Transform transform => gameObject.transform;
-
-        public Vector2 relativeVelocity { get; }
-
-        public ContactPoint2D[] contacts => (ContactPoint2D[])_contacts.Clone();
-
-        public int contactCount => _contacts.Length;
-
-        public ContactPoint2D GetContact(int index) => _contacts[index];
-
-        public int GetContacts(ContactPoint2D[] contacts)
-        {
-            int count = Math.Min(contacts.Length, _contacts.Length);
-            Array.Copy(_contacts, contacts, count);
-            return count;
-        }
     }
 
     public struct RaycastHit2D
     {
-        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
+        internal RaycastHit2D(Collider2D collider, float distance)
         {
             this.collider = collider;
-            this.point = point;
-            this.normal = normal;
             this.distance = distance;
-            this.fraction = fraction;
         }
 
         public Collider2D collider { get; }
 
-        public Vector2 point { get; }
-
-        public Vector2 normal { get; }
-
         public float distance { get; }
-
-        public float fraction { get; }
-
-        public Vector2 centroid => point;
-
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static partial class Physics2D
     {
-        /// <summary>Two colliders touching (collision) or overlapping (trigger) during the last step.</summary>
+        // Two colliders touching (collision) or overlapping (trigger) during the last step.
         private sealed class Pair
         {
             public Collider2D A;
@@ -128,7 +71,6 @@ namespace UnityEngine
             public bool Trigger;
             public ContactPoint2D[] ContactsA = Array.Empty<ContactPoint2D>();
             public ContactPoint2D[] ContactsB = Array.Empty<ContactPoint2D>();
-            public Vector2 RelativeVelocityA;
         }
 
         private static Dictionary<(int, int), Pair> s_collisions = new Dictionary<(int, int), Pair>();
@@ -139,8 +81,7 @@ namespace UnityEngine
 
         private static (int, int) KeyOf(Collider2D a, Collider2D b)
         {
-            int x = a.GetInstanceID();
-            int y = b.GetInstanceID();
+            int x = a.GetInstanceID(), y = b.GetInstanceID();
             return x < y ? (x, y) : (y, x);
         }
 
@@ -148,13 +89,8 @@ namespace UnityEngine
 
         private static bool CanMove(Rigidbody2D body) => body != null && body.bodyType != RigidbodyType2D.Static;
 
-        private static Vector2 StepVelocityOf(Rigidbody2D body) => body != null ? body.StepVelocity : Vector2.zero;
-
-        /// <summary>
-        /// Finds the touching pairs (at least one dynamic body, both solid) and the trigger overlaps (at least one
-        /// dynamic or kinematic body),
-        /// fills the contact lists, then sends Exit, then Enter/Stay messages.
-        /// </summary>
+        // Finds the touching pairs (at least one dynamic body, both solid) and the trigger overlaps (at least one
+        // dynamic or kinematic body), fills the contact lists, then sends Exit, then Enter/Stay messages.
         private static void UpdatePairs(World world)
         {
             foreach (Collider2D collider in s_contactColliders)
@@ -204,32 +140,30 @@ namespace UnityEngine
             s_triggers = triggers;
             foreach (KeyValuePair<(int, int), Pair> old in oldCollisions.Where(kv => !collisions.ContainsKey(kv.Key)).ToArray())
             {
-                Send(old.Value, "OnCollisionExit2D", true);
+                Send(old.Value, "OnCollisionExit2D");
             }
             foreach (KeyValuePair<(int, int), Pair> old in oldTriggers.Where(kv => !triggers.ContainsKey(kv.Key)).ToArray())
             {
-                Send(old.Value, "OnTriggerExit2D", true);
+                Send(old.Value, "OnTriggerExit2D");
             }
             foreach (KeyValuePair<(int, int), Pair> now in collisions.ToArray())
             {
                 if (s_collisions.TryGetValue(now.Key, out Pair still) && ReferenceEquals(still, now.Value))
                 {
-                    Send(now.Value, oldCollisions.ContainsKey(now.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D", false);
+                    Send(now.Value, oldCollisions.ContainsKey(now.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D");
                 }
             }
             foreach (KeyValuePair<(int, int), Pair> now in triggers.ToArray())
             {
                 if (s_triggers.TryGetValue(now.Key, out Pair still) && ReferenceEquals(still, now.Value))
                 {
-                    Send(now.Value, oldTriggers.ContainsKey(now.Key) ? "OnTriggerStay2D" : "OnTriggerEnter2D", false);
+                    Send(now.Value, oldTriggers.ContainsKey(now.Key) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
                 }
             }
         }
 
-        /// <summary>
-        /// Two solid boxes touch when they overlap or are closer than defaultContactOffset. The face is on the axis of
-        /// least overlap; the contact points are the two ends of the shared part of that face.
-        /// </summary>
+        // Two solid boxes touch when they overlap or are closer than defaultContactOffset. The face is on the axis of
+        // least overlap; the contact points are the two ends of the shared part of that face.
         private static bool TryTouch(Entry a, Entry b, out Pair pair)
         {
             pair = null;
@@ -251,9 +185,6 @@ namespace UnityEngine
             Vector2 normalB = Vector2.zero;
             normalA[axis] = side;
             normalB[axis] = -side;
-            float separation = 0f - (axis == 0 ? overlapX : overlapY);
-            Vector2 relativeA = StepVelocityOf(b.Body) - StepVelocityOf(a.Body);
-
             pair = new Pair
             {
                 A = a.Collider,
@@ -262,15 +193,14 @@ namespace UnityEngine
                 BodyB = b.Body,
                 ContactsA = new ContactPoint2D[along.Length],
                 ContactsB = new ContactPoint2D[along.Length],
-                RelativeVelocityA = relativeA,
             };
             for (int i = 0; i < along.Length; i++)
             {
                 Vector2 point = Vector2.zero;
                 point[axis] = face;
                 point[across] = along[i];
-                pair.ContactsA[i] = new ContactPoint2D(point, normalA, separation, relativeA, b.Collider, a.Collider, b.Body, a.Body);
-                pair.ContactsB[i] = new ContactPoint2D(point, normalB, separation, -relativeA, a.Collider, b.Collider, a.Body, b.Body);
+                pair.ContactsA[i] = new ContactPoint2D(point, normalA, b.Collider, a.Collider, b.Body);
+                pair.ContactsB[i] = new ContactPoint2D(point, normalB, a.Collider, b.Collider, a.Body);
             }
             return true;
         }
@@ -286,8 +216,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a pair's message to both sides (Collision2D or the other Collider2D).</summary>
-        private static void Send(Pair pair, string message, bool ended)
+        // Sends a pair's message to both sides (Collision2D or the other Collider2D).
+        private static void Send(Pair pair, string message)
         {
             if (pair.Trigger)
             {
@@ -295,13 +225,11 @@ namespace UnityEngine
                 Deliver(pair.B, pair.BodyB, message, pair.A);
                 return;
             }
-            Deliver(pair.A, pair.BodyA, message, new Collision2D(pair.B, pair.A, pair.BodyB, pair.BodyA,
-                ended ? Array.Empty<ContactPoint2D>() : pair.ContactsA, pair.RelativeVelocityA));
-            Deliver(pair.B, pair.BodyB, message, new Collision2D(pair.A, pair.B, pair.BodyA, pair.BodyB,
-                ended ? Array.Empty<ContactPoint2D>() : pair.ContactsB, -pair.RelativeVelocityA));
+            Deliver(pair.A, pair.BodyA, message, new Collision2D(pair.B, pair.BodyB));
+            Deliver(pair.B, pair.BodyB, message, new Collision2D(pair.A, pair.BodyA));
         }
 
-        /// <summary>To the collider's object, and to its body's object when that is another (parent) object; active objects only.</summary>
+        // To the collider's object, and to its body's object when that is another (parent) object; active objects only.
         private static void Deliver(Collider2D self, Rigidbody2D body, string message, object argument)
         {
             GameObject target = self.gameObject;
@@ -322,7 +250,7 @@ namespace UnityEngine
 
         // ---- colliders leaving the world (disabled, deactivated, destroyed, body no longer simulated) ----
 
-        /// <summary>Ends the collider's pairs now; their Exit messages are sent at the start of the next step.</summary>
+        // Ends the collider's pairs now; their Exit messages are sent at the start of the next step.
         internal static void ColliderLeft(Collider2D collider) =>
             EndPairs(p => ReferenceEquals(p.A, collider) || ReferenceEquals(p.B, collider));
 
@@ -365,7 +293,7 @@ namespace UnityEngine
             s_pendingExits.Clear();
             foreach (Pair pair in exits)
             {
-                Send(pair, pair.Trigger ? "OnTriggerExit2D" : "OnCollisionExit2D", true);
+                Send(pair, pair.Trigger ? "OnTriggerExit2D" : "OnCollisionExit2D");
             }
         }
     }

@@ -2,6 +2,7 @@
 // Material, Shader, Graphics, Camera): plain, in-process; not Unity's code. Nothing is drawn: renderers, sprites and particles
 // only keep their values so the game and tests can read them back. Textures are real pixel arrays and EncodeToPNG writes a real PNG.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -13,27 +14,17 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1
+        Bilinear = 1
     }
 
     public enum TextureFormat
     {
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
-        BGRA32 = 14,
-        RGBAHalf = 17,
-        RGBAFloat = 20
+        ARGB32 = 5
     }
 
-    /// <summary>A texture: a width x height array of colours, row 0 at the bottom (as Unity's).</summary>
+    // A texture: a width x height array of colours, row 0 at the bottom (as Unity's).
     public class Texture : Object
     {
         internal int _width;
@@ -50,8 +41,6 @@ namespace UnityEngine
         public virtual int height => _height;
 
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
 
         internal void Allocate(int w, int h, TextureFormat storage)
         {
@@ -75,21 +64,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The colour as the texture's format keeps it (8-bit channels rounded, no alpha for RGB24).</summary>
-        internal Color Store(Color c)
-        {
-            switch (_storage)
-            {
-                case TextureFormat.RGBAFloat:
-                    return c;
-                case TextureFormat.RGBAHalf:
-                    return new Color((float)(Half)c.r, (float)(Half)c.g, (float)(Half)c.b, (float)(Half)c.a);
-                case TextureFormat.RGB24:
-                    return new Color(Quantize(c.r), Quantize(c.g), Quantize(c.b), 1f);
-                default:
-                    return new Color(Quantize(c.r), Quantize(c.g), Quantize(c.b), Quantize(c.a));
-            }
-        }
+        // The colour as the texture's format keeps it (8-bit channels rounded, no alpha for RGB24).
+        internal Color Store(Color c) =>
+            new Color(Quantize(c.r), Quantize(c.g), Quantize(c.b), _storage == TextureFormat.RGB24 ? 1f : Quantize(c.a));
 
         internal static byte ToByte(float v) => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
 
@@ -109,7 +86,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private TextureFormat _format;
-        private bool _mipChain;
 
         private Texture2D()
         {
@@ -126,7 +102,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             _format = textureFormat;
-            _mipChain = mipChain;
             Allocate(width, height, textureFormat);
             if (textureFormat == TextureFormat.RGB24)
             {
@@ -136,34 +111,10 @@ namespace UnityEngine
 
         public TextureFormat format => _format;
 
-        public int mipmapCount => _mipChain ? 1 + (int)Math.Floor(Math.Log2(Math.Max(_width, _height))) : 1;
-
-        public bool isReadable => true;
-
-        public Color GetPixel(int x, int y)
-        {
-            if (wrapMode == TextureWrapMode.Repeat)
-            {
-                x = ((x % _width) + _width) % _width;
-                y = ((y % _height) + _height) % _height;
-            }
-            return Texel(x, y);
-        }
+        // The texture repeats (Unity's default wrap mode).
+        public Color GetPixel(int x, int y) => Texel((x % _width + _width) % _width, (y % _height + _height) % _height);
 
         public void SetPixel(int x, int y, Color color) => SetTexel(x, y, color);
-
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            CheckBlock(x, y, blockWidth, blockHeight);
-            var result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-            {
-                Array.Copy(_pixels, (y + j) * _width + x, result, j * blockWidth, blockWidth);
-            }
-            return result;
-        }
 
         public void SetPixels(Color[] colors) => SetPixels(0, 0, _width, _height, colors);
 
@@ -183,11 +134,7 @@ namespace UnityEngine
             }
         }
 
-        public Color32[] GetPixels32() => _pixels.Select(c => (Color32)c).ToArray();
-
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
-
-        /// <summary>Copies the rectangle <paramref name="source"/> of RenderTexture.active (the screen: never drawn, black) to (destX, destY).</summary>
+        // Copies the rectangle source of RenderTexture.active (the screen: never drawn, black) to (destX, destY).
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
             RenderTexture from = RenderTexture.active;
@@ -197,8 +144,7 @@ namespace UnityEngine
             {
                 for (int i = 0; i < (int)source.width; i++)
                 {
-                    int x = sx + i;
-                    int y = sy + j;
+                    int x = sx + i, y = sy + j;
                     if (from == null)
                     {
                         if (x >= 0 && y >= 0 && x < Screen.width && y < Screen.height)
@@ -214,7 +160,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Uploads to the GPU in Unity; the pixels here are already the texture's.</summary>
+        // Uploads to the GPU in Unity; the pixels here are already the texture's.
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {
         }
@@ -230,8 +176,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private bool _created;
-
         private RenderTexture()
         {
         }
@@ -239,35 +183,19 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth)
         {
             Allocate(width, height, TextureFormat.ARGB32);
-            this.depth = depth;
         }
 
-        public int depth { get; set; }
-
-        /// <summary>The render target ReadPixels reads from; null = the screen.</summary>
+        // The render target ReadPixels reads from; null = the screen.
         public static RenderTexture active { get; set; }
 
-        public bool Create()
-        {
-            _created = true;
-            return true;
-        }
-
-        public bool IsCreated() => _created;
-
-        /// <summary>Frees the contents: they are blank again when the texture is next used.</summary>
-        public void Release()
-        {
-            _created = false;
-            Fill(new Color(0f, 0f, 0f, 0f));
-        }
+        public bool Create() => true;
     }
 
     public static class ImageConversion
     {
-        private static uint[] s_crcTable;
+        private static readonly uint[] s_crcTable = MakeCrcTable();
 
-        /// <summary>A real PNG: 8-bit RGB for RGB24 textures, 8-bit RGBA otherwise, top row first.</summary>
+        // A real PNG: 8-bit RGB for RGB24 textures, 8-bit RGBA otherwise, top row first.
         public static byte[] EncodeToPNG(this Texture2D tex)
         {
             if (tex == null)
@@ -276,8 +204,7 @@ namespace UnityEngine
             }
             bool alpha = tex.format != TextureFormat.RGB24;
             int channels = alpha ? 4 : 3;
-            int w = tex.width;
-            int h = tex.height;
+            int w = tex.width, h = tex.height;
             var raw = new byte[h * (1 + w * channels)];
             int o = 0;
             for (int y = h - 1; y >= 0; y--)
@@ -295,28 +222,22 @@ namespace UnityEngine
                     }
                 }
             }
-            byte[] compressed;
-            using (var buffer = new MemoryStream())
+            var buffer = new MemoryStream();
+            using (var zlib = new ZLibStream(buffer, CompressionLevel.Optimal, true))
             {
-                using (var zlib = new ZLibStream(buffer, CompressionLevel.Optimal, true))
-                {
-                    zlib.Write(raw, 0, raw.Length);
-                }
-                compressed = buffer.ToArray();
+                zlib.Write(raw, 0, raw.Length);
             }
-            using (var png = new MemoryStream())
-            {
-                png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-                var header = new byte[13];
-                WriteBigEndian(header, 0, (uint)w);
-                WriteBigEndian(header, 4, (uint)h);
-                header[8] = 8;
-                header[9] = (byte)(alpha ? 6 : 2);
-                WriteChunk(png, "IHDR", header);
-                WriteChunk(png, "IDAT", compressed);
-                WriteChunk(png, "IEND", new byte[0]);
-                return png.ToArray();
-            }
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            var header = new byte[13];
+            WriteBigEndian(header, 0, (uint)w);
+            WriteBigEndian(header, 4, (uint)h);
+            header[8] = 8;
+            header[9] = (byte)(alpha ? 6 : 2);
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", buffer.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
         }
 
         private static void WriteChunk(Stream stream, string type, byte[] data)
@@ -335,22 +256,24 @@ namespace UnityEngine
             stream.Write(tail, 0, 4);
         }
 
-        private static uint Crc32(uint crc, byte[] data, int offset, int count)
+        private static uint[] MakeCrcTable()
         {
-            if (s_crcTable == null)
+            var table = new uint[256];
+            for (uint n = 0; n < 256; n++)
             {
-                var table = new uint[256];
-                for (uint n = 0; n < 256; n++)
+                uint c = n;
+                for (int k = 0; k < 8; k++)
                 {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++)
-                    {
-                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    }
-                    table[n] = c;
+                    c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
                 }
-                s_crcTable = table;
+                table[n] = c;
             }
+            return table;
+        }
+
+        // Also Animator.StringToHash's hash.
+        internal static uint Crc32(uint crc, byte[] data, int offset, int count)
+        {
             for (int i = offset; i < offset + count; i++)
             {
                 crc = s_crcTable[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
@@ -358,19 +281,13 @@ namespace UnityEngine
             return crc;
         }
 
-        private static void WriteBigEndian(byte[] buffer, int offset, uint value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
-        }
+        private static void WriteBigEndian(byte[] buffer, int offset, uint value) => BinaryPrimitives.WriteUInt32BigEndian(buffer.AsSpan(offset), value);
     }
 
     public static class Graphics
     {
-        /// <summary>Copies <paramref name="source"/> into <paramref name="dest"/> (nearest pixel when sizes differ); dest becomes RenderTexture.active.
-        /// A null dest is the screen, which shows nothing here.</summary>
+        // Copies source into dest (nearest pixel when sizes differ); dest becomes RenderTexture.active.
+        // A null dest is the screen, which shows nothing here.
         public static void Blit(Texture source, RenderTexture dest)
         {
             RenderTexture.active = dest;
@@ -379,10 +296,7 @@ namespace UnityEngine
                 return;
             }
             dest.Create();
-            int sw = source.width;
-            int sh = source.height;
-            int dw = dest.width;
-            int dh = dest.height;
+            int sw = source.width, sh = source.height, dw = dest.width, dh = dest.height;
             for (int y = 0; y < dh; y++)
             {
                 int sy = (int)((y + 0.5f) * sh / dh);
@@ -403,7 +317,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>A stable id per property name (the same name always gives the same id).</summary>
+        // A stable id per property name (the same name always gives the same id).
         public static int PropertyToID(string name)
         {
             if (name == null)
@@ -421,7 +335,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The placeholder shader of that name (shaders have no code here).</summary>
+        // The placeholder shader of that name (shaders have no code here).
         public static Shader Find(string name)
         {
             lock (s_shaders)
@@ -438,10 +352,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private static readonly int s_mainTex = Shader.PropertyToID("_MainTex");
-        private static readonly int s_color = Shader.PropertyToID("_Color");
         private Dictionary<int, Texture> _textures = new Dictionary<int, Texture>();
-        private Dictionary<int, Color> _colors = new Dictionary<int, Color>();
 
         private Material()
         {
@@ -449,30 +360,7 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = "";
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            _textures = new Dictionary<int, Texture>(source._textures);
-            _colors = new Dictionary<int, Color>(source._colors);
-        }
-
-        public Shader shader { get; set; }
-
-        public Texture mainTexture
-        {
-            get => GetTexture(s_mainTex);
-            set => SetTexture(s_mainTex, value);
-        }
-
-        public Color color
-        {
-            get => GetColor(s_color);
-            set => SetColor(s_color, value);
         }
 
         public Texture GetTexture(int nameID) => _textures.TryGetValue(nameID, out Texture t) ? t : null;
@@ -482,14 +370,6 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) => _textures[nameID] = value;
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-
-        public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out Color c) ? c : default;
-
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-
-        public void SetColor(int nameID, Color value) => _colors[nameID] = value;
-
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
     }
 
     public sealed class Sprite : Object
@@ -498,73 +378,15 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
-
-        public Rect rect { get; private set; }
-
-        /// <summary>In pixels from the rect's bottom-left corner (as Unity's).</summary>
-        public Vector2 pivot { get; private set; }
-
-        public float pixelsPerUnit { get; private set; }
-
-        public Bounds bounds => new Bounds(
-            new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f),
-            new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
-
-        /// <summary>A sprite over <paramref name="rect"/> of the texture; <paramref name="pivot"/> is normalized (0..1) as in Unity.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite
-            {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit,
-                name = ""
-            };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) => new Sprite { name = "" };
     }
 
-    /// <summary>Draws nothing; keeps its values.</summary>
+    // Renderers draw nothing; they keep their values.
     public class Renderer : Component
     {
-        private Material _sharedMaterial;
-        private bool _ownsMaterial;
-
         public bool enabled { get; set; } = true;
 
         public int sortingOrder { get; set; }
-
-        public string sortingLayerName { get; set; } = "Default";
-
-        public Material sharedMaterial
-        {
-            get => _sharedMaterial;
-            set
-            {
-                _sharedMaterial = value;
-                _ownsMaterial = false;
-            }
-        }
-
-        /// <summary>As in Unity: the first read makes this renderer its own copy of the shared material.</summary>
-        public Material material
-        {
-            get
-            {
-                if (!_ownsMaterial && _sharedMaterial != null)
-                {
-                    _sharedMaterial = new Material(_sharedMaterial) { name = _sharedMaterial.name + " (Instance)" };
-                    _ownsMaterial = true;
-                }
-                return _sharedMaterial;
-            }
-            set => sharedMaterial = value;
-        }
-
-        internal override void OnCloned(Component source)
-        {
-            base.OnCloned(source);
-            _ownsMaterial = false;
-        }
     }
 
     public class SpriteRenderer : Renderer
@@ -574,15 +396,11 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
 
         public bool flipX { get; set; }
-
-        public bool flipY { get; set; }
     }
 
     public class SpriteMask : Renderer
     {
         public Sprite sprite { get; set; }
-
-        public float alphaCutoff { get; set; } = 0.2f;
     }
 
     public class TextMesh : Component
@@ -590,27 +408,13 @@ namespace UnityEngine
         public string text { get; set; } = "";
 
         public Color color { get; set; } = Color.white;
-
-        public int fontSize { get; set; }
-
-        public Font font { get; set; }
     }
 
     public class Camera : Behaviour
     {
-        private float? _aspect;
-
         public bool orthographic { get; set; }
 
         public float orthographicSize { get; set; } = 5f;
-
-        public float fieldOfView { get; set; } = 60f;
-
-        public float nearClipPlane { get; set; } = 0.3f;
-
-        public float farClipPlane { get; set; } = 1000f;
-
-        public float depth { get; set; }
 
         public int cullingMask { get; set; } = -1;
 
@@ -622,27 +426,11 @@ namespace UnityEngine
 
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
-        /// <summary>Width / height of the target (texture or screen) unless set.</summary>
-        public float aspect
-        {
-            get => _aspect ?? (pixelHeight == 0 ? 1f : pixelWidth / (float)pixelHeight);
-            set => _aspect = value;
-        }
+        // Width / height of the target (texture or screen).
+        public float aspect => pixelHeight == 0 ? 1f : pixelWidth / (float)pixelHeight;
 
-        public void ResetAspect() => _aspect = null;
-
-        /// <summary>The enabled camera tagged MainCamera, else the first enabled camera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera[] cameras = EngineRuntime.AllLive<Camera>().Where(c => c.enabled).ToArray();
-                return cameras.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cameras.FirstOrDefault();
-            }
-        }
-
-        /// <summary>Renders one frame: nothing is drawn, so the image is the background colour; then the OnRenderImage(source, destination)
-        /// methods of the enabled scripts on this camera run in order, the last one writing to targetTexture (null = the screen).</summary>
+        // Renders one frame: nothing is drawn, so the image is the background colour; then the OnRenderImage(source, destination)
+        // methods of the enabled scripts on this camera run in order, the last one writing to targetTexture (null = the screen).
         public void Render()
         {
             var image = new RenderTexture(Math.Max(1, pixelWidth), Math.Max(1, pixelHeight), 24);
@@ -682,31 +470,8 @@ namespace UnityEngine
         }
     }
 
-    public enum ParticleSystemCurveMode
-    {
-        Constant = 0,
-        Curve = 1,
-        TwoCurves = 2,
-        TwoConstants = 3
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3,
-        RandomColor = 4
-    }
-
-    public enum ParticleSystemStopBehavior
-    {
-        StopEmittingAndClear = 0,
-        StopEmitting = 1
-    }
-
-    /// <summary>Simulates no particles: keeps its modules' values and its play state (a non-looping system stops playing after
-    /// duration + the longest start lifetime, measured with Time.time).</summary>
+    // Simulates no particles: playing, stopping and clearing change nothing that can be read back. The modules keep
+    // their values in the system, as Unity's do.
     public class ParticleSystem : Component
     {
         private float _duration = 5f;
@@ -715,23 +480,11 @@ namespace UnityEngine
         private MinMaxCurve _startLifetime = 5f;
         private MinMaxCurve _startSpeed = 5f;
         private MinMaxCurve _startSize = 1f;
-        private MinMaxGradient _startColor = Color.white;
-        private MinMaxCurve _gravityModifier = 0f;
-        private float _simulationSpeed = 1f;
-        private int _maxParticles = 1000;
-        private bool _emissionEnabled = true;
         private MinMaxCurve _rateOverTime = 10f;
         private List<Burst> _bursts = new List<Burst>();
-        private bool _shapeEnabled = true;
         private Vector3 _shapeScale = new Vector3(1f, 1f, 1f);
-        private Vector3 _shapePosition;
-        private float _shapeRadius = 1f;
         private bool _colorOverLifetimeEnabled;
         private MinMaxGradient _colorOverLifetime = new Gradient();
-        private bool _playing;
-        private bool _paused;
-        private float _playStart;
-        private float _pausedAt;
 
         public MainModule main => new MainModule(this);
 
@@ -741,344 +494,74 @@ namespace UnityEngine
 
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
-        public bool isPlaying => _playing && !_paused && !Finished;
-
-        public bool isPaused => _paused;
-
-        public bool isEmitting => isPlaying && _emissionEnabled;
-
-        public bool isStopped => !isPlaying && !_paused;
-
-        /// <summary>Seconds of playback (within the current loop for a looping system).</summary>
-        public float time
+        public void Play(bool withChildren = true)
         {
-            get
-            {
-                if (!_playing && !_paused)
-                {
-                    return 0f;
-                }
-                float elapsed = (_paused ? _pausedAt : Time.time) - _playStart;
-                return _loop ? (_duration > 0f ? elapsed % _duration : 0f) : Math.Min(elapsed, _duration);
-            }
         }
 
-        private bool Finished => !_loop && Time.time - _playStart >= _duration + MaxOf(_startLifetime);
-
-        public void Play(bool withChildren = true) => ForEach(withChildren, p => p.PlaySelf());
-
-        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) =>
-            ForEach(withChildren, p =>
-            {
-                p._playing = false;
-                p._paused = false;
-            });
-
-        public void Pause(bool withChildren = true) => ForEach(withChildren, p =>
+        public void Stop(bool withChildren = true)
         {
-            if (p.isPlaying)
-            {
-                p._paused = true;
-                p._pausedAt = Time.time;
-            }
-        });
+        }
 
-        /// <summary>Removes all particles: there are none to see here, so the play state is unchanged.</summary>
         public void Clear(bool withChildren = true)
         {
         }
 
-        public bool IsAlive(bool withChildren = true) =>
-            withChildren ? GetComponentsInChildren<ParticleSystem>().Any(p => p.isPlaying) : isPlaying;
-
-        private void PlaySelf()
-        {
-            if (_paused)
-            {
-                _playStart += Time.time - _pausedAt;
-                _paused = false;
-                return;
-            }
-            if (!isPlaying)
-            {
-                _playing = true;
-                _playStart = Time.time;
-            }
-        }
-
-        private void ForEach(bool withChildren, Action<ParticleSystem> action)
-        {
-            if (!withChildren)
-            {
-                action(this);
-                return;
-            }
-            foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>(true))
-            {
-                action(system);
-            }
-        }
-
-        private static float MaxOf(MinMaxCurve curve)
-        {
-            switch (curve.mode)
-            {
-                case ParticleSystemCurveMode.TwoConstants:
-                    return Math.Max(curve.constantMin, curve.constantMax);
-                case ParticleSystemCurveMode.Curve:
-                case ParticleSystemCurveMode.TwoCurves:
-                    return curve.curveMultiplier * Math.Max(MaxKey(curve.curveMin), MaxKey(curve.curveMax));
-                default:
-                    return curve.constant;
-            }
-        }
-
-        private static float MaxKey(AnimationCurve curve) => curve == null || curve.keys.Length == 0 ? 0f : curve.keys.Max(k => k.value);
-
+        // Bursts and gradients are values in Unity: a copy keeps its own.
         internal override void OnCloned(Component source)
         {
             base.OnCloned(source);
-            _bursts = _bursts.Select(b => new Burst(b.time, CopyCurve(b.count)) { cycleCount = b.cycleCount, repeatInterval = b.repeatInterval, probability = b.probability }).ToList();
-            _startLifetime = CopyCurve(_startLifetime);
-            _startSpeed = CopyCurve(_startSpeed);
-            _startSize = CopyCurve(_startSize);
-            _gravityModifier = CopyCurve(_gravityModifier);
-            _rateOverTime = CopyCurve(_rateOverTime);
-            _startColor = CopyGradient(_startColor);
+            _bursts = new List<Burst>(_bursts);
             _colorOverLifetime = CopyGradient(_colorOverLifetime);
         }
 
-        private static AnimationCurve CopyCurve(AnimationCurve curve) => curve == null ? null : new AnimationCurve(curve.keys);
-
-        private static Gradient CopyGradient(Gradient gradient)
-        {
-            if (gradient == null)
-            {
-                return null;
-            }
-            var copy = new Gradient { mode = gradient.mode };
-            copy.SetKeys(gradient.colorKeys, gradient.alphaKeys);
-            return copy;
-        }
-
-        private static MinMaxCurve CopyCurve(MinMaxCurve c)
-        {
-            c.curveMin = CopyCurve(c.curveMin);
-            c.curveMax = CopyCurve(c.curveMax);
-            return c;
-        }
-
-        /// <summary>Gradients are values in Unity: a module keeps its own copy.</summary>
         private static MinMaxGradient CopyGradient(MinMaxGradient g)
         {
-            g.gradientMin = CopyGradient(g.gradientMin);
-            g.gradientMax = CopyGradient(g.gradientMax);
-            return g;
+            if (g.gradient == null)
+            {
+                return g;
+            }
+            var copy = new Gradient { mode = g.gradient.mode };
+            copy.SetKeys(g.gradient.colorKeys, g.gradient.alphaKeys);
+            return copy;
         }
 
         public struct MinMaxCurve
         {
-            private float _constantMin;
-            private float _constantMax;
-            private AnimationCurve _curveMin;
-            private AnimationCurve _curveMax;
-
             public MinMaxCurve(float constant)
             {
-                mode = ParticleSystemCurveMode.Constant;
-                curveMultiplier = 0f;
-                _constantMin = 0f;
-                _constantMax = constant;
-                _curveMin = null;
-                _curveMax = null;
+                this.constant = constant;
             }
 
-            public MinMaxCurve(float min, float max) : this(max)
-            {
-                mode = ParticleSystemCurveMode.TwoConstants;
-                _constantMin = min;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve) : this(0f)
-            {
-                mode = ParticleSystemCurveMode.Curve;
-                curveMultiplier = multiplier;
-                _curveMax = curve;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this(multiplier, max)
-            {
-                mode = ParticleSystemCurveMode.TwoCurves;
-                _curveMin = min;
-            }
-
-            public ParticleSystemCurveMode mode { get; set; }
-
-            public float curveMultiplier { get; set; }
-
-            public float constant
-            {
-                get => _constantMax;
-                set => _constantMax = value;
-            }
-
-            public float constantMin
-            {
-                get => _constantMin;
-                set => _constantMin = value;
-            }
-
-            public float constantMax
-            {
-                get => _constantMax;
-                set => _constantMax = value;
-            }
-
-            public AnimationCurve curve
-            {
-                get => _curveMax;
-                set => _curveMax = value;
-            }
-
-            public AnimationCurve curveMin
-            {
-                get => _curveMin;
-                set => _curveMin = value;
-            }
-
-            public AnimationCurve curveMax
-            {
-                get => _curveMax;
-                set => _curveMax = value;
-            }
-
-            public float Evaluate(float time, float lerpFactor = 1f)
-            {
-                switch (mode)
-                {
-                    case ParticleSystemCurveMode.TwoConstants:
-                        return _constantMin + (_constantMax - _constantMin) * lerpFactor;
-                    case ParticleSystemCurveMode.Curve:
-                        return curveMultiplier * (_curveMax?.Evaluate(time) ?? 0f);
-                    case ParticleSystemCurveMode.TwoCurves:
-                        float min = _curveMin?.Evaluate(time) ?? 0f;
-                        float max = _curveMax?.Evaluate(time) ?? 0f;
-                        return curveMultiplier * (min + (max - min) * lerpFactor);
-                    default:
-                        return _constantMax;
-                }
-            }
+            public float constant { get; set; }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         public struct MinMaxGradient
         {
-            private Color _colorMin;
-            private Color _colorMax;
-            private Gradient _gradientMin;
-            private Gradient _gradientMax;
-
-            public MinMaxGradient(Color color) : this()
+            public MinMaxGradient(Gradient gradient)
             {
-                mode = ParticleSystemGradientMode.Color;
-                _colorMax = color;
+                this.gradient = gradient;
             }
 
-            public MinMaxGradient(Gradient gradient) : this()
-            {
-                mode = ParticleSystemGradientMode.Gradient;
-                _gradientMax = gradient;
-            }
-
-            public MinMaxGradient(Color min, Color max) : this()
-            {
-                mode = ParticleSystemGradientMode.TwoColors;
-                _colorMin = min;
-                _colorMax = max;
-            }
-
-            public MinMaxGradient(Gradient min, Gradient max) : this()
-            {
-                mode = ParticleSystemGradientMode.TwoGradients;
-                _gradientMin = min;
-                _gradientMax = max;
-            }
-
-            public ParticleSystemGradientMode mode { get; set; }
-
-            public Color color
-            {
-                get => _colorMax;
-                set => _colorMax = value;
-            }
-
-            public Color colorMin
-            {
-                get => _colorMin;
-                set => _colorMin = value;
-            }
-
-            public Color colorMax
-            {
-                get => _colorMax;
-                set => _colorMax = value;
-            }
-
-            public Gradient gradient
-            {
-                get => _gradientMax;
-                set => _gradientMax = value;
-            }
-
-            public Gradient gradientMin
-            {
-                get => _gradientMin;
-                set => _gradientMin = value;
-            }
-
-            public Gradient gradientMax
-            {
-                get => _gradientMax;
-                set => _gradientMax = value;
-            }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+            public Gradient gradient { get; }
 
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
 
         public struct Burst
         {
-            public Burst(float time, short count) : this(time, new MinMaxCurve(count))
-            {
-            }
-
-            public Burst(float time, short minCount, short maxCount) : this(time, new MinMaxCurve(minCount, maxCount))
-            {
-            }
-
-            public Burst(float time, MinMaxCurve count)
+            public Burst(float time, short count)
             {
                 this.time = time;
                 this.count = count;
-                cycleCount = 1;
-                repeatInterval = 0.01f;
-                probability = 1f;
             }
 
             public float time { get; set; }
 
             public MinMaxCurve count { get; set; }
-
-            public int cycleCount { get; set; }
-
-            public float repeatInterval { get; set; }
-
-            public float probability { get; set; }
         }
 
-        /// <summary>Module structs read and write the owning system, as Unity's do.</summary>
         public struct MainModule
         {
             private readonly ParticleSystem _system;
@@ -1096,14 +579,6 @@ namespace UnityEngine
             public MinMaxCurve startSpeed { get => _system._startSpeed; set => _system._startSpeed = value; }
 
             public MinMaxCurve startSize { get => _system._startSize; set => _system._startSize = value; }
-
-            public MinMaxGradient startColor { get => CopyGradient(_system._startColor); set => _system._startColor = CopyGradient(value); }
-
-            public MinMaxCurve gravityModifier { get => _system._gravityModifier; set => _system._gravityModifier = value; }
-
-            public float simulationSpeed { get => _system._simulationSpeed; set => _system._simulationSpeed = value; }
-
-            public int maxParticles { get => _system._maxParticles; set => _system._maxParticles = value; }
         }
 
         public struct EmissionModule
@@ -1112,37 +587,11 @@ namespace UnityEngine
 
             internal EmissionModule(ParticleSystem system) => _system = system;
 
-            public bool enabled { get => _system._emissionEnabled; set => _system._emissionEnabled = value; }
-
             public MinMaxCurve rateOverTime { get => _system._rateOverTime; set => _system._rateOverTime = value; }
-
-            public int burstCount
-            {
-                get => _system._bursts.Count;
-                set
-                {
-                    List<Burst> bursts = _system._bursts;
-                    if (value < bursts.Count)
-                    {
-                        bursts.RemoveRange(value, bursts.Count - value);
-                    }
-                    while (bursts.Count < value)
-                    {
-                        bursts.Add(new Burst(0f, 30));
-                    }
-                }
-            }
 
             public Burst GetBurst(int index) => _system._bursts[index];
 
             public void SetBurst(int index, Burst burst) => _system._bursts[index] = burst;
-
-            public int GetBursts(Burst[] bursts)
-            {
-                int n = Math.Min(bursts.Length, _system._bursts.Count);
-                _system._bursts.CopyTo(0, bursts, 0, n);
-                return n;
-            }
 
             public void SetBursts(Burst[] bursts) => SetBursts(bursts, bursts.Length);
 
@@ -1155,13 +604,7 @@ namespace UnityEngine
 
             internal ShapeModule(ParticleSystem system) => _system = system;
 
-            public bool enabled { get => _system._shapeEnabled; set => _system._shapeEnabled = value; }
-
             public Vector3 scale { get => _system._shapeScale; set => _system._shapeScale = value; }
-
-            public Vector3 position { get => _system._shapePosition; set => _system._shapePosition = value; }
-
-            public float radius { get => _system._shapeRadius; set => _system._shapeRadius = value; }
         }
 
         public struct ColorOverLifetimeModule

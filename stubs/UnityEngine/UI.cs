@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's UI (RectTransform, Canvas, Font, UnityEngine.UI's Graphic/Image/Text/InputField, EventSystems.UIBehaviour):
+// Stand-in for UnityEngine's UI (RectTransform, Canvas, UnityEngine.UI's Graphic/Image/Text/InputField, EventSystems.UIBehaviour):
 // plain, in-process; not Unity's code. Nothing is drawn or laid out by a canvas: the components keep their values, and the
 // RectTransform works out its rect and anchored position from its anchors, size and parent with simple geometry.
 using System;
@@ -7,52 +7,15 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    /// <summary>A font placeholder: only its name.</summary>
-    public class Font : Object
-    {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-
-        public Camera worldCamera { get; set; }
-
-        public int sortingOrder { get; set; }
-
-        public string sortingLayerName { get; set; } = "Default";
-
-        public float scaleFactor { get; set; } = 1f;
-
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
     }
 
-    /// <summary>A Transform with a rectangle. rect size = parent rect size * (anchorMax - anchorMin) + sizeDelta; a root canvas is the
-    /// size of the screen. localPosition = the anchors' reference point in the parent rect (lerped by pivot) + anchoredPosition.</summary>
+    // A Transform with a rectangle. rect size = parent rect size * (anchorMax - anchorMin) + sizeDelta; a root canvas is the
+    // size of the screen. localPosition = the anchors' reference point in the parent rect (lerped by pivot) + anchoredPosition.
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
-
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
         private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
@@ -97,7 +60,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Lower-left corner relative to the anchors.</summary>
+        // Lower-left corner relative to the anchors.
         public Vector2 offsetMin
         {
             get
@@ -115,25 +78,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Upper-right corner relative to the anchors.</summary>
-        public Vector2 offsetMax
-        {
-            get
-            {
-                Vector2 p = anchoredPosition;
-                return new Vector2(p.x + _sizeDelta.x * (1f - _pivot.x), p.y + _sizeDelta.y * (1f - _pivot.y));
-            }
-            set
-            {
-                Vector2 old = offsetMax;
-                Vector2 d = new Vector2(value.x - old.x, value.y - old.y);
-                Vector2 p = anchoredPosition;
-                _sizeDelta = new Vector2(_sizeDelta.x + d.x, _sizeDelta.y + d.y);
-                anchoredPosition = new Vector2(p.x + d.x * _pivot.x, p.y + d.y * _pivot.y);
-            }
-        }
-
-        /// <summary>The rectangle in local space, around the pivot.</summary>
+        // The rectangle in local space, around the pivot.
         public Rect rect
         {
             get
@@ -153,20 +98,7 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect parentRect = ParentRect();
-            if (axis == Axis.Horizontal)
-            {
-                _sizeDelta = new Vector2(size - parentRect.width * (_anchorMax.x - _anchorMin.x), _sizeDelta.y);
-            }
-            else
-            {
-                _sizeDelta = new Vector2(_sizeDelta.x, size - parentRect.height * (_anchorMax.y - _anchorMin.y));
-            }
-        }
-
-        /// <summary>The screen's size changes (the root canvases' size): every RectTransform keeps its anchored position, as in Unity.</summary>
+        // The screen's size changes (the root canvases' size): every RectTransform keeps its anchored position, as in Unity.
         internal static void KeepAnchoredPositions(Action resize)
         {
             var kept = EngineRuntime.LiveObjects().Select(g => g.transform).OfType<RectTransform>().Select(t => (t, t.anchoredPosition)).ToList();
@@ -205,68 +137,26 @@ namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
 
-    /// <summary>Draws nothing; keeps its colour. The Set*Dirty calls (a redraw request in Unity) only count.</summary>
+    // Draws nothing; keeps its colour. SetAllDirty (a redraw request in Unity) does nothing.
     [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
-        private Color _color = Color.white;
-
-        public virtual Color color
-        {
-            get => _color;
-            set => _color = value;
-        }
-
-        public bool raycastTarget { get; set; } = true;
+        public virtual Color color { get; set; } = Color.white;
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        public Canvas canvas => GetComponentInParent<Canvas>();
-
-        internal int DirtyCount { get; private set; }
-
         public virtual void SetAllDirty()
         {
-            SetLayoutDirty();
-            SetVerticesDirty();
-            SetMaterialDirty();
         }
-
-        public virtual void SetLayoutDirty() => DirtyCount++;
-
-        public virtual void SetVerticesDirty() => DirtyCount++;
-
-        public virtual void SetMaterialDirty() => DirtyCount++;
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
-        private float _fillAmount = 1f;
-
         public Sprite sprite { get; set; }
-
-        public Type type { get; set; } = Type.Simple;
-
-        public bool preserveAspect { get; set; }
-
-        public float fillAmount
-        {
-            get => _fillAmount;
-            set => _fillAmount = Math.Clamp(value, 0f, 1f);
-        }
     }
 
     public class Text : MaskableGraphic
@@ -279,19 +169,12 @@ namespace UnityEngine.UI
             set => _text = value ?? "";
         }
 
-        public Font font { get; set; }
-
         public int fontSize { get; set; } = 14;
 
         public float lineSpacing { get; set; } = 1f;
 
-        /// <summary>An estimate (no font metrics here): half the font size per character of the longest line.</summary>
-        public virtual float preferredWidth => _text.Length == 0 ? 0f : Lines().Max(l => l.Length) * 0.5f * fontSize;
-
-        /// <summary>An estimate: one font size times line spacing per line.</summary>
-        public virtual float preferredHeight => _text.Length == 0 ? 0f : Lines().Length * fontSize * lineSpacing;
-
-        private string[] Lines() => _text.Replace("\r\n", "\n").Split('\n');
+        // An estimate (no font metrics here): half the font size per character of the longest line.
+        public virtual float preferredWidth => _text.Length == 0 ? 0f : _text.Replace("\r\n", "\n").Split('\n').Max(l => l.Length) * 0.5f * fontSize;
     }
 
     public class Selectable : UIBehaviour
@@ -299,16 +182,11 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    /// <summary>No keyboard reaches it by itself: set text, then DeactivateInputField (focus lost or submit) ends the edit.</summary>
+    // No keyboard reaches it: DeactivateInputField (focus lost or submit) ends the edit.
     public class InputField : Selectable
     {
         [Serializable]
         public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
         {
         }
 
@@ -317,28 +195,13 @@ namespace UnityEngine.UI
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-        /// <summary>The Text that shows the typed text (kept in step with <see cref="text"/>).</summary>
-        public Text textComponent { get; set; }
-
-        public int characterLimit { get; set; }
-
         public bool isFocused { get; private set; }
-
-        public string text
-        {
-            get => _text;
-            set => SetText(value, true);
-        }
 
         public int caretPosition
         {
             get => _caretPosition;
             set => _caretPosition = Math.Clamp(value, 0, _text.Length);
         }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         public void ActivateInputField()
         {
@@ -350,7 +213,7 @@ namespace UnityEngine.UI
             _caretPosition = _text.Length;
         }
 
-        /// <summary>Ends editing: loses focus and sends onEndEdit with the text.</summary>
+        // Ends editing: loses focus and sends onEndEdit with the text.
         public void DeactivateInputField()
         {
             if (!isFocused)
@@ -361,41 +224,17 @@ namespace UnityEngine.UI
             onEndEdit?.Invoke(_text);
         }
 
-        private void SetText(string value, bool notify)
-        {
-            value ??= "";
-            if (characterLimit > 0 && value.Length > characterLimit)
-            {
-                value = value.Substring(0, characterLimit);
-            }
-            if (value == _text)
-            {
-                return;
-            }
-            _text = value;
-            _caretPosition = Math.Min(_caretPosition, _text.Length);
-            if (textComponent != null)
-            {
-                textComponent.text = value;
-            }
-            if (notify)
-            {
-                onValueChanged?.Invoke(value);
-            }
-        }
-
         internal override void OnBecameInactiveOrDisabled()
         {
             base.OnBecameInactiveOrDisabled();
             DeactivateInputField();
         }
 
-        /// <summary>Listeners added at run time are not copied (as in Unity).</summary>
+        // Listeners added at run time are not copied (as in Unity).
         internal override void OnCloned(Component source)
         {
             base.OnCloned(source);
             onEndEdit = new SubmitEvent();
-            onValueChanged = new OnChangeEvent();
             isFocused = false;
         }
     }

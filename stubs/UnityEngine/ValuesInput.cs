@@ -1,14 +1,13 @@
 // Stand-in for UnityEngine's legacy keyboard input (Input, KeyCode): the host presses and releases keys with
 // Input.SetKey; plain C#, in-process; not Unity's code.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     // Keyboard state seen by the game. A change made with SetKey shows in the first frame (Time.frameCount) in
-    // which the game asks Input anything after the change: GetKeyDown/GetKeyUp are true during that frame only,
-    // as Unity gathers the input events once at the start of a frame. So the host may press a key between frames
-    // or inside a frame; a key pressed and released before the game looks still gives one GetKeyDown.
+    // which the game asks Input anything after the change: GetKeyDown is true during that frame only, as Unity
+    // gathers the input events once at the start of a frame. A key pressed and released before the game looks
+    // still gives one GetKeyDown, and counts as held during that frame.
     public static class Input
     {
         private sealed class KeyState
@@ -16,15 +15,13 @@ namespace UnityEngine
             public bool Pressed;
             public bool Visible;
             public bool PendingDown;
-            public bool PendingUp;
             public int DownFrame = -1;
-            public int UpFrame = -1;
         }
 
         private static readonly Dictionary<KeyCode, KeyState> s_keys = new Dictionary<KeyCode, KeyState>();
         private static int s_latchedFrame = -1;
 
-        /// <summary>Host API: presses (true) or releases (false) a key.</summary>
+        // Host API: presses (true) or releases (false) a key.
         public static void SetKey(KeyCode key, bool pressed)
         {
             if (!s_keys.TryGetValue(key, out KeyState state))
@@ -32,22 +29,14 @@ namespace UnityEngine
                 state = new KeyState();
                 s_keys[key] = state;
             }
-            if (state.Pressed == pressed)
+            if (state.Pressed != pressed)
             {
-                return;
-            }
-            state.Pressed = pressed;
-            if (pressed)
-            {
-                state.PendingDown = true;
-            }
-            else
-            {
-                state.PendingUp = true;
+                state.Pressed = pressed;
+                state.PendingDown |= pressed;
             }
         }
 
-        /// <summary>Host API: releases every key and forgets past presses.</summary>
+        // Host API: releases every key and forgets past presses.
         public static void Reset()
         {
             s_keys.Clear();
@@ -69,70 +58,20 @@ namespace UnityEngine
                     state.DownFrame = frame;
                     state.PendingDown = false;
                 }
-                if (state.PendingUp)
-                {
-                    state.UpFrame = frame;
-                    state.PendingUp = false;
-                }
                 state.Visible = state.Pressed;
             }
-        }
-
-        // Held as seen this frame (a change made later in the frame shows from the next frame on); a key pressed
-        // and released before the game looked counts as held during its GetKeyDown frame.
-        private static bool IsHeld(KeyState state)
-        {
-            return state.Visible || state.DownFrame == s_latchedFrame;
         }
 
         public static bool GetKey(KeyCode key)
         {
             Latch();
-            return s_keys.TryGetValue(key, out KeyState state) && IsHeld(state);
+            return s_keys.TryGetValue(key, out KeyState state) && (state.Visible || state.DownFrame == s_latchedFrame);
         }
 
         public static bool GetKeyDown(KeyCode key)
         {
             Latch();
             return s_keys.TryGetValue(key, out KeyState state) && state.DownFrame == s_latchedFrame;
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            Latch();
-            return s_keys.TryGetValue(key, out KeyState state) && state.UpFrame == s_latchedFrame;
-        }
-
-        public static bool anyKey
-        {
-            get
-            {
-                Latch();
-                foreach (KeyState state in s_keys.Values)
-                {
-                    if (IsHeld(state))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                Latch();
-                foreach (KeyState state in s_keys.Values)
-                {
-                    if (state.DownFrame == s_latchedFrame)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
         }
     }
 

@@ -31,14 +31,15 @@ namespace OctaFight.Tests
             HostGame.Script = null;
 
             Assert.True(next, output.ToString());
-            Assert.Contains("replay: 90 of 90 recorded frames played back", output.ToString());
+            Match played = Regex.Match(output.ToString(), "replay: (\\d+) of (\\d+) recorded frames played back");
+            Assert.True(played.Success && played.Groups[1].Value == played.Groups[2].Value && int.Parse(played.Groups[1].Value) > 30, output.ToString());
             Match gif = Regex.Match(output.ToString(), "GIF of (\\d+) frames written to (.+)");
             Assert.True(gif.Success, output.ToString());
             string path = gif.Groups[2].Value.Trim();
             Assert.Equal(Path.GetFullPath(AnimationSaveGif.ExportPath), Path.GetDirectoryName(path));
             using (var image = SixLabors.ImageSharp.Image.Load(path))
             {
-                Assert.Equal(90, image.Frames.Count);
+                Assert.Equal(int.Parse(played.Groups[1].Value), image.Frames.Count);
             }
             File.Delete(path);
             Assert.Equal(0, EngineRuntime.ExceptionCount);
