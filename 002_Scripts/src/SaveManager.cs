@@ -57,8 +57,7 @@ public static class SaveManager
     /// </summary>
     public static void ResetAll()
     {
-        PlayerPrefs.DeleteAll();
-        SettingsManager.Save();
+        SettingsManager.KeepAcross(PlayerPrefs.DeleteAll);
         StatsInfo.Reset();
         ProfileManager.Instance = ProfileManager.Load();
         StatsManager.Load();

@@ -33,6 +33,13 @@ public class ScoreTextManager : ScoreManagerBase
         Instance = this;
     }
 
+    private void OnDestroy()
+    {
+        PartyManager.PartyStarts -= OnPartyStart;
+        PartyManager.RoundStarts -= OnRoundStarts;
+        GameModeBase.LeaderBoardChanged -= OnLeaderBoardChanged;
+    }
+
     private void OnRoundStarts()
     {
         var gamePlayers = GameMode.GamePlayers.ToArray();

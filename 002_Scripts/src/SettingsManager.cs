@@ -1,8 +1,9 @@
+using System;
 using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The player's settings, kept in PlayerPrefs across restarts.
+/// The player's settings, read from and written to PlayerPrefs (kept across restarts).
 /// </summary>
 public static class SettingsManager
 {
@@ -15,28 +16,13 @@ public static class SettingsManager
     private const string VibrationsEnabledKey = "VibrationsEnabled";
     private const string NoVibrationWhenLessThan4PlayersOnlyKey = "NoVibrationWhenLessThan4PlayersOnly";
 
-    private static string s_language;
-    private static int s_musicsVolume;
-    private static int s_soundEffectsVolume;
-    private static bool s_vibrationsEnabled;
-    private static bool s_noVibrationWhenLessThan4PlayersOnly;
-
-    static SettingsManager()
-    {
-        s_language = PlayerPrefs.GetString(LanguageKey, SystemLanguage());
-        s_musicsVolume = Mathf.Clamp(PlayerPrefs.GetInt(MusicsVolumeKey, MaxVolume), 0, MaxVolume);
-        s_soundEffectsVolume = Mathf.Clamp(PlayerPrefs.GetInt(SoundEffectsVolumeKey, MaxVolume), 0, MaxVolume);
-        s_vibrationsEnabled = PlayerPrefs.GetInt(VibrationsEnabledKey, 1) != 0;
-        s_noVibrationWhenLessThan4PlayersOnly = PlayerPrefs.GetInt(NoVibrationWhenLessThan4PlayersOnlyKey, 0) != 0;
-    }
-
     public static string Language
     {
-        get => s_language;
+        get => PlayerPrefs.GetString(LanguageKey, SystemLanguage());
         set
         {
-            s_language = string.IsNullOrEmpty(value) ? DefaultLanguage : value;
-            Save();
+            PlayerPrefs.SetString(LanguageKey, string.IsNullOrEmpty(value) ? DefaultLanguage : value);
+            PlayerPrefs.Save();
         }
     }
 
@@ -45,12 +31,8 @@ public static class SettingsManager
     /// </summary>
     public static int MusicsVolume
     {
-        get => s_musicsVolume;
-        set
-        {
-            s_musicsVolume = Mathf.Clamp(value, 0, MaxVolume);
-            Save();
-        }
+        get => Mathf.Clamp(PlayerPrefs.GetInt(MusicsVolumeKey, MaxVolume), 0, MaxVolume);
+        set => SaveInt(MusicsVolumeKey, Mathf.Clamp(value, 0, MaxVolume));
     }
 
     /// <summary>
@@ -58,32 +40,20 @@ public static class SettingsManager
     /// </summary>
     public static int SoundEffectsVolume
     {
-        get => s_soundEffectsVolume;
-        set
-        {
-            s_soundEffectsVolume = Mathf.Clamp(value, 0, MaxVolume);
-            Save();
-        }
+        get => Mathf.Clamp(PlayerPrefs.GetInt(SoundEffectsVolumeKey, MaxVolume), 0, MaxVolume);
+        set => SaveInt(SoundEffectsVolumeKey, Mathf.Clamp(value, 0, MaxVolume));
     }
 
     public static bool VibrationsEnabled
     {
-        get => s_vibrationsEnabled;
-        set
-        {
-            s_vibrationsEnabled = value;
-            Save();
-        }
+        get => PlayerPrefs.GetInt(VibrationsEnabledKey, 1) != 0;
+        set => SaveInt(VibrationsEnabledKey, value ? 1 : 0);
     }
 
     public static bool NoVibrationWhenLessThan4PlayersOnly
     {
-        get => s_noVibrationWhenLessThan4PlayersOnly;
-        set
-        {
-            s_noVibrationWhenLessThan4PlayersOnly = value;
-            Save();
-        }
+        get => PlayerPrefs.GetInt(NoVibrationWhenLessThan4PlayersOnlyKey, 0) != 0;
+        set => SaveInt(NoVibrationWhenLessThan4PlayersOnlyKey, value ? 1 : 0);
     }
 
     /// <summary>
@@ -92,15 +62,20 @@ public static class SettingsManager
     public static bool VibrationsLockedOff { get; set; }
 
     /// <summary>
-    /// Writes every setting to PlayerPrefs (also after the save was wiped: settings are not part of it).
+    /// Runs <paramref name="wipe"/> (a reset of the save) and writes the settings back: they are not part of the save.
     /// </summary>
-    internal static void Save()
+    internal static void KeepAcross(Action wipe)
     {
-        PlayerPrefs.SetString(LanguageKey, s_language);
-        PlayerPrefs.SetInt(MusicsVolumeKey, s_musicsVolume);
-        PlayerPrefs.SetInt(SoundEffectsVolumeKey, s_soundEffectsVolume);
-        PlayerPrefs.SetInt(VibrationsEnabledKey, s_vibrationsEnabled ? 1 : 0);
-        PlayerPrefs.SetInt(NoVibrationWhenLessThan4PlayersOnlyKey, s_noVibrationWhenLessThan4PlayersOnly ? 1 : 0);
+        var (language, musics, effects, vibrations, noVibration) =
+            (Language, MusicsVolume, SoundEffectsVolume, VibrationsEnabled, NoVibrationWhenLessThan4PlayersOnly);
+        wipe();
+        (Language, MusicsVolume, SoundEffectsVolume, VibrationsEnabled, NoVibrationWhenLessThan4PlayersOnly) =
+            (language, musics, effects, vibrations, noVibration);
+    }
+
+    private static void SaveInt(string key, int value)
+    {
+        PlayerPrefs.SetInt(key, value);
         PlayerPrefs.Save();
     }
 

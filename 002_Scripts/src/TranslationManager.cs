@@ -31,18 +31,6 @@ public class TranslationManager : ScriptableObject
     private Dictionary<string, string[]> _rows;
     private string _language;
 
-    /// <summary>
-    /// The language the texts are shown in.
-    /// </summary>
-    public string CurrentLanguage
-    {
-        get
-        {
-            EnsureLoaded();
-            return _language;
-        }
-    }
-
     public List<string> AvailableLanguages()
     {
         EnsureLoaded();
