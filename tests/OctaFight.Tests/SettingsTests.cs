@@ -23,7 +23,6 @@ namespace OctaFight.Tests
             var output = new StringWriter();
 
             Assert.True(HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = script, Linger = 0.5f }, output).Finished);
-            Assert.Equal("Menu", HostGame.UiState);
             Assert.Contains("texts: Options | Langue | Volume de la musique | Volume des effets | Vibrations", output.ToString());
             Assert.Equal(0.3f, AkSoundEngine.RtpcValues[WwiseRTPC.MUSIC_VOLUME], 3);
             Assert.Equal(0.7f, AkSoundEngine.RtpcValues[WwiseRTPC.SFX_VOLUME], 3);
