@@ -30,7 +30,7 @@ namespace OctaFight.Tests
             AkSoundEngine.RtpcValues.Clear();
             output = new StringWriter();
             HostGame.RunMenu(new HostOptions { Command = "menu", Linger = 0.1f }, output);
-            Assert.EndsWith("settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations off", output.ToString().Split('\n')[0].TrimEnd());
+            Assert.Contains("[   0.02] settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations off", output.ToString());
             Animator ui = UIManager.Instance.Animator;
             Assert.Equal((1, 3, 7, false), (ui.GetInteger("Language"), ui.GetInteger("MusicsVolume"), ui.GetInteger("SoundEffectsVolume"), ui.GetBool("VibrationsEnabled")));
             Assert.Equal(0, EngineRuntime.ExceptionCount);
