@@ -42,6 +42,6 @@ namespace OctaFight.Host
 
         public static readonly System.Action<HostAssets>[] MainMenu = { Lobby.AddToMainMenu, SetupMenu.AddToMainMenu, SettingsMenu.AddToMainMenu, ProfileMenu.AddToMainMenu, MenuBehaviours.AddToMainMenu, Online.AddToMainMenu };
 
-        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, SetupMenu.AddToArena, SettingsMenu.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena };
+        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, SetupMenu.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena };
     }
 }

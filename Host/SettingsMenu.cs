@@ -135,10 +135,6 @@ namespace OctaFight.Host
             new GameObject("SettingsLog").AddComponent<SettingsLog>();
         }
 
-        /// <summary>Objects of every arena scene.</summary>
-        public static void AddToArena(HostAssets assets)
-        {
-        }
 
         /// <summary>The start's part: prints the settings, the sound engine's volumes and the UI texts when they change.</summary>
         private sealed class SettingsLog : MonoBehaviour
