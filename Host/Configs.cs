@@ -255,7 +255,7 @@ namespace OctaFight.Host
 
         private static GameModeShopItem Mode(string state, int price) => new GameModeShopItem
         {
-            ItemID = "Mode_" + state, Price = price, UnlockedByDefault = price == 0, ItemIcon = BlankSprite("Icon_Mode_" + state, 64), AnimStateName = state
+            ItemID = "Mode_" + state, Price = price, UnlockedByDefault = price == 0, ItemIcon = BlankSprite("Icon_Mode_" + state, 64), AnimStateName = state + "Mode"
         };
 
         /// <summary>Blank kill-area sprites for 1..8 players, as wide as the explosion (100 pixels a unit).</summary>

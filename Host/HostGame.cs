@@ -23,6 +23,7 @@ namespace OctaFight.Host
         public string[] Humans = Array.Empty<string>();
         public string Bomb;
         public string Resolution;
+        public string[] Unlock = Array.Empty<string>();
 
         public static HostOptions Parse(string[] args)
         {
@@ -41,6 +42,7 @@ namespace OctaFight.Host
                     case "--bomb": options.Bomb = Next(); break;
                     case "--input": options.InputPath = Next(); break;
                     case "--resolution": options.Resolution = Next(); break;
+                    case "--unlock": options.Unlock = Next().Split(','); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
@@ -112,6 +114,7 @@ namespace OctaFight.Host
             assets.GameManagers.Required.Select(r => r.GetComponent<PartyManager>()).First(p => p != null).GameMode = options.Mode;
             Script = options.InputPath == null ? null : InputScript.Load(options.InputPath);
             MenuBehaviours.Boot(options);
+            SetupMenu.Boot(options);
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);

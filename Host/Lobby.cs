@@ -25,7 +25,7 @@ namespace OctaFight.Host
         {
         }
 
-        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> LoadArena.</summary>
+        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> the match setup.</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
             controller.AddBool(nameof(Param.AllPlayersInPortal));
@@ -38,7 +38,7 @@ namespace OctaFight.Host
             });
             AnimatorStateDef lobby = controller.AddState("Lobby", 1f, true, s_gateReader);
             controller.AddTransition(menu, lobby, If(nameof(UIInput.AnyButtonInput)));
-            controller.AddTransition(lobby, controller.GetState("LoadArena"), If(nameof(Param.AllPlayersInPortal)));
+            controller.AddTransition(lobby, controller.AddState(SetupMenu.Entry), If(nameof(Param.AllPlayersInPortal)));
         }
 
         public static void AddToMainMenu(HostAssets assets)

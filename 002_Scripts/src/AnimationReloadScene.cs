@@ -30,6 +30,7 @@ public class AnimationReloadScene : StateMachineBehaviour
                     .Where(i => i != -1)
                     .ToArray();
 
+            _nextMapBuildIndex = SceneManager.GetActiveScene().buildIndex;
             do
             {
                 _nextMapBuildIndex = s_battleSceneBuildIndexes.RandomElementExcept(_nextMapBuildIndex);

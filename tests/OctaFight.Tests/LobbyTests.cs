@@ -31,7 +31,7 @@ namespace OctaFight.Tests
         [Fact]
         public void APadTheKeyboardAndABotGoThroughTheGateIntoAParty()
         {
-            PartyReport report = HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = Example(), MaxSeconds = 11f }, null);
+            PartyReport report = HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = Example(), MaxSeconds = 13f }, null);
 
             Assert.Contains("the party begins: zoe (p1) blue pad1, yellow (p2) yellow keyboard, green (p3) green LocalBot", report.Lines);
             Assert.Equal(Scenes.Arena1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().path);
@@ -100,8 +100,8 @@ namespace OctaFight.Tests
             pad.Rigidbody.position = new Vector2(OctaFight.Host.Lobby.GatePosition.x, -3.5f);
             HostGame.RunUntil(() => !pad.gameObject.activeSelf, 2f);
             Assert.True(Gate.Animator.GetBool(AnimatorConsts.AllPlayersInPortal));
-            HostGame.RunUntil(() => HostGame.UiState == "Spawn", 2f);
-            Assert.Equal("Spawn", HostGame.UiState);
+            HostGame.RunUntil(() => HostGame.UiState == "ClassicMode", 2f);
+            Assert.Equal("ClassicMode", HostGame.UiState);
         }
     }
 }
