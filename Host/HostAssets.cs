@@ -40,8 +40,8 @@ namespace OctaFight.Host
 
         public static readonly System.Action<RuntimeAnimatorController, HostAssets, AnimatorStateDef>[] States = { Lobby.AddStates, SetupMenu.AddStates, ShopMenu.AddStates, SettingsMenu.AddStates, ProfileMenu.AddStates, Replay.AddStates, MenuBehaviours.AddStates, Online.AddStates };
 
-        public static readonly System.Action<HostAssets>[] MainMenu = { Lobby.AddToMainMenu, SetupMenu.AddToMainMenu, SettingsMenu.AddToMainMenu, ProfileMenu.AddToMainMenu, MenuBehaviours.AddToMainMenu, Online.AddToMainMenu };
+        public static readonly System.Action<HostAssets>[] MainMenu = { Lobby.AddToMainMenu, SettingsMenu.AddToMainMenu, ProfileMenu.AddToMainMenu, MenuBehaviours.AddToMainMenu, Online.AddToMainMenu };
 
-        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, SetupMenu.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena };
+        public static readonly System.Action<HostAssets>[] Arena = { Elements.AddToArena, Replay.AddToArena, MenuBehaviours.AddToArena };
     }
 }

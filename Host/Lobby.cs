@@ -21,7 +21,7 @@ namespace OctaFight.Host
 
         public static float CuveX(int index) => -5.25f + 1.5f * index;
 
-        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> LoadArena.</summary>
+        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> the match setup.</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
             controller.AddBool(nameof(Param.AllPlayersInPortal));
@@ -34,7 +34,7 @@ namespace OctaFight.Host
             });
             AnimatorStateDef lobby = controller.AddState("Lobby", 1f, true, s_gateReader);
             controller.AddTransition(menu, lobby, If(nameof(UIInput.AnyButtonInput)));
-            controller.AddTransition(lobby, controller.GetState("LoadArena"), If(nameof(Param.AllPlayersInPortal)));
+            controller.AddTransition(lobby, controller.AddState(SetupMenu.Entry), If(nameof(Param.AllPlayersInPortal)));
         }
 
         public static void AddToMainMenu(HostAssets assets)
