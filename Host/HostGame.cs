@@ -23,7 +23,6 @@ namespace OctaFight.Host
         public string[] Humans = Array.Empty<string>();
         public string Bomb;
         public string Resolution;
-        public string[] Unlock = Array.Empty<string>();
 
         public static HostOptions Parse(string[] args)
         {
@@ -42,7 +41,6 @@ namespace OctaFight.Host
                     case "--bomb": options.Bomb = Next(); break;
                     case "--input": options.InputPath = Next(); break;
                     case "--resolution": options.Resolution = Next(); break;
-                    case "--unlock": options.Unlock = Next().Split(','); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:

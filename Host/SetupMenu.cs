@@ -24,7 +24,6 @@ namespace OctaFight.Host
             BombDispenser.CustomBombs = null;
             DefaultBombConfig bombs = HostGame.Assets.DefaultBombConfig;
             (bombs.RuntimeDefaultBomb, bombs.RuntimeRandom, bombs.RuntimeFullRandom) = (null, null, null);
-            options.Unlock.ToList().ForEach(SaveManager.UnlockItem);
         }
 
         public static void AddUi(GameObject ui, HostAssets assets)

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -22,7 +23,8 @@ namespace OctaFight.Tests
         /// <summary>The menu scene with a keyboard and a pad player (as the gate leaves them), the UI on a setup state.</summary>
         private static void Setup(string state, string[] unlock, params string[] steps)
         {
-            var options = new HostOptions { Command = "menu", Humans = new[] { "keyboard", "pad1" }, Unlock = unlock };
+            Array.ForEach(unlock, SaveManager.UnlockItem);
+            var options = new HostOptions { Command = "menu", Humans = new[] { "keyboard", "pad1" } };
             HostGame.Boot(options);
             float t = Time.unscaledTime;
             HostGame.Script = new InputScript(steps.Prepend("0 pad1 attach").Select(s => $"{t + float.Parse(s.Split(' ')[0], CultureInfo.InvariantCulture)} {s.Substring(s.IndexOf(' ') + 1)}"));
@@ -35,7 +37,8 @@ namespace OctaFight.Tests
         public void TheMenuChoosesNightStickyTwoRoundsAndArena2AndThePartyUsesThem()
         {
             var output = new StringWriter();
-            HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = Example(), Unlock = new[] { "Mode_Night", "Bomb_Sticky", "Map_Arena2" }, MaxSeconds = 19f }, output);
+            Array.ForEach(new[] { "Mode_Night", "Bomb_Sticky", "Map_Arena2" }, SaveManager.UnlockItem);
+            HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = Example(), MaxSeconds = 19f }, output);
 
             Assert.Contains("refused: Fragmentation is locked", output.ToString());
             Assert.Contains("rule set: ByNight, StickyBomb, 2 points, Arena2; Arena2, night, 2 rounds to win", output.ToString());
