@@ -103,7 +103,6 @@ namespace OctaFight.Host
                 PlayerManager.PlayerCustomizations[i] = null;
             }
             PartyManager.IsRevengeParty = false;
-            UIActions.Instance = null;
             ProfileManager.Instance = null;
             ProfileMenu.Boot();
             typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
