@@ -102,9 +102,9 @@ namespace OctaFight.Host
             line.PlayerIndex = index;
             line.Animator = go.AddComponent<Animator>();
             line.Animator.runtimeAnimatorController = s_lineController ??= ScoreLineController();
-            Set(line, "_scorePlayerText", Build.Text(go, "Score", "00"));
-            Set(line, "_scorePlayerSkullImage", Build.Image(go, "Skull"));
-            Set(line, "_playerNameText", Build.Text(go, "Name"));
+            Prefabs.Set(line, "_scorePlayerText", Build.Text(go, "Score", "00"));
+            Prefabs.Set(line, "_scorePlayerSkullImage", Build.Image(go, "Skull"));
+            Prefabs.Set(line, "_playerNameText", Build.Text(go, "Name"));
             line.Medals = Enumerable.Range(0, 3).Select(i => Build.Child(go, $"Medal{i}")).ToArray();
             line.MedalCounter = Build.Child(go, "MedalCounter");
             line.Medals.Append(line.MedalCounter).ToList().ForEach(m => m.SetActive(false));
@@ -124,8 +124,5 @@ namespace OctaFight.Host
             c.AddTransition(increment, idle, exitTime: 1f);
             return c;
         }
-
-        private static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 }
