@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using InControl;
 using Photon.Pun;
 using UnityEngine;
@@ -36,11 +37,11 @@ namespace OctaFight.Host
                     case "--mode": options.Mode = Enum.Parse<GameModeEnum>(Next(), true); break;
                     case "--rounds": options.Rounds = int.Parse(Next()); break;
                     case "--seed": options.Seed = int.Parse(Next()); break;
-                    case "--arena": string arena = Next(); options.Arena = arena == "elements" ? Elements.ArenaIndex : int.Parse(arena) - 1; break;
+                    case "--arena": options.Arena = Next() switch { "1" => 0, "2" => 1, "elements" => Elements.ArenaIndex, _ => throw new ArgumentException($"--arena {args[i]}: expected 1, 2 or elements") }; break;
                     case "--humans": options.Humans = Next().Split(','); break;
-                    case "--bomb": options.Bomb = Next(); break;
+                    case "--bomb": options.Bomb = Configs.BombKeys.Contains(Next()) ? args[i] : throw new ArgumentException($"--bomb {args[i]}: expected {string.Join(", ", Configs.BombKeys)}"); break;
                     case "--input": options.InputPath = Next(); break;
-                    case "--resolution": options.Resolution = Next(); break;
+                    case "--resolution": options.Resolution = Regex.IsMatch(Next(), "^[1-9][0-9]*x[1-9][0-9]*$") ? args[i] : throw new ArgumentException($"--resolution {args[i]}: expected WxH, e.g. 1280x720"); break;
                     case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
                     default:
@@ -51,6 +52,11 @@ namespace OctaFight.Host
                         options.Command = args[i];
                         break;
                 }
+            }
+            int players = options.Humans.Length + options.Bots;
+            if (options.Command == "party" && (players < 2 || players > PlayerManager.MaxPlayerCount))
+            {
+                throw new ArgumentException($"party: 2 to {PlayerManager.MaxPlayerCount} players (humans and bots) are needed, not {players}");
             }
             return options;
         }
@@ -118,6 +124,12 @@ namespace OctaFight.Host
             Scenes.Register(assets, options.Command != "party");
             SceneManager.LoadScene(0);
             EngineRuntime.Frame(FrameTime);
+            string locked = new[] { options.Bomb == null ? null : "Bomb_" + options.Bomb, ShopConfig.Reference.MapShopItems.FirstOrDefault(m => m.MapSceneBuildIndex == options.Arena + 1)?.ItemID }
+                .FirstOrDefault(ShopConfig.Reference.IsLocked);
+            if (locked != null)
+            {
+                throw new ArgumentException($"{locked} is locked: buy it in the shop first");
+            }
         }
 
         /// <summary>Bots as the lobby would have made them; TeamDeathMatch gives two shared colours (two teams).</summary>
@@ -175,10 +187,11 @@ namespace OctaFight.Host
             using var report = new PartyReport();
             StartParty(options);
             report.Line($"party: {options.Bots} bots, {options.Mode}, {ScriptableObjectReferences.Instance.RoundConfig.RoundCount} rounds to win, seed {options.Seed}");
-            report.Finished = RunUntil(() => UiState == "PartyOver", options.MaxSeconds);
+            bool Unstarted() => SceneManager.GetActiveScene().buildIndex > 0 && !PartyManager.Instance.PartyStarted;
+            report.Finished = RunUntil(() => UiState == "PartyOver" || Unstarted(), options.MaxSeconds) && !Unstarted();
             if (!report.Finished)
             {
-                report.Line($"party not finished after {options.MaxSeconds} s (UI state {UiState})");
+                report.Line(Unstarted() ? $"party not started: {EngineRuntime.LastException?.Message}" : $"party not finished after {options.MaxSeconds} s (UI state {UiState})");
             }
             EngineRuntime.Quit();
             return report;

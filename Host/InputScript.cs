@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using InControl;
 using UnityEngine;
 
@@ -39,12 +40,23 @@ namespace OctaFight.Host
         private static (float time, string device, string control, float value) Parse(string line)
         {
             string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length < 3)
+            float time = 0f, value = 1f;
+            if (parts.Length < 3 || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out time)
+                || parts.Length > 3 && !float.TryParse(parts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
-                throw new FormatException($"input step '{line}': expected 'time device control [value]'");
+                throw new FormatException($"input step '{line}': expected 'time device control [value]' (time and value numbers)");
             }
-            float value = parts.Length > 3 ? float.Parse(parts[3], CultureInfo.InvariantCulture) : 1f;
-            return (float.Parse(parts[0], CultureInfo.InvariantCulture), parts[1].ToLowerInvariant(), parts[2], value);
+            string device = parts[1].ToLowerInvariant(), control = parts[2];
+            if (device != "keyboard" && !Regex.IsMatch(device, "^pad[1-9][0-9]*$"))
+            {
+                throw new FormatException($"input step '{line}': unknown device {parts[1]} (keyboard, pad1, pad2, ...)");
+            }
+            if (device == "keyboard" ? !Enum.TryParse(control, true, out Key _) && !Enum.TryParse(control, true, out KeyCode _)
+                : !Enum.TryParse(control, true, out InputControlType _) && !Regex.IsMatch(control, "^(attach|detach)$", RegexOptions.IgnoreCase))
+            {
+                throw new FormatException($"input step '{line}': unknown {(device == "keyboard" ? "key" : "control")} {control}");
+            }
+            return (time, device, control, value);
         }
 
         public bool Done => _next >= _steps.Count;

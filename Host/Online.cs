@@ -131,6 +131,8 @@ namespace OctaFight.Host
                     player = PhotonNetwork.AddRemotePlayer(name, new Hashtable { ["PlayerIndex"] = index });
                     PhotonNetwork.InstantiateAs(player, "Player", MainMenuManager.Instance.Cuves[index].PlayerPosition.position, Quaternion.identity);
                     break;
+                case "leave" or "release" when player == null:
+                    throw new ArgumentException($"photon {verb} {name}: no such player in the room");
                 case "leave":
                     PhotonNetwork.RemoveRemotePlayer(player);
                     break;
@@ -175,7 +177,9 @@ namespace OctaFight.Host
             string[] lines = options.InputPath == null ? new string[0] : File.ReadAllLines(options.InputPath);
             bool IsPhoton(string line) => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(1) == "photon";
             var steps = lines.Where(IsPhoton).Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
-                .Select(p => (time: float.Parse(p[0], CultureInfo.InvariantCulture), verb: p[2], name: p.ElementAtOrDefault(3))).OrderBy(s => s.time).ToList();
+                .Select(p => p.Length > 2 && float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float time) && p[2] is "join" or "leave" or "release" or "play"
+                    ? (time, verb: p[2], name: p.ElementAtOrDefault(3))
+                    : throw new FormatException($"photon step '{string.Join(" ", p)}': expected 'time photon join|leave|release|play [NAME]'")).OrderBy(s => s.time).ToList();
             HostGame.Output = output;
             options.InputPath = null;
             HostGame.Boot(options);

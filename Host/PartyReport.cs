@@ -55,6 +55,8 @@ namespace OctaFight.Host
 
         private void OnPartyStarts()
         {
+            RoundsPlayed = 0;
+            Winners.Clear();
             IEnumerable<PlayerDescriptor> players = PlayerManager.Players.Where(p => p != null && p.Enabled && p.IsPlaying);
             Line("the party begins: " + string.Join(", ", players.Select(p =>
                 $"{Name(p)} {p.PlayerCustomization.Colors.Name} {p.InputDevice?.Name ?? (p.UseKeyboard ? "keyboard" : p.ControlType.ToString())}")));
@@ -86,7 +88,7 @@ namespace OctaFight.Host
         private void OnPlayerDied(PlayerController dead, PlayerController killer)
         {
             Deaths.Add((Name(dead), Name(killer)));
-            Line(dead == killer ? $"{Name(dead)} dies by their own bomb" : $"{Name(dead)} is killed by {Name(killer)}");
+            Line(dead == killer ? $"{Name(dead)} dies (suicide)" : $"{Name(dead)} is killed by {Name(killer)}");
         }
 
         private void OnRoundEnded(bool partyEnd, bool draw)

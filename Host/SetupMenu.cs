@@ -12,7 +12,7 @@ namespace OctaFight.Host
     public static class SetupMenu
     {
         public const string Entry = "Setup";
-        private const string Line = "SelectedLineIndex";
+        private const string Line = "SelectedLineIndex", Ready = "CustomBombsReady";
         private static readonly GuidReference[] s_refs = Enumerable.Range(0, 4).Select(_ => new GuidReference()).ToArray();
         private static readonly HashSet<string> s_pages = new HashSet<string>();
         private static readonly UIInput s_all = Enum.GetValues(typeof(UIInput)).Cast<UIInput>().Aggregate((a, b) => a | b);
@@ -45,7 +45,8 @@ namespace OctaFight.Host
             log.Selectors = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i =>
             {
                 var s = Build.Child<CustomBombSelector>(log.Layer.gameObject, $"P{i + 1}");
-                (s.PlayerIndex, s.ShopConfig, s.Animator, s.BombImage, s.BombText, s.PlayerText) = (i, assets.ShopConfig, Anim(s, "Selector", "Ready"), I(s, "Bomb"), T(s, "Name"), T(s, "Player"));
+                (s.PlayerIndex, s.ShopConfig, s.Animator, s.BombImage, s.BombText, s.PlayerText) = (i, assets.ShopConfig, Anim(s, "Selector"), I(s, "Bomb"), T(s, "Name"), T(s, "Player"));
+                s.Animator.runtimeAnimatorController.AddBool(nameof(AnimatorConsts.Enabled)).AddBool("Ready");
                 s.gameObject.SetActive(false);
                 return s;
             }).ToArray();
@@ -63,10 +64,10 @@ namespace OctaFight.Host
             });
         }
 
-        /// <summary>Setup (the gate's) -> mode -> bomb (Custom -> CustomBombs) -> rounds -> arena -> its loading -> Spawn.</summary>
+        /// <summary>Setup (the gate's) -> mode -> bomb (Custom -> CustomBombs, left once every human player is ready) -> rounds -> arena -> its loading -> Spawn.</summary>
         public static void AddStates(RuntimeAnimatorController c, HostAssets assets, AnimatorStateDef menu)
         {
-            c.AddInt(Line);
+            c.AddInt(Line).AddTrigger(Ready);
             ShopConfig shop = assets.ShopConfig;
             GameplayGlobalsConfig config = assets.GameplayGlobalsConfig;
             int hash = Animator.StringToHash(Line);
@@ -81,7 +82,8 @@ namespace OctaFight.Host
 
             c.AddTransition(c.GetState(Entry), modes[0], exitTime: 0f);
             modes.ToList().ForEach(m => c.AddTransition(m, bombs[0], If("InputNext")));
-            bombs.Append(custom).ToList().ForEach(b => c.AddTransition(b, b.Name == "Custom" ? custom : rounds[2], If("InputNext")));
+            bombs.ToList().ForEach(b => c.AddTransition(b, b.Name == "Custom" ? custom : rounds[2], If("InputNext")));
+            c.AddTransition(custom, rounds[2], If(Ready));
             for (int i = 0; i < 5; i++)
             {
                 c.AddTransition(rounds[i], rounds[Math.Max(i - 1, 0)], If("OnLeftInput"));
@@ -157,7 +159,11 @@ namespace OctaFight.Host
             public GameRuleSet Rules;
             private string _state, _rules;
 
-            private void Awake() => Locks.Select(l => l.gameObject).Append(Layer.gameObject).Select((go, i) => s_refs[i].gameObject = go).ToList();
+            private void Awake()
+            {
+                Locks.Select(l => l.gameObject).Append(Layer.gameObject).Select((go, i) => s_refs[i].gameObject = go).ToList();
+                Selectors.ToList().ForEach(s => s.BombSelected += b => HostGame.Log($"custom bomb: {PartyReport.Name(PlayerManager.Players[b.PlayerIndex])} ready with {b.BombText.text}"));
+            }
 
             private void LateUpdate()
             {
@@ -167,6 +173,10 @@ namespace OctaFight.Host
                 {
                     if (custom) s.gameObject.SetActive(true); else s.Reinit();
                 });
+                if (custom && Selectors.Where(s => s.gameObject.activeSelf && PlayerManager.Players[s.PlayerIndex].ControlType != ControlType.LocalBot).All(s => s.Selected))
+                {
+                    GetComponent<Animator>().SetTrigger(Ready);
+                }
                 if (UIActions.Instance.InputNext && s_pages.Contains(state) && !ItemValidator.Instance.AllValid)
                 {
                     HostGame.Log($"refused: {state} is locked");

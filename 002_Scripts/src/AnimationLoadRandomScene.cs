@@ -1,4 +1,5 @@
 using MyBox;
+using System.Linq;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,15 +16,16 @@ public class AnimationLoadRandomScene : StateMachineBehaviour
 
     private void SetRandomScene()
     {
+        SceneReference[] unlockedScenes = RandomScenes.Where(s => ShopConfig.Reference.MapShopItems.Any(m => m.MapSceneBuildIndex == SceneUtility.GetBuildIndexByScenePath(s) && m.IsUnlocked())).ToArray();
         if (PhotonNetwork.InRoom)
         {
             if (!PhotonNetwork.IsMasterClient)
                 return;
-            NetworkManager.LoadScene(RandomScenes.RandomElement());
+            NetworkManager.LoadScene(unlockedScenes.RandomElement());
         }
         else
         {
-            SceneManager.LoadScene(RandomScenes.RandomElement());
+            SceneManager.LoadScene(unlockedScenes.RandomElement());
         }
 
         if (FullRandom)

@@ -45,7 +45,7 @@ public class CustomBombSelector : MonoBehaviour
         {
             _bombIndex = 2;
         }        
-        _currentBomb = ShopConfig.GetNextBomb(ShopConfig.BombShopItems[_bombIndex].ItemID);
+        _currentBomb = ShopConfig.GetNextBombNoCustom(ShopConfig.BombShopItems[_bombIndex].ItemID);
         UpdateBomb();
         PlayerText.color = PlayerManager.PlayerCustomizations[PlayerIndex].MainColor;
     }

@@ -78,6 +78,8 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCountInBuildSettings => s_buildSettings.Count;
 
+        internal static int BuildIndexOf(string path) => s_buildSettings.FindIndex(s => s.Path == path);
+
         public static int sceneCount => 1;
 
         public static Scene GetActiveScene() => new Scene(ActiveSceneData);
@@ -132,7 +134,14 @@ namespace UnityEngine.SceneManagement
             {
                 registered.Build?.Invoke();
             }
-            sceneLoaded?.Invoke(new Scene(ActiveSceneData), LoadSceneMode.Single);
+            try
+            {
+                sceneLoaded?.Invoke(new Scene(ActiveSceneData), LoadSceneMode.Single);
+            }
+            catch (Exception e)
+            {
+                EngineRuntime.Report(e);
+            }
         }
 
         internal static void Reset()
@@ -143,5 +152,10 @@ namespace UnityEngine.SceneManagement
             sceneLoaded = null;
             sceneUnloaded = null;
         }
+    }
+
+    public static class SceneUtility
+    {
+        public static int GetBuildIndexByScenePath(string scenePath) => SceneManager.BuildIndexOf(scenePath);
     }
 }

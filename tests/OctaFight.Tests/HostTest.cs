@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using InControl;
 using OctaFight.Host;
 using UnityEngine;
 
@@ -26,6 +27,23 @@ namespace OctaFight.Tests
                 bot.enabled = botsOn;
             }
             return players;
+        }
+
+        /// <summary>Buys the shop items in the menu's shop (BuyShopItem, the C key), their price put in the test's save as coins.</summary>
+        protected static void Buy(params string[] items)
+        {
+            HostGame.Boot(new HostOptions { Command = "menu" });
+            ShopItem[] shop = ShopConfig.Reference.BuyableShopItems;
+            foreach (ShopItem item in shop.Where(i => items.Contains(i.ItemID)))
+            {
+                SaveManager.Coins += item.Price;
+                UIManager.Instance.Animator.Play("Shop" + Array.IndexOf(shop, item));
+                HostGame.RunUntil(() => false, 0.1f);
+                InputManager.SetKey(Key.C, true);
+                HostGame.RunUntil(() => !ShopConfig.Reference.IsLocked(item.ItemID), 1f);
+                InputManager.SetKey(Key.C, false);
+                HostGame.RunUntil(() => false, 0.1f);
+            }
         }
 
         protected static void PlaceOnGround(PlayerController player, float x)

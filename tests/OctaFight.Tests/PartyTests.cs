@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using OctaFight.Host;
 using UnityEngine;
@@ -32,6 +33,27 @@ namespace OctaFight.Tests
             EngineRuntime.Run(0.5f);
             AssertOnce();
             Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void AWrongOptionValueOrInputStepEndsWithOneLineAndExitCode2()
+        {
+            string script = Path.GetTempFileName();
+            File.WriteAllLines(script, new[] { "0.5 pad1 attach", "1 pad1 Fly 1" });
+            TextWriter stderr = Console.Error;
+            var error = new StringWriter();
+            Console.SetError(error);
+            try
+            {
+                Assert.Equal((2, 2), (Program.Main(new[] { "party", "--bots", "9" }), Program.Main(new[] { "menu", "--input", script })));
+            }
+            finally
+            {
+                Console.SetError(stderr);
+                HostGame.Output = null;
+            }
+            Assert.Equal(new[] { "party: 2 to 8 players (humans and bots) are needed, not 9", "input step '1 pad1 Fly 1': unknown control Fly" },
+                error.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Fact]

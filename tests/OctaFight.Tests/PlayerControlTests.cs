@@ -16,6 +16,10 @@ namespace OctaFight.Tests
         /// <summary>Boots a party of a keyboard and a pad player (+ bots), the pad attached by the script, and runs to the fight.</summary>
         internal static PlayerController[] StartHumans(string arena, string bomb = null, int bots = 0, params string[] script)
         {
+            if (bomb != null)
+            {
+                Buy("Bomb_" + bomb);
+            }
             HostOptions options = HostOptions.Parse(new[] { "party", "--humans", "keyboard,pad1", "--bots", $"{bots}", "--arena", arena, "--bomb", bomb ?? "Default",
                 "--seed", arena == "elements" ? "6" : "1" });
             HostGame.Boot(options);

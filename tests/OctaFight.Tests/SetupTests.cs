@@ -21,9 +21,9 @@ namespace OctaFight.Tests
             .GetMethod("GetNextBombModel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(BombDispenser.Instance, new object[] { player, null });
 
         /// <summary>The menu scene with a keyboard and a pad player (as the gate leaves them), the UI on a setup state.</summary>
-        private static void Setup(string state, string[] unlock, params string[] steps)
+        private static void Setup(string state, string[] buy, params string[] steps)
         {
-            Array.ForEach(unlock, SaveManager.UnlockItem);
+            Buy(buy);
             var options = new HostOptions { Command = "menu", Humans = new[] { "keyboard", "pad1" } };
             HostGame.Boot(options);
             float t = Time.unscaledTime;
@@ -37,7 +37,7 @@ namespace OctaFight.Tests
         public void TheMenuChoosesNightStickyTwoRoundsAndArena2AndThePartyUsesThem()
         {
             var output = new StringWriter();
-            Array.ForEach(new[] { "Mode_Night", "Bomb_Sticky", "Map_Arena2" }, SaveManager.UnlockItem);
+            Buy("Mode_Night", "Bomb_Sticky", "Map_Arena2");
             HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = Example(), MaxSeconds = 19f }, output);
 
             Assert.Contains("refused: Fragmentation is locked", output.ToString());
@@ -45,6 +45,31 @@ namespace OctaFight.Tests
             Assert.Equal(Scenes.Arena2, SceneManager.GetActiveScene().path);
             Assert.All(PlayerManager.IngamePlayers, p => Assert.Equal("StickyBomb", NextBomb(p).name));
             Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void ThePartyCommandRefusesALockedBombOrArenaUntilItIsBought()
+        {
+            TextWriter stderr = Console.Error;
+            var error = new StringWriter();
+            Console.SetError(error);
+            try
+            {
+                Assert.Equal(2, Program.Main(new[] { "party", "--bomb", "Sticky" }));
+                Buy("Bomb_Sticky");
+                Assert.Equal(2, Program.Main(new[] { "party", "--bomb", "Sticky", "--arena", "2" }));
+            }
+            finally
+            {
+                Console.SetError(stderr);
+                HostGame.Output = null;
+            }
+            Assert.Equal(new[] { "Bomb_Sticky is locked: buy it in the shop first", "Map_Arena2 is locked: buy it in the shop first" }, error.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
+
+            var options = HostOptions.Parse(new[] { "party", "--bomb", "Sticky" });
+            HostGame.Boot(options);
+            HostGame.StartParty(options);
+            Assert.Equal("StickyBomb", PartyConfig.Bomb.name);
         }
 
         [Fact]
@@ -79,10 +104,15 @@ namespace OctaFight.Tests
         }
 
         [Fact]
-        public void EachPlayerPicksACustomBomb()
+        public void EachPlayerPicksAnUnlockedCustomBombAndThePageWaitsForEveryReady()
         {
+            // pad1 readies on the first bomb offered: the first unlocked one after Fragmentation (not MiniBomb, locked)
             Setup("Custom", new[] { "Bomb_Custom", "Bomb_TeleGuided" }, "0.2 keyboard C 1", "0.3 keyboard C 0",
-                "0.6 keyboard LeftArrow 1", "0.7 keyboard LeftArrow 0", "0.6 pad1 DPadRight 1", "0.7 pad1 DPadRight 0", "1 pad1 Action1 1", "1.1 pad1 Action1 0");
+                "0.6 keyboard LeftArrow 1", "0.7 keyboard LeftArrow 0", "1 pad1 Action1 1", "1.1 pad1 Action1 0");
+            Assert.Equal("CustomBombs", HostGame.UiState);
+
+            HostGame.Script = new InputScript(new[] { $"{Time.unscaledTime} keyboard C 1", $"{Time.unscaledTime + 0.1f} keyboard C 0" });
+            HostGame.RunUntil(() => HostGame.UiState == "Rounds3", 2f);
             Assert.Equal("Rounds3", HostGame.UiState);
             Assert.Equal(new[] { "DefaultBomb", "TeleGuidedBomb" }, BombDispenser.CustomBombs.Select(b => b.name));
 

@@ -12,12 +12,12 @@ namespace OctaFight.Tests
     {
         private static ShopConfig Shop => ShopConfig.Reference;
 
-        /// <summary>The menu with the coins given; R opens the shop, then next (C) buys, right arrow goes on, a step a second.</summary>
+        /// <summary>The menu with the coins given; Escape opens the shop, then next (C) buys, right arrow goes on, a step a second.</summary>
         private static void Buy(int coins, params string[] steps)
         {
             HostGame.Boot(new HostOptions { Command = "menu" });
             SaveManager.Coins = coins;
-            HostGame.Script = new InputScript(steps.Select((s, i) => $"{i + 1} {s}").Prepend("0.2 keyboard Escape 1").Prepend("0.3 keyboard R 0"));
+            HostGame.Script = new InputScript(steps.Select((s, i) => $"{i + 1} {s}").Prepend("0.2 keyboard Escape 1").Prepend("0.3 keyboard Escape 0"));
             HostGame.RunUntil(() => false, steps.Length + 1.5f);
             HostGame.Script = null;
         }
