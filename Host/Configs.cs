@@ -78,7 +78,8 @@ namespace OctaFight.Host
                 c.BombInteractWithEachOther = false;
                 c.AttachedToPlatformExplosionReduction = 0.5f;
                 c.GlobalPhysicsFactor = 1f;
-                c.WallJumpFactor = new Vector2(0.3f, 0.5f);
+                // forces, as the player's JumpForce (350, one 0.02 s step on 1 kg): 0.3 and 0.5 of a jump
+                c.WallJumpFactor = new Vector2(0.3f, 0.5f) * 350f;
                 c.KillingImpulseThreshold = 80f;
                 c.BumpersAndTriggersAreGrab = true;
                 c.RightBumpersAndTriggersAreTriggerBomb = true;

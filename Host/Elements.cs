@@ -187,7 +187,7 @@ namespace OctaFight.Host
                         return $"flies {(Mathf.Abs(v.x) > Mathf.Abs(v.y) ? v.x > 0 ? "right" : "left" : v.y > 0 ? "up" : "down")} (its owner cannot move)";
                     case AutoAimBomb a when a.Target != null:
                         return $"turns towards {Name(a.Target.GetComponent<PlayerController>())}";
-                    case BombBehavior _ when bomb.Model == null:
+                    case BombBehavior _ when bomb.Model == HostGame.Assets.Bombs["MiniBomb"]:
                         return bomb.GetComponent<Animator>().GetBool(AnimatorConsts.Exploded) ? $"explodes at {At(bomb.transform.position)}" : "flies out";
                 }
                 return null;

@@ -52,7 +52,6 @@ public class PartyManager : MonoBehaviour
         _medalManager = new MedalManager();
         LevelInfo.LevelLoaded += OnLevelLoaded;
         SceneManager.sceneLoaded += OnSceneLoaded;
-        PlayerController.PlayerDied += OnPlayerDied;
     }
 
     private void OnDestroy()
@@ -108,6 +107,9 @@ public class PartyManager : MonoBehaviour
             PlayingPlayers[player.PlayerIndex] = player;
         }
 
+        // after the game mode's own handler: the round's last death is scored before the round ends on it
+        PlayerController.PlayerDied -= OnPlayerDied;
+        PlayerController.PlayerDied += OnPlayerDied;
         PartyStarted = true;
         PartyStarts?.Invoke();
     }

@@ -5,11 +5,10 @@ using UnityEngine;
 /// </summary>
 public static class UnityComponentExtensions
 {
-    /// <summary>A copy of the model (with its children and components), placed at the model's position.</summary>
+    /// <summary>An instance of the model from the spawn manager's pool (given back to it when the instance is disposed).</summary>
     public static GameObject CloneModel(this GameObject model)
     {
-        Transform modelTransform = model.transform;
-        return Object.Instantiate(model, modelTransform.position, modelTransform.rotation);
+        return SpawnManager.Instance.GetObject(model);
     }
 
     /// <summary>The world area seen by an orthographic camera.</summary>

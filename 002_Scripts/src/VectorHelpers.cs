@@ -3,17 +3,19 @@ using UnityEngine;
 public static class VectorHelpers
 {
     /// <summary>
-    /// Signed angle in degrees from <paramref name="from"/> to <paramref name="to"/>, in (-180, 180].
+    /// Angle in degrees from <paramref name="from"/> to <paramref name="to"/> (counter-clockwise), in [-90, 270): it holds
+    /// the 0 to 180 of a thrown bomb's rotation (Vector2.Angle) away from its ends, so a rotation lerped towards it turns
+    /// the short way, thrown left or right.
     /// </summary>
     public static float GetAngle180L180(Vector2 from, Vector2 to)
     {
         float angle = Mathf.Atan2(to.y, to.x) - Mathf.Atan2(from.y, from.x);
         angle *= Mathf.Rad2Deg;
-        while (angle <= -180f)
+        while (angle < -90f)
         {
             angle += 360f;
         }
-        while (angle > 180f)
+        while (angle >= 270f)
         {
             angle -= 360f;
         }

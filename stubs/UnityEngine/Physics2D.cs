@@ -143,6 +143,8 @@ namespace UnityEngine
         {
             public readonly List<Entry> Entries = new List<Entry>();
             public readonly List<Rigidbody2D> Bodies;
+            // Contacts made by the moves of this step, reported even when the bodies part before the step ends.
+            public readonly Dictionary<(int, int), Pair> Hits = new Dictionary<(int, int), Pair>();
             private readonly Dictionary<Rigidbody2D, List<Entry>> _byBody = new Dictionary<Rigidbody2D, List<Entry>>();
 
             public World()
@@ -213,6 +215,7 @@ namespace UnityEngine
                 int across = 1 - axis;
                 float allowed = delta;
                 Entry hit = null;
+                Entry hitBy = null;
                 foreach (Entry own in SolidsOf(body))
                 {
                     foreach (Entry other in Entries)
@@ -228,6 +231,7 @@ namespace UnityEngine
                             {
                                 allowed = MathF.Max(gap, 0f);
                                 hit = other;
+                                hitBy = own;
                             }
                         }
                         else
@@ -237,6 +241,7 @@ namespace UnityEngine
                             {
                                 allowed = MathF.Min(gap, 0f);
                                 hit = other;
+                                hitBy = own;
                             }
                         }
                     }
@@ -246,6 +251,10 @@ namespace UnityEngine
                 Translate(body, move);
                 if (hit != null)
                 {
+                    if (TryTouch(hitBy, hit, out Pair pair))
+                    {
+                        Hits[KeyOf(hitBy.Collider, hit.Collider)] = pair;
+                    }
                     StopAgainst(body, hit.Body, axis, MathF.Sign(delta));
                 }
             }

@@ -89,8 +89,8 @@ namespace UnityEngine
 
         private static bool CanMove(Rigidbody2D body) => body != null && body.bodyType != RigidbodyType2D.Static;
 
-        // Finds the touching pairs (at least one dynamic body, both solid) and the trigger overlaps (at least one
-        // dynamic or kinematic body), fills the contact lists, then sends Exit, then Enter/Stay messages.
+        // Finds the touching pairs (at least one dynamic body, both solid; touching now or hit by a move of the step) and the
+        // trigger overlaps (at least one dynamic or kinematic body), fills the contact lists, then sends Exit, then Enter/Stay messages.
         private static void UpdatePairs(World world)
         {
             foreach (Collider2D collider in s_contactColliders)
@@ -125,7 +125,8 @@ namespace UnityEngine
                                 new Pair { A = a.Collider, B = b.Collider, BodyA = a.Body, BodyB = b.Body, Trigger = true };
                         }
                     }
-                    else if ((IsDynamic(a.Body) || IsDynamic(b.Body)) && TryTouch(a, b, out Pair pair))
+                    else if ((IsDynamic(a.Body) || IsDynamic(b.Body))
+                             && (TryTouch(a, b, out Pair pair) || world.Hits.TryGetValue(KeyOf(a.Collider, b.Collider), out pair)))
                     {
                         collisions[KeyOf(a.Collider, b.Collider)] = pair;
                         Record(pair.A, pair.BodyA, pair.ContactsA);

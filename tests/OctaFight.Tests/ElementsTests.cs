@@ -25,7 +25,7 @@ namespace OctaFight.Tests
         [InlineData("Sticky", "StickyBomb of blue (p2) sticks to red (p1)", "red (p1) is killed by blue (p2)")]
         [InlineData("Fragmentation", "MiniBomb of blue (p2) flies out", "MiniBomb of blue (p2) explodes")]
         [InlineData("TeleGuided", "TeleGuidedBomb of blue (p2) flies up (its owner cannot move)", "TeleGuidedBomb of blue (p2) flies down (its owner cannot move)")]
-        [InlineData("AutoAim", "AutoAimBomb of blue (p2) turns towards red (p1)", "bomb of blue (p2) explodes")]
+        [InlineData("AutoAim", "blue (p2) throws a AutoAimBomb bomb from (2.8, -0.9)", "red (p1) is killed by blue (p2)")]
         public void EachSpecialBombDoesItsPart(string bomb, string first, string then)
         {
             var output = new StringWriter();
@@ -49,6 +49,45 @@ namespace OctaFight.Tests
             Assert.Contains(lines.Skip(at), l => l.StartsWith(then));
             Assert.Equal(bomb == "Fragmentation" ? 4 : 1, lines.Count(l => l == first));
             Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
+        [Fact]
+        public void AContactBombExplodesOnThePlayerItHitsInsteadOfPushingIt()
+        {
+            using var report = new PartyReport();
+            PlayerController[] p = StartHumans("1", "TeleGuided");
+            PlaceOnGround(p[0], -3f);
+            // placed so that the bomb reaches p2 during a step: the two share the momentum and part in that step
+            PlaceOnGround(p[1], 0.05f);
+            Run(0.3f);
+
+            Throw(p[0], Vector2.right);
+            HostGame.RunUntil(() => p[1].IsDead, 1.5f);
+
+            Assert.Equal(new[] { ("blue (p2)", "red (p1)") }, report.Deaths);
+            Assert.InRange(p[1].Rigidbody.position.x, 0.04f, 0.15f);
+        }
+
+        [Fact]
+        public void AnAutoAimBombThrownLeftTurnsTheShortWayToItsTarget()
+        {
+            using var report = new PartyReport();
+            PlayerController[] p = StartHumans("1", "AutoAim");
+            // p2 on the right platform throws left (rotation 180) at p1 below, out of reach at first
+            PlaceOnGround(p[0], -2f);
+            p[1].Rigidbody.position = new Vector2(3f, -1.1f);
+            Run(0.3f);
+
+            var bomb = (AutoAimBomb)Throw(p[1], Vector2.left);
+            float mostRight = float.MinValue;
+            HostGame.RunUntil(() =>
+            {
+                mostRight = Math.Max(mostRight, bomb.RigidBody.velocity.x);
+                return p[0].IsDead;
+            }, 3f);
+
+            Assert.Equal(new[] { ("red (p1)", "blue (p2)") }, report.Deaths);
+            Assert.True(mostRight <= 0f, $"turned right: {mostRight}");
         }
 
         [Fact]

@@ -56,12 +56,15 @@ namespace OctaFight.Tests
         [InlineData(GameModeEnum.DeathMatch, new[] { 1, 0, 0, 1 })]
         [InlineData(GameModeEnum.LastManStanding, new[] { 0, 0, 0, 1 })]
         [InlineData(GameModeEnum.TeamDeathMatch, new[] { 1, 0 })]
-        public void EachGameModeScoresItsOwnRule(GameModeEnum mode, int[] expected)
+        [InlineData(GameModeEnum.LastManStanding, new[] { 0, 0, 0, 1 }, false)]
+        public void EachGameModeScoresItsOwnRule(GameModeEnum mode, int[] expected, bool allowDraw = true)
         {
             PlayerController[] p = StartFight(new HostOptions { Bots = 4, Mode = mode, Rounds = 3 });
             var roundEnded = false;
             Action<bool, bool> onRoundEnded = (_, _) => roundEnded = true;
             PartyManager.RoundEnded += onRoundEnded;
+            // without draws the round ends on its last death, which still scores
+            ScriptableObjectReferences.Instance.RoundConfig.AllowDraw = allowDraw;
 
             // p1 kills p2, p3 blows themselves up (no negative score), p4 kills p1 and stands last; teams are (p1, p3) and (p2, p4).
             p[1].Die(p[0]);
@@ -76,6 +79,7 @@ namespace OctaFight.Tests
             }
             HostGame.RunUntil(() => roundEnded, 5f);
             PartyManager.RoundEnded -= onRoundEnded;
+            ScriptableObjectReferences.Instance.RoundConfig.AllowDraw = true;
 
             Assert.True(roundEnded);
             Assert.Equal(expected, expected.Select((_, i) => ScoreManagerBase.Instance.GetScore(i)).ToArray());
