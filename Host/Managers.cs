@@ -66,6 +66,7 @@ namespace OctaFight.Host
             ui.AskNameManager = root.AddComponent<AskNameManager>();
             ui.AskNameManager.enabled = false;
             ui.AskNameManager.NameText = Build.Text(root, "AskName");
+            ui.AskNameManager.Animator = ui.Animator;
             ui.VictoryFX = Build.Child<ParticleSystem>(root, "VictoryFX");
             ui.VictoryText = Build.Text(root, "Victory", "WINNER");
             ui.VictoryNameText = Build.Text(root, "VictoryName");

@@ -24,7 +24,7 @@ namespace OctaFight.Host
             (TriggerWatcher.InputTriggered, AnimationLockTime.TriggerLock) = (null, null);
             new[] { typeof(WaitInput), typeof(InputPlaySound), typeof(ItemValidationInputNext) }.ToList().ForEach(t => Set(null, t, "_uiActions", null));
             Set(null, typeof(UIAnimatorInputManager), "s_frame", -1);
-            Set(null, typeof(SkipPressStart), "_canSkip", false);
+            Set(null, typeof(SkipPressStart), "_canSkip", options.Command == "online"); // online: the room is joined past the title
             int[] size = options.Resolution?.Split('x').Select(int.Parse).ToArray();
             s_resolution = size == null ? null : (size[0], size[1]);
         }
@@ -78,6 +78,12 @@ namespace OctaFight.Host
                 B<AnimationUnlockAchievement>(a => a.AchievementName = Achievement.ColdDish));
             c.AddTransition(partyEnd, revenge, If("RevengeInput"), IfNot("Lock"));
             c.AddTransition(revenge, c.GetState("NextRound"), exitTime: 1f);
+
+            // a name asked in the lobby (AskNameManager's AskingName): time stops, the keys typed act on no menu
+            AnimatorStateDef lobby = c.AddBool("AskingName").GetState("Lobby"), askName = c.AddState("AskName", 1f, true,
+                B<AnimationGlobalTimeScaler>(t => t.TimeScale = 0f), B<AnimationResetMultiInputTrigger>(r => (r.Triggers, r.ResetRule) = (s_all, ResetRule.OnExit)));
+            c.AddTransition(lobby, askName, If("AskingName"));
+            c.AddTransition(askName, lobby, IfNot("AskingName"));
         }
 
         public static void AddToMainMenu(HostAssets assets)
@@ -102,17 +108,18 @@ namespace OctaFight.Host
             decor.GameObjectsToEnableOrDisable = new[] { Build.Child<ParticleSystem>(decor.gameObject, "BackgroundFX").gameObject };
         }
 
-        /// <summary>Press start (skipped once passed); back opens the quit prompt, which is then the animator that plays.</summary>
+        /// <summary>Press start, or down (to the settings), passes it (skipped once passed); back opens the quit prompt, which is then the animator that plays.</summary>
         private static RuntimeAnimatorController TitleController(Animator prompt)
         {
             var c = Inputs(new RuntimeAnimatorController("Title"));
             AnimatorStateDef pressStart = c.AddState("PressStart", 1f, true, B<SendChangeAnimatorVisible>(), B<SkipPressStart>(),
-                B<WaitInput>(w => w.InputToReceive = UIInput.AnyButtonInput | UIInput.BackInput));
+                B<WaitInput>(w => w.InputToReceive = UIInput.AnyButtonInput | UIInput.BackInput | UIInput.OnDownInput));
             AnimatorStateDef subTitles = c.AddState("mainMenu_SubTitles", 1f, true);
             AnimatorStateDef quit = c.AddState("Quit", 1f, false, B<SendChangeAnimatorVisible>(a =>
                 (a.SelfAnimator, a.TargetAnimator, a.AndSetParameterNameHash) = (false, new GuidReference(prompt.gameObject), Animator.StringToHash("Show"))));
             c.AddTransition(pressStart, quit, If("BackInput"));
             c.AddTransition(pressStart, subTitles, If("AnyButtonInput"));
+            c.AddTransition(pressStart, subTitles, If("OnDownInput"));
             c.AddTransition(quit, subTitles, exitTime: 1f);
             return c;
         }

@@ -34,10 +34,11 @@ namespace OctaFight.Host
         public static void AddStates(RuntimeAnimatorController c, HostAssets assets, AnimatorStateDef menu)
         {
             c.AddBool(Pressed).AddTrigger(WasPressed).AddBool(HasProfile);
-            AnimatorStateDef lobby = c.GetState("Lobby"), profiles = c.AddState("Profiles", 1f, true, Build.Behaviour<ProfileList>());
+            AnimatorStateDef lobby = c.GetState("Lobby"), profiles = c.AddState("Profiles", 1f, true, Build.Behaviour<ProfileList>(), SettingsMenu.ResetInputs());
             AnimatorStateDef deleting = c.AddState("DeletingProfile", 1.5f, false, Say("deleting the profile (hold Delete)")).AddEvent(1f, nameof(DeleteProfile.DeleteSelectedProfile));
             AnimatorStateDef deleted = c.AddState("ProfileDeleted", 1f, true, Say("profile deleted with its stats"));
-            AnimatorStateDef reset = c.AddState("ResetSave", 0.1f, false, Build.Behaviour<AnimationResetSave>(), Say("save reset: coins, unlocks, profiles and stats wiped"));
+            AnimatorStateDef reset = c.AddState("ResetSave", 0.1f, false, Build.Behaviour<AnimationResetSave>(), Say("save reset: coins, unlocks, profiles and stats wiped"))
+                .AddEvent(1f, nameof(UIManager.UpdateCoinCount));
             c.AddTransition(lobby, profiles, If(nameof(UIInput.ReplayInput)));
             c.AddTransition(profiles, lobby, If(nameof(UIInput.BackInput)));
             c.AddTransition(profiles, deleting, If(WasPressed), If(Pressed), If(HasProfile));

@@ -10,7 +10,7 @@ namespace OctaFight.Host
     /// <summary>
     /// What the scenes, prefabs and UI controller hold for settings and translation (J12). From Menu, OnDownInput (a pad's
     /// d-pad: no AnyButtonInput with it) opens the settings: rows language (SetLanguage per language), music and effects
-    /// volume (0-10) and vibrations, changed with Left/Right, moved through with Up/Down; Back returns to Menu. A row is
+    /// volume (0-10) and vibrations (locked while VibrationsLockedOff), changed with Left/Right, moved through with Up/Down; Back returns to Menu. A row is
     /// entered through a state that picks the current value from the parameters UILoadSettings, LoadSettings and AnimationSetInt keep.
     /// </summary>
     public static class SettingsMenu
@@ -62,11 +62,12 @@ namespace OctaFight.Host
                 Volume(c, "Music", "MusicsVolume", "MUSIC_VOLUME", v => Build.Behaviour<SetMusicsVolume>(b => b.Value = v)),
                 Volume(c, "Effects", "SoundEffectsVolume", "SFX_VOLUME", v => Build.Behaviour<SetSoundEffectsVolume>(b => b.Value = v)),
                 Row(c, "Vibrations", new[] { false, true }.Select(on => Value(c, on ? "VibrationsOn" : "VibrationsOff", on ? "VIBRATIONS_ON" : "VIBRATIONS_OFF",
-                    Build.Behaviour<EnableVibrations>(b => b.Value = on))), i => i == 1 ? AnimatorCondition.If("VibrationsEnabled") : AnimatorCondition.IfNot("VibrationsEnabled"))
+                    Build.Behaviour<EnableVibrations>(b => b.Value = on))).Prepend(State(c, "VibrationsLocked", "VIBRATIONS_LOCKED", "VIBRATIONS_LOCKED")),
+                    i => i == 0 ? AnimatorCondition.If("VibrationsLockedOff") : i == 2 ? AnimatorCondition.If("VibrationsEnabled") : AnimatorCondition.IfNot("VibrationsEnabled"))
             };
             c.AddTransition(menu, rows[0].entry, AnimatorCondition.If(nameof(UIInput.OnDownInput)));
-            Step(c, rows[3].values[0], rows[3].values[1]);
-            Step(c, rows[3].values[1], rows[3].values[0]);
+            Step(c, rows[3].values[1], rows[3].values[2]);
+            Step(c, rows[3].values[2], rows[3].values[1]);
             for (int r = 0; r < rows.Count; r++)
             {
                 foreach (AnimatorStateDef state in rows[r].values)
@@ -87,7 +88,7 @@ namespace OctaFight.Host
         /// <summary>The entry state of a row: goes on to the state of the current value (the input triggers left over are dropped).</summary>
         private static (AnimatorStateDef, AnimatorStateDef[]) Row(RuntimeAnimatorController c, string name, IEnumerable<AnimatorStateDef> values, Func<int, AnimatorCondition> current)
         {
-            AnimatorStateDef entry = c.AddState(name, ResetInputs());
+            AnimatorStateDef entry = c.AddState(name, ResetInputs(), Build.Behaviour<CoverLobby>());
             AnimatorStateDef[] states = values.ToArray();
             for (int i = 0; i < states.Length; i++)
             {
@@ -119,15 +120,25 @@ namespace OctaFight.Host
                 Build.Behaviour<AnimationVibration>(b => { b.Intensity = 0.5f; b.Duration = 0.1f; }));
 
         private static AnimatorStateDef State(RuntimeAnimatorController c, string name, string caption, string id, params StateMachineBehaviour[] behaviours) =>
-            c.AddState(name, 1f, false, behaviours.Append(ResetInputs()).Append(Build.Behaviour<AnimationSetText>(b =>
+            c.AddState(name, 1f, false, behaviours.Append(ResetInputs()).Append(Build.Behaviour<CoverLobby>()).Append(Build.Behaviour<AnimationSetText>(b =>
             {
                 b.Value = caption;
                 b.SelfGameObject = true;
                 Set(b, "_translationId", id);
             })).ToArray());
 
-        private static AnimationResetMultiInputTrigger ResetInputs() => Build.Behaviour<AnimationResetMultiInputTrigger>(b =>
+        internal static AnimationResetMultiInputTrigger ResetInputs() => Build.Behaviour<AnimationResetMultiInputTrigger>(b =>
             b.Triggers = Enum.GetValues(typeof(UIInput)).Cast<UIInput>().Aggregate((x, y) => x | y));
+
+        /// <summary>The settings panel is over the lobby: the cuves under it take no input while it shows (time is not stopped: the vibration tick runs on it).</summary>
+        private sealed class CoverLobby : StateMachineBehaviour
+        {
+            public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) => Enable(false);
+
+            public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) => Enable(true);
+
+            private static void Enable(bool on) => MainMenuManager.Instance?.Cuves.ToList().ForEach(c => c.enabled = c.PlayerNameSelector.enabled = on);
+        }
 
         /// <summary>Objects of the MainMenu scene (the menu and online commands).</summary>
         public static void AddToMainMenu(HostAssets assets)

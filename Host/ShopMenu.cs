@@ -22,7 +22,7 @@ namespace OctaFight.Host
                 .AddEvent(1f, nameof(UIManager.UpdateCoinCount));
             int n = assets.ShopConfig.BuyableShopItems.Length;
             AnimatorStateDef[] items = Enumerable.Range(0, n).Select(i => c.AddState("Shop" + i, 1f, true,
-                Build.Behaviour<AnimationSetInt>(b => (b.ParameterName, b.Value) = (ItemIndex, i)))).ToArray();
+                Build.Behaviour<AnimationSetInt>(b => (b.ParameterName, b.Value) = (ItemIndex, i)), SettingsMenu.ResetInputs())).ToArray();
             c.AddTransition(lobby, items[0], If(nameof(UIInput.PauseInput)));
             for (int i = 0; i < n; i++)
             {

@@ -23,6 +23,11 @@ public class AskNameManager : MonoBehaviour
     /// </summary>
     public Text NameText;
 
+    /// <summary>
+    /// Optional: its AskingName bool is true while asking.
+    /// </summary>
+    public Animator Animator;
+
     private static readonly KeyCode[] s_printableKeys = ((KeyCode[])Enum.GetValues(typeof(KeyCode)))
         .Where(k => (k >= KeyCode.Space && k <= KeyCode.Z) || (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9))
         .ToArray();
@@ -42,6 +47,8 @@ public class AskNameManager : MonoBehaviour
         _enabledFrame = Time.frameCount;
         if (Panel != null)
             Panel.SetActive(true);
+        if (Animator != null)
+            Animator.SetBool("AskingName", true);
         UpdateText();
     }
 
@@ -49,6 +56,8 @@ public class AskNameManager : MonoBehaviour
     {
         if (Panel != null)
             Panel.SetActive(false);
+        if (Animator != null)
+            Animator.SetBool("AskingName", false);
     }
 
     private void Update()

@@ -18,7 +18,12 @@ public static class SettingsManager
 
     public static string Language
     {
-        get => PlayerPrefs.GetString(LanguageKey, SystemLanguage());
+        get
+        {
+            var language = PlayerPrefs.GetString(LanguageKey, SystemLanguage());
+            var translations = TranslationManager.Instance;
+            return translations != null && !translations.AvailableLanguages().Contains(language) ? DefaultLanguage : language;
+        }
         set
         {
             PlayerPrefs.SetString(LanguageKey, string.IsNullOrEmpty(value) ? DefaultLanguage : value);
@@ -80,16 +85,11 @@ public static class SettingsManager
     }
 
     /// <summary>
-    /// The language of the system's culture when the game has it, else english.
+    /// The language of the system's culture (the getter falls back to english when the game has not got it).
     /// </summary>
     private static string SystemLanguage()
     {
         var culture = CultureInfo.CurrentUICulture;
-        if (!LanguageUtils.LanguagesByCode.TryGetValue(culture.Name, out var language))
-            return DefaultLanguage;
-        var translations = TranslationManager.Instance;
-        if (translations != null && !translations.AvailableLanguages().Contains(language))
-            return DefaultLanguage;
-        return language;
+        return LanguageUtils.LanguagesByCode.TryGetValue(culture.Name, out var language) ? language : DefaultLanguage;
     }
 }

@@ -66,7 +66,7 @@ namespace OctaFight.Tests
         [Fact]
         public void TheLastNameAsksACustomNameThatBecomesAProfile()
         {
-            Join("0 pad1 attach", "0.2 pad1 DPadDown 1", "0.3 pad1 DPadDown 0", "0.5 pad1 Action1 1", "0.6 pad1 Action1 0",
+            Join("0 pad1 attach", "0.2 pad1 DPadUp 1", "0.3 pad1 DPadUp 0", "0.5 pad1 Action1 1", "0.6 pad1 Action1 0",
                 "1 keyboard Z 1", "1.01 keyboard Z 0", "1.1 keyboard O 1", "1.11 keyboard O 0", "1.2 pad1 Action4 1", "1.3 pad1 Action4 0",
                 "1.5 pad1 Action1 1", "1.6 pad1 Action1 0");
             RunTo(0.8f);

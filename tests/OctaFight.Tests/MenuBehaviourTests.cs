@@ -98,6 +98,31 @@ namespace OctaFight.Tests
             Assert.Equal((false, 0, 2), (PartyManager.IsRevengeParty, ScoreManagerBase.Instance.GetScore(0), PlayerManager.IngamePlayers.Count()));
         }
 
+        /// <summary>Lobby presses left over (next, Y) open no purchase and no save reset; keys typing a name release nobody and open nothing.</summary>
+        [Fact]
+        public void APressMadeBeforeAMenuOpensDoesNothingInItAndKeysTypingANameOnlyTypeIt()
+        {
+            SaveManager.Coins = 60;
+            string script = PlayerPrefs.FilePath + ".input";
+            File.WriteAllLines(script, new[] { "0.3 keyboard Return 1", "0.31 keyboard Return 0", "0.5 pad1 attach", "1 pad1 DPadUp 1", "1.1 pad1 DPadUp 0",
+                "1.5 pad1 Action1 1", "1.6 pad1 Action1 0", "2 keyboard C 1", "2.05 keyboard C 0", "2.1 keyboard A 1", "2.15 keyboard A 0",
+                "2.2 keyboard T 1", "2.25 keyboard T 0", "2.3 keyboard R 1", "2.35 keyboard R 0", "2.5 pad1 Action4 1", "2.6 pad1 Action4 0",
+                "3 pad1 Action4 1", "3.1 pad1 Action4 0", "3.5 pad1 LeftTrigger 1", "3.6 pad1 LeftTrigger 0", "4 pad1 Action2 1", "4.1 pad1 Action2 0",
+                "4.5 pad1 Action1 1", "4.6 pad1 Action1 0", "5 pad1 Command 1", "5.1 pad1 Command 0" });
+            var output = new StringWriter();
+
+            HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = script, Linger = 0.5f }, output);
+
+            string text = output.ToString();
+            Assert.Contains("cuve 2: pad1, blue 'catr'", text);
+            Assert.Contains("profile menu: catr", text);
+            Assert.Contains("shop: Bomb_Sticky, 50 coins, locked; coins 60", text);
+            Assert.DoesNotContain("cuve 1: LocalKeyboard, red 'red', released", text);
+            Assert.Equal(1, text.Split("profile menu:").Length - 1);
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+            Assert.Equal((60, true, "catr"), (SaveManager.Coins, ShopConfig.Reference.IsLocked("Bomb_Sticky"), PlayerPrefs.GetString("Profiles")));
+        }
+
         [Fact]
         public void BackAtTheTitleAsksToQuitAndNextAfterTheLockEndsTheStart()
         {

@@ -22,7 +22,7 @@ namespace OctaFight.Tests
         [Fact]
         public void ALobbyProfileIsSavedOnQuitKeptAndDeletedInTheProfileMenu()
         {
-            ProfileInfo zed = Run("0.5 pad1 attach", "1 pad1 DPadDown 1", "1.1 pad1 DPadDown 0", "1.5 pad1 Action1 1", "1.6 pad1 Action1 0",
+            ProfileInfo zed = Run("0.5 pad1 attach", "1 pad1 DPadUp 1", "1.1 pad1 DPadUp 0", "1.5 pad1 Action1 1", "1.6 pad1 Action1 0",
                 "2 keyboard Z 1", "2.01 keyboard Z 0", "2.1 keyboard E 1", "2.11 keyboard E 0", "2.2 keyboard D 1", "2.21 keyboard D 0",
                 "2.5 pad1 Action4 1", "2.6 pad1 Action4 0", "3 pad1 Action1 1", "3.1 pad1 Action1 0").Single();
             Assert.Equal(("zed", 0), (zed.Name, zed.FavoriteHero));

@@ -15,7 +15,7 @@ namespace OctaFight.Tests
             controls.SelectMany((c, i) => new[] { $"{0.5f + 0.3f * i:0.0} pad1 {c} 1", $"{0.6f + 0.3f * i:0.0} pad1 {c} 0" });
 
         [Fact]
-        public void AScriptSetsFrenchVolumesAndVibrationsOffAndTheNextRunStartsWithThem()
+        public void AScriptSetsFrenchAndVolumesNotTheLockedVibrationsAndTheNextRunStartsWithThem()
         {
             string script = Path.Combine(Path.GetDirectoryName(PlayerPrefs.FilePath), Guid.NewGuid() + ".input");
             File.WriteAllLines(script, Presses(new[] { "DPadDown", "DPadRight", "DPadDown" }.Concat(Enumerable.Repeat("DPadLeft", 7))
@@ -30,9 +30,9 @@ namespace OctaFight.Tests
             AkSoundEngine.RtpcValues.Clear();
             output = new StringWriter();
             HostGame.RunMenu(new HostOptions { Command = "menu", Linger = 0.1f }, output);
-            Assert.Contains("[   0.02] settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations off", output.ToString());
+            Assert.Contains("[   0.02] settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations on", output.ToString());
             Animator ui = UIManager.Instance.Animator;
-            Assert.Equal((1, 3, 7, false), (ui.GetInteger("Language"), ui.GetInteger("MusicsVolume"), ui.GetInteger("SoundEffectsVolume"), ui.GetBool("VibrationsEnabled")));
+            Assert.Equal((1, 3, 7, true), (ui.GetInteger("Language"), ui.GetInteger("MusicsVolume"), ui.GetInteger("SoundEffectsVolume"), ui.GetBool("VibrationsEnabled")));
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
