@@ -87,7 +87,7 @@ namespace OctaFight.Host
             assets.GlobalGameConfig = Make<GlobalGameConfig>(c =>
             {
                 c.GameplayGlobalsConfig = assets.GameplayGlobalsConfig;
-                c.PlayerCanSelectSameColor = false;
+                c.PlayerCanSelectSameColor = true;
                 c.AllowUIControlFromKeyboard = true;
                 c.AllowUIDirectionControlWithSticks = true;
                 c.AllowUIDirectionControlWithLeftStickOnly = true;

@@ -185,7 +185,7 @@ namespace OctaFight.Host
         }
 
         /// <summary>The menu command: the MainMenu scene with its menus, driven by the input script, until the script is over
-        /// (plus <see cref="HostOptions.Linger"/> seconds), the game quits or a party it started is over.</summary>
+        /// (plus <see cref="HostOptions.Linger"/> seconds) with no party running or the party over, or the game quits.</summary>
         public static PartyReport RunMenu(HostOptions options, TextWriter output)
         {
             Output = output;
@@ -193,7 +193,7 @@ namespace OctaFight.Host
             ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = options.Rounds;
             using var report = new PartyReport();
             float end = (Script?.LastTime ?? 0) + options.Linger;
-            report.Finished = RunUntil(() => UiState == "PartyOver" || (Script == null || Script.Done) && Time.unscaledTime >= end && !PartyManager.Instance.PartyStarted, options.MaxSeconds)
+            report.Finished = RunUntil(() => (Script == null || Script.Done) && Time.unscaledTime >= end && (!PartyManager.Instance.PartyStarted || UiState == "PartyOver"), options.MaxSeconds)
                               || Application.QuitRequested;
             EngineRuntime.Quit();
             return report;

@@ -7,8 +7,9 @@ using Param = AnimatorConsts;
 namespace OctaFight.Host
 {
     /// <summary>
-    /// The lobby (J9, J8 gate bot): the MainMenu scene's 8 cuves in a row above the floor, the gate a jump above the floor's
-    /// middle, the team display; the UI's "Lobby" state reads the gate's AllPlayersInPortal and goes on to the arena.
+    /// The lobby (J9, J8 gate bot): the MainMenu scene's 8 cuves above the floor, four on each side, far enough from the gate
+    /// (a jump above the floor's middle) that a released bot lands before it walks there; the team display; the UI's "Lobby"
+    /// state reads the gate's AllPlayersInPortal and goes on to the arena.
     /// </summary>
     public static class Lobby
     {
@@ -19,9 +20,10 @@ namespace OctaFight.Host
         private static RuntimeAnimatorController s_gateController;
         private static RuntimeAnimatorController s_displayController;
 
-        public static float CuveX(int index) => -5.25f + 1.5f * index;
+        public static float CuveX(int index) => (index < 4 ? -6f : 3.3f) + 0.9f * (index % 4);
 
-        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> the match setup.</summary>
+        /// <summary>Menu -(any button)-> Lobby (copies the gate's AllPlayersInPortal) -(AllPlayersInPortal)-> the match setup;
+        /// PartyOver -(next or back)-> BackToMenu -> Lobby.</summary>
         public static void AddStates(RuntimeAnimatorController controller, HostAssets assets, AnimatorStateDef menu)
         {
             controller.AddBool(nameof(Param.AllPlayersInPortal));
@@ -35,6 +37,14 @@ namespace OctaFight.Host
             AnimatorStateDef lobby = controller.AddState("Lobby", 1f, true, s_gateReader);
             controller.AddTransition(menu, lobby, If(nameof(UIInput.AnyButtonInput)));
             controller.AddTransition(lobby, controller.AddState(SetupMenu.Entry), If(nameof(Param.AllPlayersInPortal)));
+
+            // after a party, next or back loads the MainMenu again, on its lobby (the title skips its press start)
+            AnimatorStateDef over = controller.GetState("PartyOver").AddBehaviour(Build.Behaviour<AnimationResetMultiInputTrigger>(r => r.Triggers = UIInput.InputNext | UIInput.BackInput));
+            AnimatorStateDef back = controller.AddState("BackToMenu", 0.1f, false, Build.Behaviour<AnimationLoadScene>(l =>
+                (l.SceneNameToLoad, l.OnlineSceneNameToLoad) = (new SceneReference(Scenes.MainMenu), new SceneReference())));
+            controller.AddTransition(over, back, If(nameof(UIInput.InputNext)));
+            controller.AddTransition(over, back, If(nameof(UIInput.BackInput)));
+            controller.AddTransition(back, lobby, exitTime: 1f);
         }
 
         public static void AddToMainMenu(HostAssets assets)

@@ -71,6 +71,8 @@ namespace OctaFight.Host
             ui.VictoryNameText = Build.Text(root, "VictoryName");
             ui.FullRandomMapBG = Build.Child(root, "FullRandomMapBG");
             ui.RandomMapBG = Build.Child(root, "RandomMapBG");
+            ui.FullRandomMapBG.SetActive(false);
+            ui.RandomMapBG.SetActive(false);
             ui.TextTranslates = new TakeLanguageFont[0];
             root.AddComponent<UIInputManager>();
             var input = root.AddComponent<UIAnimatorInputManager>();
@@ -85,6 +87,7 @@ namespace OctaFight.Host
             scores.Crowns = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Build.Child(scores.gameObject, $"Crown{i}")).ToArray();
             scores.Crowns.ToList().ForEach(c => c.SetActive(false));
             ui.ScoreTextManager = scores;
+            ui.Animator.runtimeAnimatorController.GetState("PartyEnd").AddBehaviour(Build.Behaviour<PartyEndMedals>());
             ui.Initializables = new MonoBehaviour[] { scores };
 
             var deaths = Build.Child(root, "DeathCounter", typeof(RectTransform), typeof(Canvas)).AddComponent<DeathCounter>();
@@ -113,16 +116,36 @@ namespace OctaFight.Host
 
         private static RuntimeAnimatorController s_lineController;
 
-        /// <summary>A score line shows its new score by an animation event (ShowScore) after IncrementScore.</summary>
+        /// <summary>A score line shows its new score by an animation event (ShowScore) after IncrementScore, then its medals on NewMedal.</summary>
         private static RuntimeAnimatorController ScoreLineController()
         {
             var c = new RuntimeAnimatorController("ScoreLine");
             c.AddTrigger("IncrementScore").AddTrigger("NewMedal").AddInt("WinScore");
             AnimatorStateDef idle = c.AddState("Idle");
             AnimatorStateDef increment = c.AddState("Increment", 0.5f, false).AddEvent(0.5f, "ShowScore");
+            AnimatorStateDef medal = c.AddState("NewMedal", 0.5f, false, Build.Behaviour<AnimationShowMedals>(), Build.Behaviour<MedalsLog>());
             c.AddTransition(idle, increment, AnimatorCondition.If("IncrementScore"));
             c.AddTransition(increment, idle, exitTime: 1f);
+            c.AddTransition(idle, medal, AnimatorCondition.If("NewMedal"));
+            c.AddTransition(medal, idle, exitTime: 1f);
             return c;
+        }
+
+        /// <summary>What the UI's PartyEnd clip animates: each score line plays its medals (NewMedal).</summary>
+        private sealed class PartyEndMedals : StateMachineBehaviour
+        {
+            public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+                UIManager.Instance.ScoreTextManager.Lines.Where(l => l.gameObject.activeSelf).ToList().ForEach(l => l.Animator.SetTrigger("NewMedal"));
+        }
+
+        /// <summary>Prints the medals a score line shows (the start's report; no rule).</summary>
+        private sealed class MedalsLog : StateMachineBehaviour
+        {
+            public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+            {
+                var line = animator.GetComponent<ScoreTextLine>();
+                HostGame.Log($"score line of {PartyReport.Name(PartyManager.Instance.PlayingPlayers[line.PlayerIndex])}: {line.Medals.Count(m => m.activeSelf)} medals shown{(line.MedalCounter.activeSelf ? " and the counter" : "")}");
+            }
         }
     }
 }

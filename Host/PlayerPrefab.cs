@@ -58,6 +58,11 @@ namespace OctaFight.Host
             SpriteRenderer cursor = Prefabs.Sprite(go, "Cursor", 0.12f, 13, 0f, Height + 0.35f);
             player.CursorAnimator = cursor.gameObject.AddComponent<Animator>();
             player.CursorAnimator.runtimeAnimatorController = s_cursorController ??= CursorController();
+            // the party leader's crown (PartyHelpers.IsPartyLeader), made over the player at spawn and kept on it while alive
+            var leader = go.AddComponent<LeaderFeedback>();
+            (leader.PlayerController, leader.Delay, leader.CrownPrefab) = (player, 0f, new GameObject("Crown"));
+            Prefabs.Sprite(leader.CrownPrefab, "Sprite", 0.2f, 14, 0f, Height + 0.5f);
+            leader.CrownPrefab.AddComponent<CrownLog>();
 
             Prefabs.Set(player, "_animator", animator);
             Prefabs.Set(player, "_collider", box);
@@ -223,6 +228,12 @@ namespace OctaFight.Host
                 b.Time = time;
                 b.SelfAnimator = true;
             });
+
+        /// <summary>Prints the crown when it shows, with the player it is made over (the start's report; no rule).</summary>
+        private sealed class CrownLog : MonoBehaviour
+        {
+            private void Start() => HostGame.Log($"crown shows over {PartyReport.Name(PlayerManager.IngamePlayers.OrderBy(p => (p.transform.position - transform.position).magnitude).First().PlayerDescriptor)}");
+        }
 
         /// <summary>What the Die clip animates: the body bursts (explosion particles) and is gone (sprites off, out of the physics).</summary>
         private sealed class PlayerDeathClip : StateMachineBehaviour

@@ -100,7 +100,10 @@ public class PartyManager : MonoBehaviour
         IsRevengeParty = false;
         IsBetweenEndScoringAndEndParty = false;
         _gameMode?.Dispose();
-        _gameMode = GameModeFactory.GetGameMode(this, GameMode);
+        // players sharing a colour (some, not all: the lobby's team mode) play as teams
+        int[] colors = PlayerManager.Players.WhereNotNull().Select(p => p.PlayerCustomization.Index).ToArray();
+        int teamCount = colors.Distinct().Count();
+        _gameMode = GameModeFactory.GetGameMode(this, teamCount > 1 && teamCount < colors.Length ? GameModeEnum.TeamDeathMatch : GameMode);
         UIManager.Instance.ScoreManager.GameMode = _gameMode;
         PlayingPlayers = new IAbstractPlayerDescriptor[PlayerManager.MaxPlayerCount];
         foreach (IAbstractPlayerDescriptor player in _gameMode.GamePlayers)

@@ -42,7 +42,7 @@ namespace OctaFight.Tests
         }
 
         [Fact]
-        public void AReleasedColourIsTakenAndTeamsShowWhileColoursAreShared()
+        public void AReleasedColourCanBeSharedAndTeamsShowWhileColoursAreShared()
         {
             Join("0 pad1 attach", "0 pad2 attach", "0 pad3 attach", "0.3 pad2 DPadLeft 1", "0.4 pad2 DPadLeft 0",
                 "1 pad1 Action1 1", "1.1 pad1 Action1 0", "2 pad2 DPadLeft 1", "2.1 pad2 DPadLeft 0", "2.3 pad3 detach");
@@ -53,14 +53,56 @@ namespace OctaFight.Tests
 
             RunTo(1.8f);
             Assert.True(Cuves[0].Exploded);
-            Assert.Equal(1, Cuves[1].CurrentColorIndex);
+            Assert.Equal(0, Cuves[1].CurrentColorIndex);
             Assert.Equal(0, PlayerManager.Players[0].PlayerCustomization.Index);
             Assert.Equal("pad1", PlayerManager.Players[0].InputDevice.Name);
-            Assert.False(display.Animator.GetBool("teamMode"));
+            Assert.True(display.Animator.GetBool("teamMode"));
 
             RunTo(2.5f);
             Assert.NotEqual(0, Cuves[1].CurrentColorIndex);
             Assert.False(Cuves[2].Enabled);
+            Assert.False(display.Animator.GetBool("teamMode"));
+        }
+
+        /// <summary>The UI goes from the lobby to the arena (as the gate and the match setup lead it) and the fight begins.</summary>
+        private static void Play()
+        {
+            UIManager.Instance.Animator.SetTrigger(UiController.Play);
+            HostGame.RunUntil(() => HostGame.UiState == "Fight", 10f);
+        }
+
+        [Fact]
+        public void APartyFromTheLobbyWithSharedColoursIsPlayedByTeamsOfAColour()
+        {
+            Join("0 pad1 attach", "0 pad2 attach", "0.2 pad2 DPadLeft 1", "0.3 pad2 DPadLeft 0", "0.5 pad1 Action1 1", "0.51 pad1 Action1 0",
+                "0.5 pad2 Action1 1", "0.51 pad2 Action1 0", "0.6 keyboard F1 1", "0.7 keyboard F1 0");
+            RunTo(1.5f);
+            Play();
+
+            Assert.IsType<TeamDeathMatch>(ScoreManagerBase.Instance.GameMode);
+            Assert.Equal(new[] { "0 1", "2" }, PartyManager.Instance.PlayingPlayers.Where(t => t != null).Select(t => string.Join(" ", t.Players.Select(p => p.PlayerIndex))));
+        }
+
+        [Fact]
+        public void NextAfterThePartyGoesBackToTheLobbyWithTheSamePlayersWithoutTheTitle()
+        {
+            Join("0 pad1 attach", "0.3 keyboard Return 1", "0.31 keyboard Return 0", "0.5 pad1 Action1 1", "0.51 pad1 Action1 0",
+                "0.5 keyboard C 1", "0.51 keyboard C 0");
+            RunTo(1.2f);
+            ScriptableObjectReferences.Instance.RoundConfig.RuntimeRoundCount = 1;
+            Play();
+            PlayerController[] p = PlayerManager.IngamePlayers.ToArray();
+            p[1].Die(p[0]);
+            HostGame.RunUntil(() => HostGame.UiState == "PartyOver", 10f);
+            HostGame.Script = new InputScript(new[] { $"{Time.unscaledTime} keyboard C 1", $"{Time.unscaledTime + 0.01f} keyboard C 0" });
+            HostGame.RunUntil(() => HostGame.UiState == "Lobby", 2f);
+            EngineRuntime.Run(0.2f);
+
+            Assert.Equal((Scenes.MainMenu, "Lobby"), (UnityEngine.SceneManagement.SceneManager.GetActiveScene().path, HostGame.UiState));
+            Assert.Equal("mainMenu_SubTitles", GameObject.Find("Title").GetComponent<Animator>().currentStateName);
+            Assert.Equal(new[] { "pad1 0 red", "LocalKeyboard 1 blue", "off" },
+                Cuves.Take(3).Select(c => c.Enabled && !c.Exploded ? $"{c.Device?.Name ?? c.ControlType.ToString()} {c.CurrentColorIndex} {c.PlayerName.text}" : "off"));
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
         [Fact]
