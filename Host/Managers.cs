@@ -62,10 +62,8 @@ namespace OctaFight.Host
             ui.CoinCounter = root.AddComponent<CoinCounter>();
             ui.CoinCounter.Text = Build.Text(root, "Coins");
             ui.CoinReward = root.AddComponent<CoinReward>();
-            ui.CoinReward.RewardText = Build.Text(root, "Reward");
             ui.AskNameManager = root.AddComponent<AskNameManager>();
             ui.AskNameManager.enabled = false;
-            ui.AskNameManager.NameText = Build.Text(root, "AskName");
             ui.AskNameManager.Animator = ui.Animator;
             ui.VictoryFX = Build.Child<ParticleSystem>(root, "VictoryFX");
             ui.VictoryText = Build.Text(root, "Victory", "WINNER");

@@ -105,7 +105,7 @@ namespace OctaFight.Host
             Winners.AddRange(winners.Select(w => Name(w)));
             Line($"party ends after {RoundsPlayed} rounds; winner: {string.Join(" and ", Winners)}");
             Line("medals: " + string.Join(", ", players.Select(p => $"{Name(p)} {MedalManager.GetMedalCount(p.PlayerIndex)}")));
-            Line($"coins: +{UIManager.Instance.CoinReward.LastReward}, total {SaveManager.Coins}");
+            Line($"coins: {SaveManager.Coins}");
         }
     }
 }

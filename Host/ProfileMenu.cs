@@ -14,10 +14,7 @@ namespace OctaFight.Host
         /// <summary>The game's statics as a fresh process has them (the start reboots in-process in tests).</summary>
         public static void Boot()
         {
-            foreach ((System.Type type, string field, object value) in new (System.Type, string, object)[] { (typeof(SetupSceneIfNeeded), "s_wasSave", false), (typeof(StatsManager), "s_partiesPlayed", null), (typeof(StatsManager), "s_partiesWon", null) })
-            {
-                type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-            }
+            typeof(SetupSceneIfNeeded).GetField("s_wasSave", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         public static string List() => string.Join(", ", ProfileManager.Instance.Profiles.Select(p =>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// While enabled, builds a name from the keys typed on the keyboard (Backspace erases): Return (or the device's
@@ -11,18 +10,6 @@ using UnityEngine.UI;
 /// </summary>
 public class AskNameManager : MonoBehaviour
 {
-    public int MaxLength = 10;
-
-    /// <summary>
-    /// Optional: shown while asking.
-    /// </summary>
-    public GameObject Panel;
-
-    /// <summary>
-    /// Optional: the name being typed.
-    /// </summary>
-    public Text NameText;
-
     /// <summary>
     /// Optional: its AskingName bool is true while asking.
     /// </summary>
@@ -39,23 +26,16 @@ public class AskNameManager : MonoBehaviour
     public Action<string> AskValidated { get; set; }
     public Action AskCancelled { get; set; }
 
-    public string Name => _name;
-
     private void OnEnable()
     {
         _name = string.Empty;
         _enabledFrame = Time.frameCount;
-        if (Panel != null)
-            Panel.SetActive(true);
         if (Animator != null)
             Animator.SetBool("AskingName", true);
-        UpdateText();
     }
 
     private void OnDisable()
     {
-        if (Panel != null)
-            Panel.SetActive(false);
         if (Animator != null)
             Animator.SetBool("AskingName", false);
     }
@@ -72,10 +52,9 @@ public class AskNameManager : MonoBehaviour
         }
         foreach (char c in TypedCharacters())
         {
-            if (_name.Length < MaxLength && (_name.Length > 0 || c != ' '))
+            if (_name.Length > 0 || c != ' ')
                 _name += c;
         }
-        UpdateText();
 
         if (Input.GetKeyDown(KeyCode.Escape) || (Device != null && Device.BackInput.WasPressed && _name.Length == 0))
         {
@@ -116,11 +95,5 @@ public class AskNameManager : MonoBehaviour
             AskValidated?.Invoke(name);
         else
             AskCancelled?.Invoke();
-    }
-
-    private void UpdateText()
-    {
-        if (NameText != null)
-            NameText.text = _name;
     }
 }

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 public class CoinCounter : MonoBehaviour
 {
     public Text Text;
-    public TextMesh TextMesh;
 
     private void OnEnable()
     {
@@ -16,10 +15,7 @@ public class CoinCounter : MonoBehaviour
 
     public void UpdateCoinCount()
     {
-        var coins = SaveManager.Coins.ToString();
         if (Text != null)
-            Text.text = coins;
-        if (TextMesh != null)
-            TextMesh.text = coins;
+            Text.text = SaveManager.Coins.ToString();
     }
 }

@@ -9,7 +9,7 @@ public static class GameplayUtils
         {
             return 0;
         }
-        return ((value + delta) % count + count) % count;
+        return (value + delta).Mod(count);
     }
 
     /// <summary>

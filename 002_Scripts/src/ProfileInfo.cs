@@ -30,11 +30,6 @@ public class ProfileInfo
     public TimeSpan PlayTime { get; private set; }
 
     /// <summary>
-    /// Times each hero index was picked.
-    /// </summary>
-    public IReadOnlyList<int> HeroPickCounts => _heroPickCounts;
-
-    /// <summary>
     /// The most picked hero index, -1 when none was picked.
     /// </summary>
     public int FavoriteHero

@@ -48,7 +48,6 @@ public static class SaveManager
     {
         StatsInfo.Save();
         ProfileManager.Instance.Save();
-        StatsManager.Save();
         PlayerPrefs.Save();
     }
 
@@ -60,7 +59,6 @@ public static class SaveManager
         SettingsManager.KeepAcross(PlayerPrefs.DeleteAll);
         StatsInfo.Reset();
         ProfileManager.Instance = ProfileManager.Load();
-        StatsManager.Load();
         PlayerPrefs.Save();
     }
 

@@ -1,13 +1,8 @@
-using UnityEngine;
-using UnityEngine.UI;
-
 /// <summary>
-/// The IScoreDrawer half of ScoreText: the score is counted here and written as a number in <see cref="Text"/>.
+/// The IScoreDrawer half of ScoreText: the score is counted here.
 /// </summary>
 public partial class ScoreText
 {
-    public Text Text;
-
     private int _score;
 
     public int Score => _score;
@@ -15,9 +10,5 @@ public partial class ScoreText
     public void AddPoints(int points)
     {
         _score += points;
-        if (Text != null)
-        {
-            Text.text = _score.ToString();
-        }
     }
 }

@@ -65,7 +65,7 @@ public class ShopConfig : ScriptableObject
         int step = Math.Sign(delta);
         for (int i = 1; i < count; i++)
         {
-            int index = Mod(currentIndex + step * i, count);
+            int index = (currentIndex + step * i).Mod(count);
             if (CharacterShopItems[index].IsUnlocked())
                 return index;
         }
@@ -104,12 +104,10 @@ public class ShopConfig : ScriptableObject
         int origin = start >= 0 ? start : (step > 0 ? -1 : 0);
         for (int i = 1; i <= count; i++)
         {
-            var item = items[Mod(origin + step * i, count)];
+            var item = items[(origin + step * i).Mod(count)];
             if (accept == null || accept(item))
                 return item;
         }
         return start >= 0 ? items[start] : items[0];
     }
-
-    private static int Mod(int value, int count) => ((value % count) + count) % count;
 }

@@ -1,19 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
-/// A target game object and the properties to set on it. As an IPropertyTarget it offers the property paths of the
-/// target's components (and of its children's, when recursive) for [PropertySelector] fields; each subclass builds the
-/// paths of one component type ("objectPath|TypeName|memberName") and keeps its own cache of them.
+/// A target game object and the properties to set on it; each subclass builds the property paths of one component type
+/// ("objectPath|TypeName|memberName") for [PropertySelector] fields and keeps its own cache of them.
 /// </summary>
 /// <typeparam name="TProperties">Properties type</typeparam>
 [Serializable]
-public abstract class TargetAndPropertiesBase<TProperties> : IPropertyTarget
+public abstract class TargetAndPropertiesBase<TProperties>
 {
     public GameObject Target;
     public TProperties Properties;
@@ -24,45 +22,6 @@ public abstract class TargetAndPropertiesBase<TProperties> : IPropertyTarget
     /// Paths already found, by (object, type). The object key is (component, objectPath, recursive).
     /// </summary>
     protected abstract Dictionary<(object objectInstance, Type objectType), string[]> PropertyPathsByType { get; }
-
-    public IList<string> GetItems(bool recursive)
-    {
-        var items = new List<string>();
-        if (Target != null)
-        {
-            AddItems(Target.transform, "", recursive, items);
-        }
-        return items;
-    }
-
-    private void AddItems(Transform transform, string objectPath, bool recursive, List<string> items)
-    {
-        foreach (Component component in transform.GetComponents<Component>())
-        {
-            if (component == null)
-            {
-                continue;
-            }
-            Type type = component.GetType();
-            var key = ((object)(component, objectPath, recursive), type);
-            if (!PropertyPathsByType.TryGetValue(key, out string[] paths))
-            {
-                paths = GetPropertyPaths(objectPath, type, recursive).ToArray();
-                PropertyPathsByType[key] = paths;
-            }
-            items.AddRange(paths);
-        }
-
-        if (!recursive)
-        {
-            return;
-        }
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            Transform child = transform.GetChild(i);
-            AddItems(child, objectPath.Length == 0 ? child.name : objectPath + "/" + child.name, true, items);
-        }
-    }
 
     /// <summary>
     /// Names of the settable fields and properties of <paramref name="type"/> whose type is <typeparamref name="T"/>

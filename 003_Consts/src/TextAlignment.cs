@@ -1,9 +1,7 @@
 /// <summary>
-/// Vertical placement of the score lines (ScoreTextManager): from the top, centred, or from the bottom.
+/// Vertical placement of the score lines (ScoreTextManager): centred.
 /// </summary>
 public enum TextAlignment
 {
-    TopCenter,
-    CenterCenter,
-    BottomCenter
+    CenterCenter
 }

@@ -69,8 +69,8 @@ namespace OctaFight.Tests
             int top = Enumerable.Range(0, 3).Max(ScoreManagerBase.Instance.GetScore);
             Assert.All(winners, w => Assert.True(ScoreManagerBase.Instance.GetScore(w.PlayerIndex) == top && top >= 1 && MedalManager.GetMedalCount(w.PlayerIndex) >= 1));
             Assert.Equal(winners.Select(PartyReport.Name), report.Winners);
-            Assert.True(UIManager.Instance.CoinReward.LastReward > 0);
-            Assert.Equal(coinsBefore + UIManager.Instance.CoinReward.LastReward, SaveManager.Coins);
+            CoinReward reward = UIManager.Instance.CoinReward;
+            Assert.Equal(coinsBefore + 3 * reward.CoinsPerPlayer + winners.Length * reward.CoinsPerWinner, SaveManager.Coins);
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
