@@ -1,8 +1,7 @@
 // Small replacement for the outside program GifGen.exe: the game (AnimationSaveGif) writes the replay frames as
 // tmp1.png, tmp2.png, ... into <temp>/OctaFight and starts "GifGen.exe"; this turns them into one looping animated GIF
 // in <Documents>/OctaFight Gifs, using the SixLabors.ImageSharp package. Not the original program's code.
-// Arguments (all optional; the game passes none): --delay <centiseconds> (default 4), --input <folder>, --output <folder>.
-// Exit code: 0 = GIF written, 1 = no frame found, 2 = bad arguments.
+// Exit code: 0 = GIF written, 1 = no frame found.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,37 +9,16 @@ using System.IO;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Gif;
 using SixLabors.ImageSharp.PixelFormats;
-using SixLabors.ImageSharp.Processing;
 
 namespace GifGen
 {
     internal static class Program
     {
-        private static int Main(string[] args)
+        private static int Main()
         {
             var delay = 4;
             var input = Path.Combine(Path.GetTempPath(), "OctaFight");
             var output = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "OctaFight Gifs");
-
-            for (var i = 0; i < args.Length; i++)
-            {
-                var value = i + 1 < args.Length ? args[i + 1] : null;
-                switch (args[i])
-                {
-                    case "--delay" when value != null && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out delay) && delay >= 0:
-                        break;
-                    case "--input" when value != null:
-                        input = value;
-                        break;
-                    case "--output" when value != null:
-                        output = value;
-                        break;
-                    default:
-                        Console.Error.WriteLine("usage: GifGen.exe [--delay <centiseconds>] [--input <folder>] [--output <folder>]");
-                        return 2;
-                }
-                i++;
-            }
 
             var frames = new List<string>();
             for (var n = 1; File.Exists(Path.Combine(input, $"tmp{n}.png")); n++)
@@ -68,10 +46,6 @@ namespace GifGen
                 for (var f = 1; f < frames.Count; f++)
                 {
                     using var image = Image.Load<Rgba32>(frames[f]);
-                    if (image.Width != gif.Width || image.Height != gif.Height)
-                    {
-                        image.Mutate(x => x.Resize(gif.Width, gif.Height));
-                    }
                     var frame = gif.Frames.AddFrame(image.Frames.RootFrame);
                     frame.Metadata.GetGifMetadata().FrameDelay = delay;
                 }

@@ -37,8 +37,6 @@ namespace InControl
 
         public bool IsPressed => _state;
 
-        public bool LastState => _lastState;
-
         public bool WasPressed => _state && !_lastState;
 
         public bool WasReleased => !_state && _lastState;
@@ -68,8 +66,6 @@ namespace InControl
 
         public InputControlType Target { get; }
 
-        public string Name => Target.ToString();
-
         public bool IsButton => Target is >= InputControlType.Action1 and <= InputControlType.Command
                                 || Target is InputControlType.LeftBumper or InputControlType.RightBumper
                                     or InputControlType.LeftTrigger or InputControlType.RightTrigger
@@ -92,8 +88,6 @@ namespace InControl
         public OneAxisInputControl Left { get; } = new OneAxisInputControl();
 
         public OneAxisInputControl Right { get; } = new OneAxisInputControl();
-
-        public bool IsPressed => Up.IsPressed || Down.IsPressed || Left.IsPressed || Right.IsPressed;
 
         internal void CommitValue(float x, float y, ulong tick)
         {
@@ -149,17 +143,7 @@ namespace InControl
         /// <summary>Left stick or d-pad, whichever is pushed further on each axis.</summary>
         public TwoAxisInputControl Direction { get; } = new TwoAxisInputControl();
 
-        public InputControl Action1 => GetControl(InputControlType.Action1);
-
-        public InputControl Action2 => GetControl(InputControlType.Action2);
-
-        public InputControl Action3 => GetControl(InputControlType.Action3);
-
-        public InputControl Action4 => GetControl(InputControlType.Action4);
-
         public bool AnyButtonIsPressed => _controls.Values.Any(c => c.IsButton && c.IsPressed);
-
-        public bool AnyButtonWasPressed => _controls.Values.Any(c => c.IsButton && c.WasPressed);
 
         /// <summary>Host/test API: the last vibration asked for (0 when stopped).</summary>
         public float LeftVibration { get; private set; }
@@ -259,8 +243,5 @@ namespace InControl
     /// <summary>The touch screen as a device (the game skips it when it hands out devices).</summary>
     public class TouchInputDevice : InputDevice
     {
-        public TouchInputDevice() : base("Touch")
-        {
-        }
     }
 }

@@ -15,9 +15,6 @@ namespace InControl
 {
     public enum BindingSourceRejectionType
     {
-        None,
-        DuplicateBindingOnAction,
-        DuplicateBindingOnActionSet
     }
 
     public abstract class BindingSource : IEquatable<BindingSource>
@@ -51,8 +48,6 @@ namespace InControl
         {
             _keys = (keys ?? Array.Empty<Key>()).Distinct().ToArray();
         }
-
-        public ReadOnlyCollection<Key> Keys => Array.AsReadOnly(_keys);
 
         public override string Name => string.Join(" + ", _keys);
 
@@ -125,8 +120,6 @@ namespace InControl
             }
         }
 
-        public void ListenForBinding() => IsListeningForBinding = true;
-
         public void StopListeningForBinding() => IsListeningForBinding = false;
 
         internal float ReadValue(InputDevice device)
@@ -177,8 +170,6 @@ namespace InControl
         {
             InputManager.AttachPlayerActionSet(this);
         }
-
-        public ReadOnlyCollection<PlayerAction> Actions => _actions.AsReadOnly();
 
         /// <summary>The device this set reads; null = chosen each update (see the file's top comment).</summary>
         public InputDevice Device { get; set; }

@@ -2,21 +2,12 @@
 // plain, in-process; not Photon's code. Rooms and players are made by PhotonNetwork (see PhotonNetwork.cs).
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using Photon.Pun;
 
 namespace ExitGames.Client.Photon
 {
     /// <summary>Photon's property table: a dictionary whose indexer answers null for a missing key.</summary>
     public class Hashtable : Dictionary<object, object>
     {
-        public Hashtable()
-        {
-        }
-
-        public Hashtable(int capacity) : base(capacity)
-        {
-        }
-
         public new object this[object key]
         {
             get => TryGetValue(key, out object value) ? value : null;
@@ -63,8 +54,6 @@ namespace Photon.Realtime
 
         public bool IsLocal { get; }
 
-        public bool IsMasterClient => PhotonNetwork.InRoom ? PhotonNetwork.CurrentRoom.MasterClientId == ActorNumber : IsLocal;
-
         public Hashtable CustomProperties { get; set; } = new Hashtable();
 
         /// <summary>Merges the given properties (a null value removes a key).</summary>
@@ -87,8 +76,6 @@ namespace Photon.Realtime
 
         public string Name { get; }
 
-        public int MaxPlayers { get; set; } = 8;
-
         public Hashtable CustomProperties { get; } = new Hashtable();
     }
 
@@ -108,13 +95,6 @@ namespace Photon.Realtime
         public int MasterClientId { get; internal set; }
 
         public Player GetPlayer(int actorNumber) => _players.TryGetValue(actorNumber, out Player player) ? player : null;
-
-        /// <summary>Merges the given room properties (a null value removes a key).</summary>
-        public bool SetCustomProperties(Hashtable propertiesToSet)
-        {
-            CustomProperties.Merge(propertiesToSet);
-            return true;
-        }
 
         public override string ToString() => $"Room '{Name}' ({PlayerCount} player(s), master #{MasterClientId})";
     }

@@ -34,8 +34,6 @@ namespace Steamworks
             return !string.IsNullOrEmpty(pchName);
         }
 
-        public static bool ClearAchievement(string pchName) => pchName != null && s_unlocked.Remove(pchName);
-
         public static bool ResetAllStats(bool bAchievementsToo)
         {
             if (bAchievementsToo)

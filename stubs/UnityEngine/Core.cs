@@ -14,11 +14,6 @@ namespace UnityEngine
         DontRequireReceiver
     }
 
-    public enum HideFlags
-    {
-        None = 0
-    }
-
     /// <summary>Orders the message calls of a MonoBehaviour type (lower first), as Unity's script execution order.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class DefaultExecutionOrder : Attribute
@@ -43,8 +38,6 @@ namespace UnityEngine
             get => _name;
             set => _name = value;
         }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => _id;
 
@@ -124,8 +117,6 @@ namespace UnityEngine
 
         public Transform transform => TransformComponent;
 
-        public GameObject gameObject => this;
-
         public int layer { get; set; }
 
         public string tag { get; set; } = "Untagged";
@@ -145,8 +136,6 @@ namespace UnityEngine
         internal bool IsAssetTree => transform.root.gameObject.IsAsset;
 
         public Scene scene => new Scene(SceneData);
-
-        public bool CompareTag(string value) => tag == value;
 
         public void SetActive(bool value)
         {
@@ -185,33 +174,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(Type type) => Components.FirstOrDefault(type.IsInstanceOfType);
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => Components.OfType<T>().ToArray();
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             EngineRuntime.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Components.OfType<T>()).ToArray();
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
-        }
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
@@ -261,24 +227,11 @@ namespace UnityEngine
             set => _gameObject.tag = value;
         }
 
-        public bool CompareTag(string value) => _gameObject.CompareTag(value);
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            _gameObject.SendMessage(methodName, value, options);
 
         /// <summary>Called on a copy made by Instantiate, after the stub fields were copied shallowly from the source.</summary>
         internal virtual void OnCloned(Component source)
@@ -335,20 +288,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineRuntime.StartCoroutine(this, routine);
 
-        public void StopCoroutine(Coroutine routine) => EngineRuntime.StopCoroutine(routine);
-
-        public void StopCoroutine(IEnumerator routine) => EngineRuntime.StopCoroutine(this, routine);
-
         public void StopAllCoroutines() => EngineRuntime.StopAllCoroutines(this);
-
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(InvokeLater(methodName, time));
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineRuntime.CallMessage(this, methodName, null, false);
-        }
     }
 
     public class ScriptableObject : Object
@@ -380,11 +320,7 @@ namespace UnityEngine
 
         public Transform root => ParentValue == null ? this : ParentValue.root;
 
-        public int childCount => Children.Count;
-
         public Transform GetChild(int index) => Children[index];
-
-        public Transform Find(string childName) => Children.FirstOrDefault(c => c.name == childName);
 
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
 
@@ -394,22 +330,10 @@ namespace UnityEngine
             set => LocalPositionValue = value;
         }
 
-        public Quaternion localRotation
-        {
-            get => LocalRotationValue;
-            set => LocalRotationValue = value;
-        }
-
         public Vector3 localScale
         {
             get => LocalScaleValue;
             set => LocalScaleValue = value;
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => LocalRotationValue.eulerAngles;
-            set => LocalRotationValue = Quaternion.Euler(value.x, value.y, value.z);
         }
 
         public Vector3 lossyScale => ParentValue == null ? LocalScaleValue : Scale(ParentValue.lossyScale, LocalScaleValue);
@@ -453,14 +377,6 @@ namespace UnityEngine
             return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
         }
 
-        public void Translate(Vector3 translation) => position += translation;
-
-        public void SetPositionAndRotation(Vector3 newPosition, Quaternion newRotation)
-        {
-            position = newPosition;
-            rotation = newRotation;
-        }
-
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -495,18 +411,6 @@ namespace UnityEngine
                     EngineRuntime.OnActiveChanged(go, go.activeInHierarchy);
                 }
             }
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.ParentValue)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         internal void ReplaceWith(Transform replacement)

@@ -350,7 +350,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine { Owner = owner, Root = routine };
+            var coroutine = new Coroutine { Owner = owner };
             coroutine.Stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -362,17 +362,6 @@ namespace UnityEngine
             Step(coroutine);
             return coroutine;
         }
-
-        internal static void StopCoroutine(Coroutine coroutine)
-        {
-            if (coroutine != null)
-            {
-                coroutine.Done = true;
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) =>
-            s_coroutines.Where(c => c.Owner == owner && c.Root == routine).ToList().ForEach(c => c.Done = true);
 
         internal static void StopAllCoroutines(MonoBehaviour owner) =>
             s_coroutines.Where(c => c.Owner == owner).ToList().ForEach(c => c.Done = true);
@@ -406,17 +395,11 @@ namespace UnityEngine
                 coroutine.Kind = WaitKind.NextFrame;
                 coroutine.ResumeFrame = Time.frameCount + 1;
                 coroutine.Until = 0;
-                coroutine.Realtime = false;
                 coroutine.Awaited = null;
                 switch (top.Current)
                 {
                     case WaitForSeconds wait:
                         coroutine.Until = Time.time + wait.Seconds;
-                        coroutine.ResumeFrame = 0;
-                        return;
-                    case WaitForSecondsRealtime wait:
-                        coroutine.Until = Time.unscaledTime + wait.Seconds;
-                        coroutine.Realtime = true;
                         coroutine.ResumeFrame = 0;
                         return;
                     case WaitForFixedUpdate _:
@@ -453,7 +436,7 @@ namespace UnityEngine
                 bool ready = kind != WaitKind.NextFrame
                              || (coroutine.Awaited != null ? coroutine.Awaited.Done
                                  : coroutine.ResumeFrame > 0 ? Time.frameCount >= coroutine.ResumeFrame
-                                 : (coroutine.Realtime ? Time.unscaledTime : Time.time) >= coroutine.Until);
+                                 : Time.time >= coroutine.Until);
                 if (ready)
                 {
                     Step(coroutine);
@@ -772,13 +755,11 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Root;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal bool Done;
         internal EngineRuntime.WaitKind Kind;
         internal int ResumeFrame;
         internal float Until;
-        internal bool Realtime;
         internal Coroutine Awaited;
     }
 
@@ -787,16 +768,6 @@ namespace UnityEngine
         internal readonly float Seconds;
 
         public WaitForSeconds(float seconds)
-        {
-            Seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float Seconds;
-
-        public WaitForSecondsRealtime(float seconds)
         {
             Seconds = seconds;
         }
@@ -821,29 +792,5 @@ namespace UnityEngine
         public virtual void Reset()
         {
         }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
     }
 }

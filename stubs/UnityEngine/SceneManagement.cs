@@ -19,8 +19,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -38,19 +37,11 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex => Data?.BuildIndex ?? -1;
 
-        public bool isLoaded => Data != null && Data.Loaded;
-
-        public bool IsValid() => Data != null;
-
         public GameObject[] GetRootGameObjects()
         {
             SceneData data = Data;
             return EngineRuntime.LiveObjects().Where(g => g.transform.parent == null && g.SceneData == data).ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) => a.Data == b.Data;
-
-        public static bool operator !=(Scene a, Scene b) => a.Data != b.Data;
 
         public override bool Equals(object obj) => obj is Scene other && other.Data == Data;
 
@@ -76,16 +67,9 @@ namespace UnityEngine.SceneManagement
         public static void RegisterScene(string path, Action build) =>
             s_buildSettings.Add(new SceneData { Path = path, Name = System.IO.Path.GetFileNameWithoutExtension(path), BuildIndex = s_buildSettings.Count, Build = build });
 
-        public static int sceneCountInBuildSettings => s_buildSettings.Count;
-
         internal static int BuildIndexOf(string path) => s_buildSettings.FindIndex(s => s.Path == path);
 
-        public static int sceneCount => 1;
-
         public static Scene GetActiveScene() => new Scene(ActiveSceneData);
-
-        public static Scene GetSceneByBuildIndex(int buildIndex) =>
-            ActiveSceneData.BuildIndex == buildIndex ? new Scene(ActiveSceneData) : default;
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
 
@@ -129,7 +113,6 @@ namespace UnityEngine.SceneManagement
             old.Loaded = false;
             sceneUnloaded?.Invoke(new Scene(old));
             ActiveSceneData = new SceneData { Name = registered.Name, Path = registered.Path, BuildIndex = registered.BuildIndex, Build = registered.Build, Loaded = true };
-            Time.LevelLoadTime = Time.time;
             using (EngineRuntime.BeginBuild())
             {
                 registered.Build?.Invoke();

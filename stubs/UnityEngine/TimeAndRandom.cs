@@ -28,17 +28,11 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup => unscaledTime;
 
-        public static float timeSinceLevelLoad => s_time - LevelLoadTime;
-
-        internal static float LevelLoadTime;
-
         public static float timeScale { get; set; } = 1f;
 
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         public static int frameCount { get; private set; }
-
-        public static bool inFixedTimeStep => s_inFixedStep;
 
         internal static void BeginFrame(float unscaledDelta)
         {
@@ -59,7 +53,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_time = s_deltaTime = fixedTime = unscaledTime = unscaledDeltaTime = LevelLoadTime = 0;
+            s_time = s_deltaTime = fixedTime = unscaledTime = unscaledDeltaTime = 0;
             s_inFixedStep = false;
             frameCount = 0;
             timeScale = 1f;
@@ -78,16 +72,6 @@ namespace UnityEngine
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
 
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : s_random.Next(minInclusive, maxExclusive);
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * Mathf.PI);
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
-        }
     }
 
     /// <summary>Preferences kept in memory and written to <see cref="FilePath"/> by Save (and when the application quits).</summary>
@@ -127,7 +111,6 @@ namespace UnityEngine
                 values[key] = parts[0] switch
                 {
                     "i" => int.Parse(text, CultureInfo.InvariantCulture),
-                    "f" => float.Parse(text, CultureInfo.InvariantCulture),
                     _ => text
                 };
             }
@@ -139,7 +122,7 @@ namespace UnityEngine
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             File.WriteAllLines(FilePath, Values.Select(pair =>
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+                string type = pair.Value is int ? "i" : "s";
                 string text = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 return $"{type}\t{Escape(pair.Key)}\t{Escape(text)}";
             }));
@@ -171,13 +154,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Values[key] = value;
 
-        public static void SetFloat(string key, float value) => Values[key] = value;
-
         public static void SetString(string key, string value) => Values[key] = value ?? "";
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     }
