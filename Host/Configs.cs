@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -33,10 +32,10 @@ namespace OctaFight.Host
             int count = ColorNames.Length;
             assets.DefaultBombConfig = Make<DefaultBombConfig>(c =>
             {
-                SetField(c, "DefaultDefaultBomb", assets.Bombs["Default"]);
-                SetField(c, "DefaultRandom", false);
-                SetField(c, "DefaultFullRandom", false);
-                SetField(c, "DefaultDefaultBombCount", 3);
+                Prefabs.Set(c, "DefaultDefaultBomb", assets.Bombs["Default"]);
+                Prefabs.Set(c, "DefaultRandom", false);
+                Prefabs.Set(c, "DefaultFullRandom", false);
+                Prefabs.Set(c, "DefaultDefaultBombCount", 3);
             });
             assets.GameplayGlobalsConfig = Make<GameplayGlobalsConfig>(c =>
             {
@@ -95,7 +94,7 @@ namespace OctaFight.Host
             });
             assets.RoundConfig = Make<RoundConfig>(c =>
             {
-                SetField(c, "DefaultRoundCount", 3);
+                Prefabs.Set(c, "DefaultRoundCount", 3);
                 c.AllowDraw = true;
                 c.CountScoreAfterDuration = 1f;
             });
@@ -211,9 +210,6 @@ namespace OctaFight.Host
             fill?.Invoke(value);
             return value;
         }
-
-        private static void SetField(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
         private static NameCustomization Names(string name, params string[] texts) => Uninitialized<NameCustomization>(n =>
         {

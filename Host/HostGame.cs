@@ -111,7 +111,7 @@ namespace OctaFight.Host
             PartyManager.IsRevengeParty = false;
             ProfileManager.Instance = null;
             ProfileMenu.Boot();
-            typeof(MainMenuManager).GetField("s_keyboardPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            Prefabs.Set(typeof(MainMenuManager), "s_keyboardPlayer", false);
             PartyManager.IsBetweenEndScoringAndEndParty = false;
             PlayerController.DeathDisabled = false;
             typeof(PlayerController).GetProperty(nameof(PlayerController.InputLocked)).SetValue(null, false);

@@ -98,8 +98,8 @@ namespace OctaFight.Host
             return gate;
         }
 
-        /// <summary>A cuve: glass, particles, name, and the (inactive) player inside at PlayerPosition.</summary>
-        private static PlayerCuve Cuve(HostAssets assets, int index)
+        /// <summary>A cuve: glass, particles, name, and the (inactive) player inside at PlayerPosition (online: the room instantiates it).</summary>
+        internal static PlayerCuve Cuve(HostAssets assets, int index)
         {
             var go = new GameObject($"Cuve{index + 1}");
             go.transform.position = new Vector3(CuveX(index), 1.5f, 0f);
@@ -113,11 +113,14 @@ namespace OctaFight.Host
             var name = Prefabs.Child(go, "Name", 0f, 0.6f).AddComponent<TextMesh>();
             Prefabs.Set(cuve, "_playerName", name);
             cuve.PlayerPosition = Prefabs.Child(go, "PlayerPosition", 0f, -0.3f).transform;
-            GameObject player = Object.Instantiate(assets.PlayerPrefab, cuve.PlayerPosition.position, Quaternion.identity);
-            player.SetActive(false);
-            cuve.Player = player.GetComponent<PlayerController>();
+            if (HostGame.Options?.Command != "online")
+            {
+                GameObject player = Object.Instantiate(assets.PlayerPrefab, cuve.PlayerPosition.position, Quaternion.identity);
+                player.SetActive(false);
+                cuve.Player = player.GetComponent<PlayerController>();
+            }
 
-            var names = go.AddComponent<PlayerNameSelector>();
+            var names = Build.Child<PlayerNameSelector>(go, "NameSelector");
             names.Cuve = cuve;
             names.NameConfig = assets.NameConfig;
             names.Animator = cuve.Animator;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using static UnityEngine.AnimatorCondition;
@@ -22,9 +21,9 @@ namespace OctaFight.Host
             DeviceInfos.DevicePerformance = DevicePerformance.FPS_60;
             UIActions.Instance = null;
             (TriggerWatcher.InputTriggered, AnimationLockTime.TriggerLock) = (null, null);
-            new[] { typeof(WaitInput), typeof(InputPlaySound), typeof(ItemValidationInputNext) }.ToList().ForEach(t => Set(null, t, "_uiActions", null));
-            Set(null, typeof(UIAnimatorInputManager), "s_frame", -1);
-            Set(null, typeof(SkipPressStart), "_canSkip", options.Command == "online"); // online: the room is joined past the title
+            new[] { typeof(WaitInput), typeof(InputPlaySound), typeof(ItemValidationInputNext) }.ToList().ForEach(t => Prefabs.Set(t, "_uiActions", null));
+            Prefabs.Set(typeof(UIAnimatorInputManager), "s_frame", -1);
+            Prefabs.Set(typeof(SkipPressStart), "_canSkip", options.Command == "online"); // online: the room is joined past the title
             int[] size = options.Resolution?.Split('x').Select(int.Parse).ToArray();
             s_resolution = size == null ? null : (size[0], size[1]);
         }
@@ -53,7 +52,7 @@ namespace OctaFight.Host
             menu.AddBehaviour(PauseDisabled(true, Enter));
             c.GetState("Spawn").AddBehaviour(PlayersLock(true, Enter)).AddBehaviour(B<AnimationSetUIInputState>(b => b.Value = false));
             fight.AddBehaviour(B<AnimationSetUIInputState>(b => b.Value = true)).AddBehaviour(PauseDisabled(false, Enter))
-                .AddBehaviour(PauseDisabled(true, Exit)).AddBehaviour(B<AnimationResetTrigger>(r => r.TriggerName = "Pause"))
+                .AddBehaviour(PauseDisabled(true, Exit))
                 .AddBehaviour(B<AnimationResetMultiInputTrigger>(r => r.Triggers = s_all))
                 .AddBehaviour(B<TriggerWatcher>(w => (w.TriggersToWatch, w.TriggersToReset) = (s_all, B<AnimationResetMultiInputTrigger>(r => r.Triggers = s_all))))
                 .AddBehaviour(B<AnimationLockTime>(l => l.LockTime = 0.3f));
@@ -61,15 +60,14 @@ namespace OctaFight.Host
             AnimatorStateDef pause = c.AddState("Pause", 1f, true, Say("pause: time stops, players locked", "resume"),
                 B<AnimationGlobalTimeScaler>(t => t.TimeScale = 0f), PlayersLock(true, Enter), PlayersLock(false, Exit),
                 B<AnimationChangePlayersCursor>(b => (b.Visible, b.Time) = (false, Enter)), B<AnimationChangePlayersCursor>(b => (b.Visible, b.Time) = (true, Exit)),
-                B<AnimationResetTrigger>(r => r.TriggerName = "Pause"), B<AnimationResetInputTrigger>(r => r.Trigger = UIInput.PauseInput),
+                B<AnimationResetInputTrigger>(r => r.Trigger = UIInput.PauseInput),
                 B<AnimationLockForFrames>(l => l.FrameCount = 10), B<AnimationSetAudioEvent>(a => a.EventId = WwiseID.PLAY_UI_VALIDATE),
                 B<InputPlaySound>(s =>
                 {
                     s.InputToReceive = UIInput.PauseInput | UIInput.BackInput;
-                    Set(s, typeof(InputPlaySound), "SoundEventNameHash", WwiseID.PLAY_UI_BACK);
+                    Prefabs.Set(s, "SoundEventNameHash", WwiseID.PLAY_UI_BACK);
                 }));
             c.AddAnyStateTransition(pause, If("PauseInput"), IfNot("PauseDisabled")).WithCanTransitionToSelf(false);
-            c.AddAnyStateTransition(pause, If("Pause"), IfNot("PauseDisabled")).WithCanTransitionToSelf(false);
             c.AddTransition(pause, fight, If("PauseInput"), IfNot("Lock"));
             c.AddTransition(pause, fight, If("BackInput"), IfNot("Lock"));
 
@@ -97,12 +95,6 @@ namespace OctaFight.Host
 
         public static void AddToArena(HostAssets assets)
         {
-            var camera = new GameObject("Camera").AddComponent<Camera>();
-            var upscaler = camera.gameObject.AddComponent<CameraUpscaler>();
-            upscaler.CameraOutput = new RenderTexture(128, 72, 0);
-            Set(upscaler, typeof(CameraUpscaler), "_camera", camera);
-            Build.Child<Camera>(camera.gameObject, "LowDefCamera").targetTexture = upscaler.CameraOutput;
-
             var decor = new GameObject("Decor").AddComponent<ConditionalEnableItems>();
             (decor.Platform, decor.IfFPSUnder, decor.ComponentsToEnableOrDisable) = (EnablePlatformType.PC, DevicePerformance.FPS_30, new Behaviour[0]);
             decor.GameObjectsToEnableOrDisable = new[] { Build.Child<ParticleSystem>(decor.gameObject, "BackgroundFX").gameObject };
@@ -164,10 +156,6 @@ namespace OctaFight.Host
         private static AnimationSetPlayersInputLock PlayersLock(bool locked, AnimationActionTime time) => B<AnimationSetPlayersInputLock>(b => (b.InputLocked, b.Time) = (locked, time));
 
         private static Say Say(string enter, string exit = null) => B<Say>(s => (s.Enter, s.Exit) = (enter, exit));
-
-        /// <summary>Sets a field that the editor serializes (or a static at launch) but the code keeps private.</summary>
-        private static void Set(object target, Type type, string field, object value) =>
-            type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).SetValue(target, value);
 
         /// <summary>Prints the UI's size changes; resizes the window to the `--resolution` size one second in.</summary>
         private sealed class ScreenReport : MonoBehaviour

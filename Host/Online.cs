@@ -8,7 +8,6 @@ using Photon.Realtime;
 using Steamworks;
 using UnityEngine;
 using static UnityEngine.AnimatorCondition;
-using Param = AnimatorConsts;
 
 namespace OctaFight.Host
 {
@@ -20,7 +19,6 @@ namespace OctaFight.Host
     public static class Online
     {
         private static GameObject[] s_bombs;
-        private static RuntimeAnimatorController s_cuve;
 
         public static void AddUi(GameObject ui, HostAssets assets)
         {
@@ -71,51 +69,16 @@ namespace OctaFight.Host
             var lobby = new GameObject("Lobby");
             var manager = lobby.AddComponent<MainMenuManager>();
             manager.Gate = Lobby.Gate();
-            manager.Cuves = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Cuve(lobby, i, assets)).ToArray();
+            manager.Cuves = Enumerable.Range(0, PlayerManager.MaxPlayerCount).Select(i => Lobby.Cuve(assets, i)).ToArray();
+            foreach (PlayerCuve cuve in manager.Cuves)
+            {
+                cuve.PhotonView = cuve.gameObject.AddComponent<PhotonView>();
+                cuve.PhotonView.ViewID = 11 + cuve.Index;
+                cuve.PlayerNameSelector.PhotonView = cuve.PlayerNameSelector.gameObject.AddComponent<PhotonView>();
+            }
             var network = lobby.AddComponent<MainMenuManager_Network>();
             network.MainMenuManager = manager;
             network.InstantiateParent = spawn.SpawnTarget;
-        }
-
-        private static PlayerCuve Cuve(GameObject lobby, int index, HostAssets assets)
-        {
-            GameObject go = Build.Child(lobby, $"Cuve{index + 1}");
-            go.transform.position = new Vector3(-5.6f + 1.6f * index, -2.5f, 0f);
-            var cuve = go.AddComponent<PlayerCuve>();
-            cuve.Animator = Animated(go);
-            cuve.PhotonView = go.AddComponent<PhotonView>();
-            cuve.PhotonView.ViewID = 11 + index;
-            cuve.TargetFX = Prefabs.Particles(go, "TargetFX", true);
-            ParticleSystem.ColorOverLifetimeModule colors = cuve.TargetFX.colorOverLifetime;
-            colors.color = new ParticleSystem.MinMaxGradient(new Gradient());
-            cuve.SelectionSwitcher = Build.Child<SelectionSwitcher>(go, "Switcher");
-            cuve.SelectionSwitcher.Animator = Animated(cuve.SelectionSwitcher.gameObject);
-            cuve.PlayerPosition = Build.Child(go, "PlayerPosition").transform;
-            Prefabs.Set(cuve, "_playerName", Build.Child<TextMesh>(go, "Name"));
-            Prefabs.Set(cuve, "_cuveGlass", Prefabs.Sprite(go, "Glass", 0.5f, 2));
-            Prefabs.Set(cuve, "_index", index);
-            PlayerNameSelector names = cuve.PlayerNameSelector = Build.Child<PlayerNameSelector>(go, "NameSelector");
-            names.Cuve = cuve;
-            names.PhotonView = names.gameObject.AddComponent<PhotonView>();
-            names.NameConfig = assets.NameConfig;
-            names.Animator = Animated(names.gameObject);
-            names.SelectionSwitcher = cuve.SelectionSwitcher;
-            return cuve;
-        }
-
-        /// <summary>The lobby's controller: parameters of cuves, switchers and gate; a cuve's release calls EnablePlayerGameObject.</summary>
-        private static Animator Animated(GameObject go)
-        {
-            if (s_cuve == null)
-            {
-                var c = s_cuve = new RuntimeAnimatorController("Cuve");
-                c.AddBool(nameof(Param.Enabled)).AddBool(nameof(Param.Exploded)).AddBool(nameof(Param.IsBot)).AddTrigger(nameof(Param.CuveExplosion))
-                    .AddTrigger(nameof(Param.SwitchHorizontal)).AddTrigger(nameof(Param.SwitchVertical)).AddBool(nameof(Param.PortalOpen)).AddBool(nameof(Param.AllPlayersInPortal));
-                c.AddTransition(c.AddState("Idle"), c.AddState("Release", 0.5f, false).AddEvent(1f, nameof(PlayerCuve.EnablePlayerGameObject)), If(nameof(Param.CuveExplosion)));
-            }
-            var animator = go.AddComponent<Animator>();
-            animator.runtimeAnimatorController = s_cuve;
-            return animator;
         }
 
         public static void Step(string verb, string name, HostOptions options)

@@ -78,16 +78,16 @@ namespace OctaFight.Host
             return particles;
         }
 
-        /// <summary>Sets a serialized field, private ones of base classes included (what the inspector writes).</summary>
-        public static void Set(object target, string field, object value)
+        /// <summary>Sets a serialized field, private ones of base classes included (what the inspector writes), or a static of the type given as target.</summary>
+        public static T Set<T>(T target, string field, object value)
         {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            for (Type type = target as Type ?? target.GetType(); type != null; type = type.BaseType)
             {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 if (info != null)
                 {
                     info.SetValue(target, value);
-                    return;
+                    return target;
                 }
             }
             throw new MissingFieldException(target.GetType().Name, field);

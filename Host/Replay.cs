@@ -1,7 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using UnityEngine;
 
 namespace OctaFight.Host
@@ -19,7 +16,7 @@ namespace OctaFight.Host
         /// <summary>The game's replay statics as at launch (Boot): the recorder's shared frame wait and the GIF flag.</summary>
         public static void Reset()
         {
-            typeof(ReplayRecorder).GetField("_frameDuration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Prefabs.Set(typeof(ReplayRecorder), "_frameDuration", null);
             AnimationSaveGif.GifCreated = false;
         }
 
@@ -49,7 +46,7 @@ namespace OctaFight.Host
             var main = new GameObject("Main Camera") { tag = "MainCamera" };
             Camera camera = main.AddComponent<Camera>();
             var upscaler = main.AddComponent<CameraUpscaler>();
-            typeof(CameraUpscaler).GetField("_camera", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(upscaler, camera);
+            Prefabs.Set(upscaler, "_camera", camera);
             upscaler.CameraOutput = lowDef;
             var low = Build.Child<Camera>(main, "LowDef Camera");
             low.orthographic = true;
@@ -67,7 +64,7 @@ namespace OctaFight.Host
         }
 
         /// <summary>The renderer's part: draws a mark per player and the frame number (pixel 0,0) into the low-def texture,
-        /// and prints the frames played back and the GIF GifGen.exe wrote.</summary>
+        /// and prints the frames played back.</summary>
         private sealed class ArenaRenderer : MonoBehaviour
         {
             public ReplayPlayer Player;
@@ -77,7 +74,6 @@ namespace OctaFight.Host
             private int _frame;
             private Color? _shown;
             private int _played;
-            private bool _shared;
 
             private void Awake()
             {
@@ -100,20 +96,6 @@ namespace OctaFight.Host
                     HostGame.Log($"replay: {_played} of {Player.ReplayRecorder.Frames.Count()} recorded frames played back");
                     _played = 0;
                     _shown = null;
-                }
-                if (!_shared && HostGame.UiState == "SaveGif")
-                {
-                    _shared = true;
-                    string first = Path.Combine(Path.GetTempPath(), "OctaFight", "tmp1.png");
-                    FileInfo gif = null;
-                    if (File.Exists(first))
-                    {
-                        System.DateTime written = File.GetLastWriteTimeUtc(first);
-                        SpinWait.SpinUntil(() => !File.Exists(first), 60000);
-                        gif = new DirectoryInfo(AnimationSaveGif.ExportPath).GetFiles("*.gif").Where(f => f.LastWriteTimeUtc >= written).OrderBy(f => f.LastWriteTimeUtc).LastOrDefault();
-                    }
-                    using var image = gif == null ? null : SixLabors.ImageSharp.Image.Load(gif.FullName);
-                    HostGame.Log(image == null ? "replay: no GIF written" : $"replay: GIF of {image.Frames.Count} frames written to {gif.FullName}");
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,15 +24,9 @@ namespace OctaFight.Host
             Build.Child<SpriteRenderer>(panel, "Background");
             panel.AddComponent<UILoadSettings>().Animator = ui.GetComponent<Animator>();
             List<TakeLanguageFont> texts = s_titles.Select(id => Build.Text(panel, id))
-                .Select(t => Set(Set<TakeLanguageFont>(t.gameObject.AddComponent<TextTranslate>(), "_text", t), "_translationId", t.name)).ToList();
-            texts.Add(Set(ui.AddComponent<TakeLanguageFont>(), "_text", ui.AddComponent<Text>())); // the caption that AnimationSetText writes
+                .Select(t => Prefabs.Set(Prefabs.Set<TakeLanguageFont>(t.gameObject.AddComponent<TextTranslate>(), "_text", t), "_translationId", t.name)).ToList();
+            texts.Add(Prefabs.Set(ui.AddComponent<TakeLanguageFont>(), "_text", ui.AddComponent<Text>())); // the caption that AnimationSetText writes
             ui.AddComponent<TextsUpdater>().TextTranslates = new[] { new TextList { Name = "Settings", Items = texts.ToArray() } };
-        }
-
-        private static T Set<T>(T target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-            return target;
         }
 
         /// <summary>States and transitions of the UI's controller; <paramref name="menu"/> is the main menu state.</summary>
@@ -124,7 +117,7 @@ namespace OctaFight.Host
             {
                 b.Value = caption;
                 b.SelfGameObject = true;
-                Set(b, "_translationId", id);
+                Prefabs.Set(b, "_translationId", id);
             })).ToArray());
 
         internal static AnimationResetMultiInputTrigger ResetInputs() => Build.Behaviour<AnimationResetMultiInputTrigger>(b =>

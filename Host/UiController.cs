@@ -15,7 +15,7 @@ namespace OctaFight.Host
         public static RuntimeAnimatorController Create(HostAssets assets)
         {
             var c = new RuntimeAnimatorController("UI");
-            c.AddTrigger(Play).AddTrigger("FightEnd").AddTrigger("RoundEnd").AddTrigger("PartyEnd").AddTrigger("Pause")
+            c.AddTrigger(Play).AddTrigger("FightEnd").AddTrigger("RoundEnd").AddTrigger("PartyEnd")
                 .AddBool("Draw").AddBool("PauseDisabled").AddBool("AllPlayersSpawned").AddBool("Lock")
                 .AddBool("WaitingAnotherPlayer").AddTrigger("WaitingAnotherPlayerTrigger").AddBool("CustomBombs").AddBool("ItemValidation")
                 .AddInt("Arena");

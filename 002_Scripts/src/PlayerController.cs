@@ -245,11 +245,6 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
             return;
         }
 
-        if (PlayerActions.Pause.WasPressed)
-        {
-            UIManager.Instance.PauseGame();
-        }
-
         if (PlayerActions.Taunt.WasPressed)
         {
             _animator.SetTrigger(AnimatorConsts.Taunt);

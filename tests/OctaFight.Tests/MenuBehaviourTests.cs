@@ -50,7 +50,6 @@ namespace OctaFight.Tests
         {
             var options = new HostOptions { Bots = 2, Rounds = 3 };
             HostGame.Boot(options);
-            Ui.SetTrigger("Pause");
             Ui.SetTrigger(nameof(UIInput.PauseInput));
             HostGame.StartParty(options);
             HostGame.RunUntil(() => HostGame.UiState == "Spawn", 5f);
@@ -71,14 +70,6 @@ namespace OctaFight.Tests
             Assert.True(Ui.GetBool("Lock"));
             EngineRuntime.Run(0.5f);
             Assert.False(Ui.GetBool("Lock"));
-
-            UIManager.Instance.GetComponent<UIAnimatorInputManager>().enabled = false;
-            var pad = new InputDevice("pad1");
-            InputManager.AttachDevice(pad);
-            PlayerManager.IngamePlayers.First().SetDevice(pad);
-            pad.SetControl(InputControlType.Command, 1f);
-            Frames(2);
-            Assert.Equal("Pause", HostGame.UiState);
         }
 
         [Fact]

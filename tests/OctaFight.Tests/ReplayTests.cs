@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using OctaFight.Host;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,7 @@ namespace OctaFight.Tests
             HostGame.RunUntil(() => false, 4f);
             p[1].Die(p[0]);
             HostGame.RunUntil(() => HostGame.UiState == "RoundEnd", 5f);
+            DateTime shared = DateTime.UtcNow;
             HostGame.Script = new InputScript(new[] { "0 pad1 Share 1" });
             bool next = HostGame.RunUntil(() => HostGame.UiState == "Spawn", 10f);
             HostGame.Output = null;
@@ -33,10 +35,9 @@ namespace OctaFight.Tests
             Assert.True(next, output.ToString());
             Match played = Regex.Match(output.ToString(), "replay: (\\d+) of (\\d+) recorded frames played back");
             Assert.True(played.Success && played.Groups[1].Value == played.Groups[2].Value && int.Parse(played.Groups[1].Value) > 30, output.ToString());
-            Match gif = Regex.Match(output.ToString(), "GIF of (\\d+) frames written to (.+)");
-            Assert.True(gif.Success, output.ToString());
-            string path = gif.Groups[2].Value.Trim();
-            Assert.Equal(Path.GetFullPath(AnimationSaveGif.ExportPath), Path.GetDirectoryName(path));
+            // GifGen.exe deletes the frames once it has written the GIF
+            SpinWait.SpinUntil(() => !File.Exists(Path.Combine(Path.GetTempPath(), "OctaFight", "tmp1.png")), 60000);
+            string path = new DirectoryInfo(AnimationSaveGif.ExportPath).GetFiles("*.gif").Where(f => f.LastWriteTimeUtc >= shared).OrderBy(f => f.LastWriteTimeUtc).Last().FullName;
             using (var image = SixLabors.ImageSharp.Image.Load(path))
             {
                 Assert.Equal(int.Parse(played.Groups[1].Value), image.Frames.Count);
