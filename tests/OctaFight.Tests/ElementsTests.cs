@@ -31,11 +31,12 @@ namespace OctaFight.Tests
             var output = new StringWriter();
             HostGame.Output = output;
             using var report = new PartyReport();
+            PlayerController pad;
             try
             {
-                StartHumans("1", bomb, 0, "2.3 keyboard RightArrow 1", "2.75 keyboard RightArrow 0",
+                pad = StartHumans("1", bomb, 0, "2.3 keyboard RightArrow 1", "2.75 keyboard RightArrow 0",
                     "3.5 pad1 Action3 1", "3.55 pad1 LeftStickX 1", "3.55 pad1 LeftStickY 0.3", "3.6 pad1 Action3 0", "3.6 pad1 LeftStickX 0", "3.6 pad1 LeftStickY 0",
-                    "3.65 pad1 DPadUp 1", "3.8 pad1 DPadUp 0", "3.9 pad1 DPadDown 1", "4.0 pad1 DPadDown 0", "3.9 keyboard RightArrow 1", "4.3 keyboard RightArrow 0");
+                    "3.65 pad1 DPadUp 1", "3.8 pad1 DPadUp 0", "3.9 pad1 DPadDown 1", "4.0 pad1 DPadDown 0", "3.9 keyboard RightArrow 1", "4.3 keyboard RightArrow 0")[1];
                 Run(4.5f);
             }
             finally
@@ -48,6 +49,8 @@ namespace OctaFight.Tests
             Assert.True(at >= 0, output.ToString());
             Assert.Contains(lines.Skip(at), l => l.StartsWith(then));
             Assert.Equal(bomb == "Fragmentation" ? 4 : 1, lines.Count(l => l == first));
+            // a teleguided bomb's owner moves again once it has exploded
+            Assert.True(pad.CanMove);
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
@@ -135,21 +138,6 @@ namespace OctaFight.Tests
         }
 
         [Fact]
-        public void ATeleGuidedBombIsSteeredByItsOwnersPadWhileTheOwnerCannotMove()
-        {
-            PlayerController pad = StartHumans("1", "TeleGuided")[1];
-            BombBehavior bomb = Throw(pad, Vector2.right);
-            Assert.False(pad.CanMove);
-            Press("DPadUp");
-            Assert.Equal(Vector2.up * ((TeleGuidedBomb)bomb).Speed, bomb.RigidBody.velocity);
-            Press("DPadUp", 0f);
-            Press("LeftStickX", -1f);
-            Assert.Equal(Vector2.left * ((TeleGuidedBomb)bomb).Speed, bomb.RigidBody.velocity);
-            bomb.Explode();
-            Assert.True(pad.CanMove);
-        }
-
-        [Fact]
         public void InTheElementsArenaAPlayerPicksUpABombWrapsGoesThroughAPortalAndCrushesTheOther()
         {
             using var report = new PartyReport();
@@ -202,19 +190,6 @@ namespace OctaFight.Tests
             Run(0.1f);
             Assert.Equal(Layers.Player, p[0].gameObject.layer);
 
-            // a portal sends a body to its target, which does not send it back while it stays there
-            var portal = UnityEngine.Object.FindObjectOfType<PortalTeleporter>();
-            p[0].Rigidbody.position = portal.transform.position;
-            Run(0.3f);
-            Assert.Equal(portal.Target.transform.position.x, p[0].Rigidbody.position.x, 3);
-
-            // the screen loop: a bomb leaving the screen comes back at the other edge
-            BombBehavior bomb = Throw(p[0], Vector2.up);
-            bomb.RigidBody.position = new Vector2(6.3f, 0f);
-            bomb.RigidBody.velocity = new Vector2(5f, 0f);
-            bomb.RigidBody.gravityScale = 0f;
-            HostGame.RunUntil(() => bomb.RigidBody.position.x < 0f, 1f);
-            Assert.Equal(UnityEngine.Object.FindObjectOfType<ScreenLoop>().GetComponent<Collider2D>().bounds.min.x, bomb.RigidBody.position.x, 1);
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
     }

@@ -16,7 +16,7 @@ namespace OctaFight.Tests
         }
 
         /// <summary>Boots, starts a party of bots and runs until the fight starts; the bots are then switched off.</summary>
-        protected static PlayerController[] StartFight(HostOptions options, bool botsOn = false)
+        protected static PlayerController[] StartFight(HostOptions options)
         {
             HostGame.Boot(options);
             HostGame.StartParty(options);
@@ -24,7 +24,7 @@ namespace OctaFight.Tests
             PlayerController[] players = PlayerManager.IngamePlayers.ToArray();
             foreach (Bot bot in players.Select(p => p.GetComponent<Bot>()))
             {
-                bot.enabled = botsOn;
+                bot.enabled = false;
             }
             return players;
         }

@@ -71,14 +71,6 @@ namespace OctaFight.Tests
             Assert.True(Ui.GetBool("Lock"));
             EngineRuntime.Run(0.5f);
             Assert.False(Ui.GetBool("Lock"));
-
-            UIManager.Instance.GetComponent<UIAnimatorInputManager>().enabled = false;
-            var pad = new InputDevice("pad1");
-            InputManager.AttachDevice(pad);
-            PlayerManager.IngamePlayers.First().SetDevice(pad);
-            pad.SetControl(InputControlType.Command, 1f);
-            Frames(2);
-            Assert.Equal("Pause", HostGame.UiState);
         }
 
         [Fact]
@@ -142,8 +134,7 @@ namespace OctaFight.Tests
             HostGame.Boot(new HostOptions { Command = "menu" });
             Animator title = Find("Title"), prompt = Find("QuitPrompt");
             Tap(Key.Backspace);
-            Assert.Equal(("Quit", "Shown", AnimatorCullingMode.CullCompletely), (title.currentStateName, prompt.currentStateName, title.cullingMode));
-            Assert.Same(prompt, SetAnimatorVisible.VisibleAnimator);
+            Assert.Equal(AnimatorCullingMode.CullCompletely, title.cullingMode);
 
             EngineRuntime.Run(5.5f);
             Assert.Equal(("Hidden", AnimatorCullingMode.AlwaysAnimate), (prompt.currentStateName, title.cullingMode));

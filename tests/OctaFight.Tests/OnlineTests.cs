@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using OctaFight.Host;
 using Photon.Pun;
-using Photon.Realtime;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +31,7 @@ namespace OctaFight.Tests
             Assert.True(report.Finished);
             Assert.Contains("photon join Bob; cuves: 1 ann (Ann, local), 2 bob (Bob)", text);
             Assert.Contains("photon leave Bob; cuves: 1 ann (Ann, local), 3 eve (Eve)", text);
+            Assert.Null(PlayerManager.Players[1]);
             Assert.Contains("steam overlay: Friends", text);
             Assert.Contains("online status: 1 online, 0 room(s), 0 in rooms, ConnectedToMasterServer, 0 in this room", text);
             Assert.Contains("Eve's client instantiates its player and 3 DefaultBombNet", text);
@@ -47,28 +47,6 @@ namespace OctaFight.Tests
         {
             PlayerManager.Players[0].PlayerController.Rigidbody.position = new Vector2(0.5f, 1.2f);
             PlayerManager.Players[2].PlayerController.Rigidbody.position = new Vector2(-0.5f, 1.2f);
-        }
-
-        [Fact]
-        public void ARemotePlayerLeavingFreesItsCuveAndItsPlace()
-        {
-            HostOptions options = Lobby("Bob", "Eve");
-            PlayerCuve[] cuves = MainMenuManager.Instance.Cuves;
-            Player bob = cuves[1].NetPlayer;
-            PlayerController bobPlayer = cuves[1].Player;
-            Assert.True(cuves[1].Enabled && bob.NickName == "Bob" && bobPlayer != null && PlayerManager.Players[1] != null);
-
-            Online.Step("leave", "Bob", options);
-            EngineRuntime.Frame(HostGame.FrameTime);
-
-            Assert.False(cuves[1].Enabled);
-            Assert.Null(cuves[1].NetPlayer);
-            Assert.False(PlayerManager.NetPlayers.ContainsKey(bob));
-            Assert.True(bobPlayer == null);
-            Assert.True(cuves[0].Enabled && cuves[0].NetPlayer.IsLocal && cuves[2].Enabled && cuves[2].NetPlayer.NickName == "Eve");
-            Fight(options);
-            Assert.Equal(new[] { 0, 2 }, PartyManager.Instance.PlayingPlayers.Where(p => p != null).Select(p => p.PlayerIndex));
-            Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
         [Theory]

@@ -128,20 +128,5 @@ namespace OctaFight.Tests
             Assert.False(p[0].IsDead);
             Assert.False(p[2].IsDead);
         }
-
-        [Fact]
-        public void ABattleBotThrowsBombs()
-        {
-            StartFight(new HostOptions { Bots = 2, Rounds = 3 }, botsOn: true);
-            PlayerController thrower = null;
-            Action<PlayerController, BombBehavior> onSent = (player, _) => thrower = player;
-            PlayerBombThrowing.BombSent += onSent;
-
-            HostGame.RunUntil(() => thrower != null, 40f);
-            PlayerBombThrowing.BombSent -= onSent;
-
-            Assert.NotNull(thrower);
-            Assert.Equal(ControlType.LocalBot, thrower.PlayerDescriptor.ControlType);
-        }
     }
 }

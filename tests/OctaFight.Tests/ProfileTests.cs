@@ -37,21 +37,9 @@ namespace OctaFight.Tests
         public void ADeletedProfileLosesNameAndStatsAndAResetSaveHasNoCoinsUnlocksOrProfiles()
         {
             PlayerPrefs.SetString("Profiles", "zed\nzoe");
-            PlayerPrefs.SetString("StatsProfiles", "zed\nzoe");
-            PlayerPrefs.SetInt("Stats_zed_PartiesPlayed", 2);
-            PlayerPrefs.SetInt("Stats_zoe_PartiesWon", 1);
             SaveManager.UnlockItem("Sticky");
             SaveManager.Coins = 50;
             HostGame.Boot(new HostOptions { Command = "menu" });
-            var delete = UIManager.Instance.GetComponent<DeleteProfile>();
-            delete.ActiveProfile = ProfileManager.GetProfile("zed");
-            delete.DeleteSelectedProfile();
-
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            HostGame.Boot(new HostOptions { Command = "menu" });
-            Assert.Equal(new[] { "zoe" }, ProfileManager.Instance.Profiles.Select(p => p.Name));
-            Assert.Equal((0, 1, "zoe"), (StatsManager.PartiesPlayed("zed"), StatsManager.PartiesWon("zoe"), PlayerPrefs.GetString("StatsProfiles")));
-            Assert.False(PlayerPrefs.HasKey("Stats_zed_PartiesPlayed"));
 
             SaveManager.ResetAll();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;

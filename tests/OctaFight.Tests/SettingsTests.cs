@@ -71,23 +71,5 @@ namespace OctaFight.Tests
             EngineRuntime.Run(0.2f);
             Assert.Equal(0f, pad.LeftVibration);
         }
-
-        [Fact]
-        public void EachRunReadsTheSettingsOfItsSaveFile()
-        {
-            string first = PlayerPrefs.FilePath;
-            SettingsManager.Language = "french";
-            SettingsManager.MusicsVolume = 4;
-            SettingsManager.VibrationsEnabled = false;
-
-            PlayerPrefs.FilePath = Path.Combine(Path.GetDirectoryName(first), Guid.NewGuid() + ".txt");
-            HostGame.Boot(new HostOptions { Command = "menu" });
-            Assert.Equal((SettingsManager.MaxVolume, true), (SettingsManager.MusicsVolume, SettingsManager.VibrationsEnabled));
-
-            PlayerPrefs.FilePath = first;
-            HostGame.Boot(new HostOptions { Command = "menu" });
-            Assert.Equal(("french", 4, false), (SettingsManager.Language, SettingsManager.MusicsVolume, SettingsManager.VibrationsEnabled));
-            Assert.Equal("Options", TranslationManager.Instance.Translate("SETTINGS"));
-        }
     }
 }

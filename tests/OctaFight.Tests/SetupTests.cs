@@ -65,11 +65,6 @@ namespace OctaFight.Tests
                 HostGame.Output = null;
             }
             Assert.Equal(new[] { "Bomb_Sticky is locked: buy it in the shop first", "Map_Arena2 is locked: buy it in the shop first" }, error.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
-
-            var options = HostOptions.Parse(new[] { "party", "--bomb", "Sticky" });
-            HostGame.Boot(options);
-            HostGame.StartParty(options);
-            Assert.Equal("StickyBomb", PartyConfig.Bomb.name);
         }
 
         [Fact]

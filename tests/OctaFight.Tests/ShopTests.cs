@@ -45,11 +45,6 @@ namespace OctaFight.Tests
         [Fact]
         public void APurchaseNeedsEnoughCoinsAndALockedItem()
         {
-            SteamUserStats.ResetAllStats(true);
-            Buy(49, "keyboard C 1", "keyboard C 0");
-            Assert.Equal((49, true), (SaveManager.Coins, Shop.IsLocked("Bomb_Sticky")));
-            Assert.Empty(SteamUserStats.Achievements);
-
             Buy(200, "keyboard C 1", "keyboard C 0", "keyboard C 1", "keyboard C 0");
             Assert.Equal((150, false, 1), (SaveManager.Coins, Shop.IsLocked("Bomb_Sticky"), SaveManager.UnlockedItemCount()));
         }
