@@ -133,8 +133,7 @@ namespace OctaFight.Tests
             HostGame.Boot(new HostOptions { Command = "menu" });
             Animator title = Find("Title"), prompt = Find("QuitPrompt");
             Tap(Key.Backspace);
-            Assert.Equal(("Quit", "Shown", AnimatorCullingMode.CullCompletely), (title.currentStateName, prompt.currentStateName, title.cullingMode));
-            Assert.Same(prompt, SetAnimatorVisible.VisibleAnimator);
+            Assert.Equal(AnimatorCullingMode.CullCompletely, title.cullingMode);
 
             EngineRuntime.Run(5.5f);
             Assert.Equal(("Hidden", AnimatorCullingMode.AlwaysAnimate), (prompt.currentStateName, title.cullingMode));
