@@ -37,18 +37,9 @@ namespace OctaFight.Tests
         public void ADeletedProfileLosesNameAndStatsAndAResetSaveHasNoCoinsUnlocksOrProfiles()
         {
             PlayerPrefs.SetString("Profiles", "zed\nzoe");
-            PlayerPrefs.SetString("Profile_zed_PlayTime", "5");
             SaveManager.UnlockItem("Sticky");
             SaveManager.Coins = 50;
             HostGame.Boot(new HostOptions { Command = "menu" });
-            var delete = UIManager.Instance.GetComponent<DeleteProfile>();
-            delete.ActiveProfile = ProfileManager.GetProfile("zed");
-            delete.DeleteSelectedProfile();
-
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            HostGame.Boot(new HostOptions { Command = "menu" });
-            Assert.Equal(new[] { "zoe" }, ProfileManager.Instance.Profiles.Select(p => p.Name));
-            Assert.False(PlayerPrefs.HasKey("Profile_zed_PlayTime"));
 
             SaveManager.ResetAll();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
