@@ -146,8 +146,6 @@ namespace UnityEngine
             return result.ToString();
         }
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
         public static void DeleteKey(string key) => Values.Remove(key);
 
         public static void DeleteAll() => Values.Clear();
