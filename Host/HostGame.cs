@@ -31,19 +31,22 @@ namespace OctaFight.Host
             for (int i = 0; i < args.Length; i++)
             {
                 string Next() => i + 1 < args.Length ? args[++i] : throw new ArgumentException($"{args[i]} needs a value");
+                ArgumentException NotANumber() => new ArgumentException($"{args[i - 1]} {args[i]}: expected a number");
+                int Integer() => int.TryParse(Next(), out int n) ? n : throw NotANumber();
+                float Number() => float.TryParse(Next(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float n) ? n : throw NotANumber();
                 switch (args[i])
                 {
-                    case "--bots": options.Bots = int.Parse(Next()); break;
+                    case "--bots": options.Bots = Integer(); break;
                     case "--mode": options.Mode = Enum.Parse<GameModeEnum>(Next(), true); break;
-                    case "--rounds": options.Rounds = int.Parse(Next()); break;
-                    case "--seed": options.Seed = int.Parse(Next()); break;
+                    case "--rounds": options.Rounds = Integer(); break;
+                    case "--seed": options.Seed = Integer(); break;
                     case "--arena": options.Arena = Next() switch { "1" => 0, "2" => 1, "elements" => Elements.ArenaIndex, _ => throw new ArgumentException($"--arena {args[i]}: expected 1, 2 or elements") }; break;
                     case "--humans": options.Humans = Next().Split(','); break;
                     case "--bomb": options.Bomb = Configs.BombKeys.Contains(Next()) ? args[i] : throw new ArgumentException($"--bomb {args[i]}: expected {string.Join(", ", Configs.BombKeys)}"); break;
                     case "--input": options.InputPath = Next(); break;
                     case "--resolution": options.Resolution = Regex.IsMatch(Next(), "^[1-9][0-9]*x[1-9][0-9]*$") ? args[i] : throw new ArgumentException($"--resolution {args[i]}: expected WxH, e.g. 1280x720"); break;
-                    case "--linger": options.Linger = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
-                    case "--max-seconds": options.MaxSeconds = float.Parse(Next(), System.Globalization.CultureInfo.InvariantCulture); break;
+                    case "--linger": options.Linger = Number(); break;
+                    case "--max-seconds": options.MaxSeconds = Number(); break;
                     default:
                         if (args[i].StartsWith("--"))
                         {

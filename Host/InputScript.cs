@@ -11,9 +11,9 @@ namespace OctaFight.Host
 {
     /// <summary>
     /// The host's part of the devices: a script of input steps, one a line: `time device control value`.
-    /// time: seconds since the start (unscaled); device: pad1, pad2, ... or keyboard; control: an InControl
-    /// InputControlType (pads; LeftStickX/LeftStickY set both halves) or a key (keyboard: InControl Key or UnityEngine
-    /// KeyCode name); value: a number (keys: 1 pressed, 0 released). A pad is attached through InControl at its first step;
+    /// time: seconds since the start (unscaled); device: pad1, pad2, ..., xpad1, xpad2, ... (XInput pads) or keyboard;
+    /// control: an InControl InputControlType (pads; LeftStickX/LeftStickY set both halves) or a key (keyboard: InControl Key
+    /// or UnityEngine KeyCode name); value: a number (keys: 1 pressed, 0 released). A pad is attached through InControl at its first step;
     /// the control `detach` detaches it. Blank lines and lines starting with # are skipped.
     /// </summary>
     public sealed class InputScript
@@ -47,9 +47,9 @@ namespace OctaFight.Host
                 throw new FormatException($"input step '{line}': expected 'time device control [value]' (time and value numbers)");
             }
             string device = parts[1].ToLowerInvariant(), control = parts[2];
-            if (device != "keyboard" && !Regex.IsMatch(device, "^pad[1-9][0-9]*$"))
+            if (device != "keyboard" && !Regex.IsMatch(device, "^x?pad[1-9][0-9]*$"))
             {
-                throw new FormatException($"input step '{line}': unknown device {parts[1]} (keyboard, pad1, pad2, ...)");
+                throw new FormatException($"input step '{line}': unknown device {parts[1]} (keyboard, pad1, pad2, ..., xpad1, ...)");
             }
             if (device == "keyboard" ? !Enum.TryParse(control, true, out Key _) && !Enum.TryParse(control, true, out KeyCode _)
                 : !Enum.TryParse(control, true, out InputControlType _) && !Regex.IsMatch(control, "^(attach|detach)$", RegexOptions.IgnoreCase))
@@ -85,7 +85,7 @@ namespace OctaFight.Host
                 }
                 if (!_pads.TryGetValue(device, out InputDevice pad))
                 {
-                    _pads[device] = pad = new InputDevice(device);
+                    _pads[device] = pad = new InputDevice(device.StartsWith('x') ? $"{device} (XInput)" : device);
                     InputManager.AttachDevice(pad);
                 }
                 if (control.Equals("detach", StringComparison.OrdinalIgnoreCase))

@@ -143,7 +143,7 @@ namespace OctaFight.Host
             public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
             {
                 var line = animator.GetComponent<ScoreTextLine>();
-                HostGame.Log($"score line of {PartyReport.Name(PartyManager.Instance.PlayingPlayers[line.PlayerIndex])}: {line.Medals.Count(m => m.activeSelf)} medals shown{(line.MedalCounter.activeSelf ? " and the counter" : "")}");
+                HostGame.Log($"score line of {PartyReport.Name(line)}: {line.Medals.Count(m => m.activeSelf)} medals shown{(line.MedalCounter.activeSelf ? " and the counter" : "")}");
             }
         }
     }

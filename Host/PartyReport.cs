@@ -49,6 +49,9 @@ namespace OctaFight.Host
 
         public static string Name(IAbstractPlayerDescriptor player) => player == null ? "?" : $"{player.Name} (p{player.PlayerIndex + 1})";
 
+        /// <summary>The player or team of a score line.</summary>
+        public static string Name(ScoreTextLine line) => Name(PartyManager.Instance.PlayingPlayers[line.PlayerIndex]);
+
         private static string Name(PlayerController player) => player == null ? "the arena" : Name(player.PlayerDescriptor);
 
         private static string At(Vector3 position) => $"({position.x:0.0}, {position.y:0.0})";
@@ -104,7 +107,7 @@ namespace OctaFight.Host
         {
             Winners.AddRange(winners.Select(w => Name(w)));
             Line($"party ends after {RoundsPlayed} rounds; winner: {string.Join(" and ", Winners)}");
-            Line("medals: " + string.Join(", ", players.Select(p => $"{Name(p)} {MedalManager.GetMedalCount(p.PlayerIndex)}")));
+            Line("medals: " + string.Join(", ", UIManager.Instance.ScoreTextManager.Lines.Where(l => l.gameObject.activeSelf).Select(l => $"{Name(l)} {l.MedalCount}")));
             Line($"coins: {SaveManager.Coins}");
         }
     }

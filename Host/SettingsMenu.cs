@@ -59,6 +59,8 @@ namespace OctaFight.Host
                     i => i == 0 ? AnimatorCondition.If("VibrationsLockedOff") : i == 2 ? AnimatorCondition.If("VibrationsEnabled") : AnimatorCondition.IfNot("VibrationsEnabled"))
             };
             c.AddTransition(menu, rows[0].entry, AnimatorCondition.If(nameof(UIInput.OnDownInput)));
+            menu.AddBehaviour(Build.Behaviour<ShowPanel>());
+            rows[0].entry.AddBehaviour(Build.Behaviour<ShowPanel>(b => b.Shown = true));
             Step(c, rows[3].values[1], rows[3].values[2]);
             Step(c, rows[3].values[2], rows[3].values[1]);
             for (int r = 0; r < rows.Count; r++)
@@ -131,6 +133,16 @@ namespace OctaFight.Host
             public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) => Enable(true);
 
             private static void Enable(bool on) => MainMenuManager.Instance?.Cuves.ToList().ForEach(c => c.enabled = c.PlayerNameSelector.enabled = on);
+        }
+
+        /// <summary>What the clips of Menu and of the settings' first row animate: the panel's UILoadSettings is off in the menu and
+        /// on in the settings, so each opening loads the settings again (the controllers may have lifted the vibrations lock since).</summary>
+        private sealed class ShowPanel : StateMachineBehaviour
+        {
+            public bool Shown;
+
+            public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+                animator.GetComponentsInChildren<UILoadSettings>()[0].enabled = Shown;
         }
 
         /// <summary>Objects of the MainMenu scene (the menu and online commands).</summary>

@@ -57,7 +57,7 @@ public static class SettingsManager
 
     public static bool NoVibrationWhenLessThan4PlayersOnly
     {
-        get => PlayerPrefs.GetInt(NoVibrationWhenLessThan4PlayersOnlyKey, 0) != 0;
+        get => PlayerPrefs.GetInt(NoVibrationWhenLessThan4PlayersOnlyKey, 1) != 0;
         set => SaveInt(NoVibrationWhenLessThan4PlayersOnlyKey, value ? 1 : 0);
     }
 

@@ -10,8 +10,6 @@
 //   InputManager.UpdateInternal()                     one InControl update: keyboard, devices, then every live
 //                                                     PlayerActionSet; InControlManager.Update calls it once per frame
 //   InputManager.Reset()                              no devices, no sets, no handlers, keyboard released
-//   NativeInputDeviceManager.HostXInputDeviceCount    when set, the XInputDeviceCount answered (else the attached
-//                                                     devices whose Name contains "XInput")
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -186,10 +184,7 @@ namespace InControl
 
         public static bool UsingXInput { get; set; }
 
-        /// <summary>Host/test API: when set, the count XInputDeviceCount answers.</summary>
-        public static int? HostXInputDeviceCount { get; set; }
-
-        public int XInputDeviceCount =>
-            HostXInputDeviceCount ?? InputManager.Devices.Count(d => d.Name != null && d.Name.Contains("XInput"));
+        /// <summary>The attached devices whose Name contains "XInput".</summary>
+        public int XInputDeviceCount => InputManager.Devices.Count(d => d.Name != null && d.Name.Contains("XInput"));
     }
 }

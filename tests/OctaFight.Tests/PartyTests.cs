@@ -45,14 +45,14 @@ namespace OctaFight.Tests
             Console.SetError(error);
             try
             {
-                Assert.Equal((2, 2), (Program.Main(new[] { "party", "--bots", "9" }), Program.Main(new[] { "menu", "--input", script })));
+                Assert.Equal((2, 2, 2), (Program.Main(new[] { "party", "--bots", "9" }), Program.Main(new[] { "menu", "--input", script }), Program.Main(new[] { "party", "--rounds", "x" })));
             }
             finally
             {
                 Console.SetError(stderr);
                 HostGame.Output = null;
             }
-            Assert.Equal(new[] { "party: 2 to 8 players (humans and bots) are needed, not 9", "input step '1 pad1 Fly 1': unknown control Fly" },
+            Assert.Equal(new[] { "party: 2 to 8 players (humans and bots) are needed, not 9", "input step '1 pad1 Fly 1': unknown control Fly", "--rounds x: expected a number" },
                 error.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
         }
 

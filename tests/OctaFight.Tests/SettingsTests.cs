@@ -12,10 +12,10 @@ namespace OctaFight.Tests
     public class SettingsTests : HostTest
     {
         private static IEnumerable<string> Presses(params string[] controls) =>
-            controls.SelectMany((c, i) => new[] { $"{0.5f + 0.3f * i:0.0} pad1 {c} 1", $"{0.6f + 0.3f * i:0.0} pad1 {c} 0" });
+            controls.SelectMany((c, i) => new[] { $"{0.5f + 0.3f * i:0.0} xpad1 {c} 1", $"{0.6f + 0.3f * i:0.0} xpad1 {c} 0" });
 
         [Fact]
-        public void AScriptSetsFrenchAndVolumesNotTheLockedVibrationsAndTheNextRunStartsWithThem()
+        public void AScriptWithAnXInputPadSetsFrenchVolumesAndVibrationsAndTheNextRunStartsWithThem()
         {
             string script = Path.Combine(Path.GetDirectoryName(PlayerPrefs.FilePath), Guid.NewGuid() + ".input");
             File.WriteAllLines(script, Presses(new[] { "DPadDown", "DPadRight", "DPadDown" }.Concat(Enumerable.Repeat("DPadLeft", 7))
@@ -24,15 +24,16 @@ namespace OctaFight.Tests
 
             Assert.True(HostGame.RunMenu(new HostOptions { Command = "menu", InputPath = script, Linger = 0.5f }, output).Finished);
             Assert.Contains("texts: Options | Langue | Volume de la musique | Volume des effets | Vibrations", output.ToString());
+            Assert.Matches("caption: Vibrations activées\\n.*vibrations off\\n.*caption: Vibrations désactivées", output.ToString());
             Assert.Equal(0.3f, AkSoundEngine.RtpcValues[WwiseRTPC.MUSIC_VOLUME], 3);
             Assert.Equal(0.7f, AkSoundEngine.RtpcValues[WwiseRTPC.SFX_VOLUME], 3);
 
             AkSoundEngine.RtpcValues.Clear();
             output = new StringWriter();
             HostGame.RunMenu(new HostOptions { Command = "menu", Linger = 0.1f }, output);
-            Assert.Contains("[   0.02] settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations on", output.ToString());
+            Assert.Contains("[   0.02] settings: language french, music 3 (RTPC 0.3), effects 7 (RTPC 0.7), vibrations off", output.ToString());
             Animator ui = UIManager.Instance.Animator;
-            Assert.Equal((1, 3, 7, true), (ui.GetInteger("Language"), ui.GetInteger("MusicsVolume"), ui.GetInteger("SoundEffectsVolume"), ui.GetBool("VibrationsEnabled")));
+            Assert.Equal((1, 3, 7, false), (ui.GetInteger("Language"), ui.GetInteger("MusicsVolume"), ui.GetInteger("SoundEffectsVolume"), ui.GetBool("VibrationsEnabled")));
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
