@@ -96,6 +96,8 @@ namespace OctaFight.Host
                     break;
                 case "leave" or "release" when player == null:
                     throw new ArgumentException($"photon {verb} {name}: no such player in the room");
+                case "release" when MainMenuManager.Instance == null:
+                    throw new ArgumentException($"photon release {name}: no lobby in this scene");
                 case "leave":
                     PhotonNetwork.RemoveRemotePlayer(player);
                     break;
@@ -109,7 +111,7 @@ namespace OctaFight.Host
                 default:
                     throw new FormatException($"photon step '{verb}': expected join, leave, release or play");
             }
-            string cuves = string.Join(", ", MainMenuManager.Instance.Cuves.Where(c => c.Enabled)
+            string cuves = MainMenuManager.Instance == null ? "" : string.Join(", ", MainMenuManager.Instance.Cuves.Where(c => c.Enabled)
                 .Select(c => $"{c.Index + 1} {c.PlayerName.text} ({c.NetPlayer?.NickName}{(c.NetPlayer?.IsLocal == true ? ", local" : "")})"));
             HostGame.Log($"photon {verb} {name}".TrimEnd() + $"; cuves: {cuves}");
         }

@@ -43,6 +43,7 @@ namespace OctaFight.Host
             Prefabs.Set(player, "_lightSprite", Prefabs.Sprite(lights, "Light", 1f, 1));
             Prefabs.Set(player, "_shadowSprite", Prefabs.Sprite(lights, "Shadow", 0.4f, 2, 0f, -Height / 2f));
             Prefabs.Set(player, "_spawnFXHaloSprite", Prefabs.Sprite(go, "SpawnFXHalo", 0.8f, 11, 0f, Height / 2f));
+            player.BumpRadius = 0.5f;
             Prefabs.Set(player, "_bumpFeedbackAreaSprite", Prefabs.Sprite(go, "BumpFeedbackArea", 2f * player.BumpRadius, 5, 0f, Height / 2f));
             Prefabs.Set(player, "_tauntSprite", Prefabs.Sprite(go, "Taunt", 0.3f, 12, 0f, Height + 0.2f));
             Prefabs.Set(player, "_bombEmptySprite", Prefabs.Sprite(go, "BombEmpty", 0.2f, 12, 0f, Height + 0.15f));
@@ -120,7 +121,6 @@ namespace OctaFight.Host
             // bump: 0.25 s of invincibility (a bomb then gives a perfect shield) pushing what is within 0.5 unit
             player.BumpDuration = 0.25f;
             player.BumpCooldown = 1.5f;
-            player.BumpRadius = 0.5f;
             player.BumpForce = 250f;
             player.BumpOffsetY = Height / 2f;
             player.ShowSpawn = true;

@@ -32,7 +32,7 @@ public class AnimationFloatAutoTrigger : StateMachineBehaviour
             _parametersStates.Add(
                 Parameters[i].ChangeCondition.MatchCondition(prevValue, value)
             );
-            _prevValues.Add(prevValue);
+            _prevValues.Add(value);
         }
     }
 

@@ -14,8 +14,13 @@ public class AnimationLockForFrames:StateMachineBehaviour
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-        _frameCount--;
+        if (_frameCount > 0)
+            _frameCount--;
         if(_frameCount <= 0)
             animator.SetBool(LockParameterName, false);
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        animator.SetBool(LockParameterName, false);
     }
 }

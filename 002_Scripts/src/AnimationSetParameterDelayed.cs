@@ -51,6 +51,14 @@ public class AnimationSetParameterDelayed<T> : StateMachineBehaviour
         }
     }
 
+    private void OnValidate()
+    {
+        if (DelayParameterName != null)
+        {
+            DelayParameterNameHash = Animator.StringToHash(DelayParameterName);
+        }
+    }
+
     private void SetValue(Animator _targetAnimator)
     {
         if (typeof(T) == typeof(bool))

@@ -13,6 +13,7 @@ public class AnimationStopReplayRecording : StateMachineBehaviour
 
     private void StopRecording()
     {
+        _stopped = true;
         ReplayRecorder.Instance?.StopRecording();
     }
 

@@ -222,7 +222,7 @@ public class BombBehavior : MonoBehaviour, IPoolObject, IInitializable, System.I
     [PunRPC]
     public void Explode(int playerViewId)
     {
-        PlayerController playerAtContact = PhotonView.Find(playerViewId).GetComponent<PlayerController>();
+        PlayerController playerAtContact = PhotonView.Find(playerViewId)?.GetComponent<PlayerController>();
         Explode(playerAtContact);
     }
 
@@ -314,7 +314,7 @@ public class BombBehavior : MonoBehaviour, IPoolObject, IInitializable, System.I
         }
     }
 
-    private static readonly Collider2D[] _cacheColliders = new Collider2D[64];
+    private readonly Collider2D[] _cacheColliders = new Collider2D[64];
 
     private IEnumerator ExplodeOtherBomb(BombBehavior otherBomb)
     {

@@ -10,7 +10,7 @@ public class Bomb_Network : MonoBehaviour, IPunInstantiateMagicCallback
     {
         if (BombBehavior.Owner == null)
         {
-            BombBehavior.Owner = PlayerManager.Players.FirstOrDefault(p => p?.NetPlayer != PhotonNetwork.LocalPlayer)?.PlayerController;
+            BombBehavior.Owner = PlayerManager.Players.FirstOrDefault(p => p != null && p.NetPlayer != PhotonNetwork.LocalPlayer)?.PlayerController;
         }
     }
 

@@ -30,6 +30,11 @@ public class BaseBehaviorNode : IBehaviorNode
     
     public virtual void OnUpdate()
     {
+        if (Terminated)
+        {
+            return;
+        }
+
         _stateRemainingTime -= Time.deltaTime;
         
         // Change for DecideWhatToDo state if expired

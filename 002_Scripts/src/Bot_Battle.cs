@@ -45,14 +45,14 @@ public class Bot_Battle : IBehaviorOwner, IBehaviorNode, ICloneable
 
     public void OnUpdate()
     {
+        _currentNode?.OnUpdate();
+
         if (_waitTimer > 0)
         {
             _waitTimer -= Time.deltaTime;
             return;
         }
 
-        _currentNode?.OnUpdate();
-        
         switch (_state)
         {
             // random decide what to do

@@ -95,7 +95,7 @@ public class CatchBox : MonoBehaviour
 
     private int GetRaycastLayer()
     {
-        if (gameObject.layer == LayerMask.GetMask(LayerValue.IgnoreRaycast.ToString()))
+        if (gameObject.layer == (int)LayerValue.IgnoreRaycast)
         {
             return 0;
         }

@@ -24,7 +24,7 @@ public class DeviceDispenser : MonoBehaviour
 
     private void InputManagerOnDeviceAttached(InputDevice inputDevice)
     {
-        var playerDescriptor = _playerWaiting.FirstOrDefault(p => p.PlayerController != null);
+        var playerDescriptor = _playerWaiting.FirstOrDefault(p => p.PlayerController != null && p.PlayerController.Device == null);
         
         if (playerDescriptor != null && AvailableDevices.FirstOrDefault() != null)
         {
@@ -40,6 +40,7 @@ public class DeviceDispenser : MonoBehaviour
         {
             playerDescriptor.PlayerController.RemoveDevice();
             _distributedDevices.Remove(inputDevice);
+            _playerWaiting.Add(playerDescriptor);
         }
     }
 

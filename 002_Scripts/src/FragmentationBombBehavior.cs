@@ -13,7 +13,7 @@ public class FragmentationBombBehavior : BombBehavior
     protected override void BeforeExplode()
     {
         Vector3 position = transform.position;
-        var angleInc = 360 / MiniBombCount;
+        var angleInc = 360f / MiniBombCount;
         float startAngle = StartAngle;
         if (RandomAngle)
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MyBox;
 using UnityEngine;
 
@@ -5,7 +6,7 @@ public class LayerSetter : MonoBehaviour
 {
     public LayerValue LayerToSet;
 
-    private int _startLayer;
+    private readonly Dictionary<GameObject, int> _startLayers = new Dictionary<GameObject, int>();
     private BoxCollider2D _box;
 
     void Start()
@@ -20,7 +21,7 @@ public class LayerSetter : MonoBehaviour
             return;
         }
 
-        _startLayer = collision.gameObject.layer;
+        _startLayers.TryAdd(collision.gameObject, collision.gameObject.layer);
         collision.gameObject.layer = (int)LayerToSet;
     }
 
@@ -31,6 +32,9 @@ public class LayerSetter : MonoBehaviour
             return;
         }
 
-        collision.gameObject.layer = _startLayer;
+        if (_startLayers.Remove(collision.gameObject, out int startLayer))
+        {
+            collision.gameObject.layer = startLayer;
+        }
     }
 }

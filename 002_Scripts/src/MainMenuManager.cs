@@ -64,7 +64,7 @@ public class MainMenuManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        Instance = this;
+        Instance = null;
         InputManager.OnDeviceDetached -= OnDeviceDettached;
         InputManager.OnDeviceAttached -= OnDeviceAttached;
         PlayerCuve.PlayerReleased -= OnPlayerReleased;
@@ -193,7 +193,7 @@ public class MainMenuManager : MonoBehaviour
         }
     }
 
-    private int GetAvailableCuveIndex() => Cuves.Count(c => c.Enabled);
+    private int GetAvailableCuveIndex() => Cuves.TakeWhile(c => c.Enabled).Count();
 
     public void AddBot()
     {

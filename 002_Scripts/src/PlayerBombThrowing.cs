@@ -71,6 +71,7 @@ public class PlayerBombThrowing
         if (_playerActions.Bump.IsPressed)
         {
             IsThrowing = false;
+            _throwingTimer = 0;
             _animator.SetBool(AnimatorConsts.ChargeBomb, false);
         }
 
@@ -100,7 +101,7 @@ public class PlayerBombThrowing
         }
         else
         {
-            if (CanUseFireInput && _playerActions.Fire.WasPressed)
+            if (_playerActions.Fire.WasPressed)
             {
                 var thrownBomb = ThrownBomb;
                 if (thrownBomb != null)
@@ -197,7 +198,7 @@ public class PlayerBombThrowing
             // bomb will face the right way
             if (bomb.TakesThrowingOrientation)
             {
-                rigidBody.rotation = Vector2.Angle(Vector2.right, direction);
+                rigidBody.rotation = VectorHelpers.GetAngle180L180(Vector2.right, direction);
             }
 
             rigidBody.velocity = _player.Rigidbody.velocity;
@@ -245,6 +246,7 @@ public class PlayerBombThrowing
 
     internal void ChangeBomb(BombBehavior oldBomb, BombBehavior newBomb)
     {
+        int index = ThrownBombs.IndexOf(oldBomb);
         if (oldBomb != null)
         {
             UnregisterThrownBomb(oldBomb);
@@ -253,10 +255,9 @@ public class PlayerBombThrowing
 
         newBomb.Exploded += ReEnableFireInput;
 
-        int index = ThrownBombs.IndexOf(oldBomb);
         if (index != -1)
         {
-            ThrownBombs[index] = newBomb;
+            ThrownBombs.Insert(index, newBomb);
         }
         else
         {

@@ -28,6 +28,6 @@ public class PlayerColorCustomization
         appliant.BumpFeedbackAreaSprite.color = BumpFeedbackAreaSpriteColor;
         appliant.TauntSprite.color = TauntSpriteColor;
         appliant.BombEmptySprite.color = BombEmptySpriteColor;
-        appliant.ShootDirectionSprite.color = DirectionFeedbackSpriteColor;
+        appliant.ShootDirectionSprite.color = ThrowLineSpriteColor;
     }
 }

@@ -74,7 +74,7 @@ public class PlayerContactAnalyzer
             wallContactsRight.Length > 1 && ExtentY(wallContactsRight) > _heightMargin)
         {
             OnWall = true;
-            WallOnLeft = wallContactsLeft.Length > 1;
+            WallOnLeft = wallContactsLeft.Length > 1 && ExtentY(wallContactsLeft) > _heightMargin;
         }
     }
 

@@ -135,6 +135,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
 
     protected override void OnDisable()
     {
+        base.OnDisable();
         PlayerActions?.Destroy();
     }
 
@@ -218,6 +219,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
     [ContextMenu("RestDevice")]
     public void RestDevice()
     {
+        PlayerActions?.Destroy();
         PlayerActions = new PlayerActions(false);
         PlayerActions.IncludeDevices.Clear();
         PlayerActions.IncludeDevices.Add(InControl.InputManager.Devices.FirstOrDefault());
@@ -358,8 +360,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
 
             const int maxContactPoints = 5;
             var contactPoints = new ContactPoint2D[maxContactPoints];
-            other.GetContacts(contactPoints);
-            Vector2 contactPoint = contactPoints[0].point;
+            Vector2 contactPoint = other.GetContacts(contactPoints) > 0 ? contactPoints[0].point : body.position;
 
             float force = GlobalPhysicsFactor * BumpForce;
             Vector2 dir = (contactPoint - bumpPos).normalized;
@@ -883,7 +884,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
     [Photon.Pun.PunRPC]
     public void Die(int killerPlayerId)
     {
-        PlayerController killer = Photon.Pun.PhotonView.Find(killerPlayerId).GetComponent<PlayerController>();
+        PlayerController killer = Photon.Pun.PhotonView.Find(killerPlayerId)?.GetComponent<PlayerController>();
 
         Die(killer);
     }

@@ -151,7 +151,7 @@ public class PlayerCuve : MonoBehaviour, IDeviceHolder, ICuve
     [PunRPC]
     public void UpdateCustomization(int currentColorIndex)
     {
-        PlayerManager.SetCustomizationIndex(_index, CurrentColorIndex);
+        PlayerManager.SetCustomizationIndex(_index, currentColorIndex);
         CurrentColorIndex = currentColorIndex;
 
         CuveColorChanged?.Invoke(currentColorIndex);

@@ -31,7 +31,8 @@ public class PlayerDescriptor : IAbstractPlayerDescriptor, IEquatable<PlayerDesc
 
 	public PlayerDescriptor(int customizationIndex, int playerIndex)
 	{
-		Init(customizationIndex);
+		Init(playerIndex);
+		CuveIndex = customizationIndex;
 	}
 
 	public string Name => PlayerCustomization.MainName;

@@ -150,7 +150,7 @@ public class ScoreTextManager : ScoreManagerBase
         {
             if (ScoreTextAlingment == TextAlignment.CenterCenter)
             {
-                var offset = (Lines.Length - playingPlayersCount) / 2 * VerticalSpace;
+                var offset = (Lines.Length - playingPlayersCount) / 2f * VerticalSpace;
                 return maxY - VerticalSpace * index - offset;
             }
             else

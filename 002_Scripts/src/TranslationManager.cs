@@ -138,7 +138,7 @@ public class TranslationManager : ScriptableObject
         }
 
         if (!_languages.Contains(DefaultLanguage))
-            _languages.Insert(0, DefaultLanguage);
+            _languages.Add(DefaultLanguage);
         if (_language == null)
             _language = DefaultLanguage;
     }

@@ -182,10 +182,13 @@ namespace OctaFight.Tests
             Run(0.1f);
             Assert.True(p[1].IsDead);
 
-            // the layer setter sets its layer, then gives back the one before
+            // the layer setter sets its layer, then gives back the one before, to each body in it
             PlaceOnGround(p[0], -3f);
             Run(0.1f);
             Assert.Equal(Layers.PlayerGrabbing, p[0].gameObject.layer);
+            BombBehavior bomb = Throw(p[1], Vector2.up);
+            bomb.RigidBody.position = new Vector2(-2.5f, -3f);
+            Run(0.1f);
             PlaceOnGround(p[0], -1f);
             Run(0.1f);
             Assert.Equal(Layers.Player, p[0].gameObject.layer);

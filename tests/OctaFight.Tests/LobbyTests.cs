@@ -45,7 +45,8 @@ namespace OctaFight.Tests
         public void AReleasedColourCanBeSharedAndTeamsShowWhileColoursAreShared()
         {
             Join("0 pad1 attach", "0 pad2 attach", "0 pad3 attach", "0.3 pad2 DPadLeft 1", "0.4 pad2 DPadLeft 0",
-                "1 pad1 Action1 1", "1.1 pad1 Action1 0", "2 pad2 DPadLeft 1", "2.1 pad2 DPadLeft 0", "2.3 pad3 detach");
+                "1 pad1 Action1 1", "1.1 pad1 Action1 0", "2 pad2 DPadLeft 1", "2.1 pad2 DPadLeft 0", "2.3 pad3 detach",
+                "2.6 keyboard F1 1", "2.7 keyboard F1 0", "3 pad2 detach", "3.2 keyboard Return 1", "3.21 keyboard Return 0");
             var display = Object.FindObjectOfType<OctaDisplayManager>();
             RunTo(0.7f);
             Assert.Equal(new[] { 0, 0, 2 }, Cuves.Take(3).Select(c => c.CurrentColorIndex));
@@ -62,6 +63,10 @@ namespace OctaFight.Tests
             Assert.NotEqual(0, Cuves[1].CurrentColorIndex);
             Assert.False(Cuves[2].Enabled);
             Assert.False(display.Animator.GetBool("teamMode"));
+
+            // the keyboard takes the first free cuve, not the bot's after it
+            RunTo(3.5f);
+            Assert.Equal(new[] { "pad1", "LocalKeyboard", "LocalBot" }, Cuves.Take(3).Select(c => c.Enabled ? c.Device?.Name ?? c.ControlType.ToString() : "off"));
         }
 
         /// <summary>The UI goes from the lobby to the arena (as the gate and the match setup lead it) and the fight begins.</summary>

@@ -213,12 +213,14 @@ namespace OctaFight.Tests
         {
             HostGame.Boot(new HostOptions());
             Animator source = Animate(new RuntimeAnimatorController("Source").AddBool("B", true));
-            var c = new RuntimeAnimatorController("Params").AddInt("I").AddFloat("F").AddTrigger("T").AddBool("B").AddBool("D").AddInt("K").AddTrigger("Go").AddTrigger("Back");
+            var c = new RuntimeAnimatorController("Params").AddInt("I").AddFloat("F").AddTrigger("T").AddBool("B").AddBool("D").AddInt("K").AddTrigger("Go").AddTrigger("Back")
+                .AddFloat("Wait", 0.4f).AddBool("E");
             AnimatorStateDef one = c.AddState("One", 1f, true,
                 B<AnimationSetInt>(s => (s.ParameterName, s.Value, s.StoreValue, s.StoreGlobalIndex) = ("I", 3, true, 1)),
                 B<AnimationSetFloat>(s => (s.ParameterName, s.Value) = ("F", 0.5f)),
                 B<AnimationSetTrigger>(s => (s.ParameterName, s.Value) = ("T", true)),
                 B<AnimationSetBoolDelayed>(s => (s.ParameterName, s.Value, s.Delay) = ("D", true, 0.2f)),
+                B<AnimationSetBoolDelayed>(s => (s.ParameterName, s.Value, s.DelayIsParameter, s.DelayParameterName) = ("E", true, true, "Wait")),
                 B<AnimationGetBoolParameter>(g => (g.SelfAnimator, g.TargetAnimator, g.ParameterName) = (false, new GuidReference(source.gameObject), "B")),
                 B<AnimationSaveParameters>(s => (s.Time, s.SaveDataName) = (AnimationEffectTime.OnStateExit, "params")));
             AnimatorStateDef two = c.AddState("Two");
@@ -229,7 +231,9 @@ namespace OctaFight.Tests
             Assert.Equal((3, 0.5f, true, true, false), (animator.GetInteger("I"), animator.GetFloat("F"), animator.GetBool("T"), animator.GetBool("B"), animator.GetBool("D")));
             Assert.Equal(3, AnimationSetParameter.GetStoredValue(Animator.StringToHash("I") + 1));
             EngineRuntime.Run(0.25f);
-            Assert.True(animator.GetBool("D"));
+            Assert.Equal((true, false), (animator.GetBool("D"), animator.GetBool("E")));
+            EngineRuntime.Run(0.2f);
+            Assert.True(animator.GetBool("E"));
             animator.SetInteger("K", 7);
             animator.SetTrigger("Go");
             Frames(1);

@@ -78,6 +78,22 @@ namespace OctaFight.Tests
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
+        [Fact]
+        public void ADeathCallWhoseKillerHasLeftTheRoomIsASuicide()
+        {
+            HostOptions options = Lobby("Eve", "Bob");
+            Fight(options);
+            PlayerController ann = PlayerManager.Players[0].PlayerController;
+            int eve = PlayerManager.Players[1].PlayerController.photonView.ViewID;
+            Online.Step("leave", "Eve", options);
+            HostGame.RunUntil(() => false, 0.1f);
+
+            ann.photonView.RPC("Die", RpcTarget.All, eve);
+
+            Assert.Same(ann, ann.KilledBy);
+            Assert.Equal(0, EngineRuntime.ExceptionCount);
+        }
+
         /// <summary>The online MainMenu: Ann (this client, pad1) opens the room, then the remote players join.</summary>
         private static HostOptions Lobby(params string[] remotes)
         {

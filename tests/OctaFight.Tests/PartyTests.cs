@@ -108,6 +108,32 @@ namespace OctaFight.Tests
         }
 
         [Fact]
+        public void ABattleBotShootsEveryShootDelayWhileItShootsThenDecidesAgain()
+        {
+            PlayerController[] p = StartFight(new HostOptions { Bots = 2, Rounds = 3 });
+            PlayerController.DeathDisabled = true;
+            var shooter = new Bot_Battle
+            {
+                ThinkingTime = new RangedFloat { Min = 0.3f, Max = 0.3f },
+                Decisions = new[] { new Bot_Battle.Decision { State = Bot_Battle.State.Shoot, Weight = 1, Duration = new RangedFloat { Min = 5f, Max = 5f } } }
+            };
+            Bot bot = p[0].GetComponent<Bot>();
+            bot.SetState(Bot.State.Battle, shooter);
+            bot.enabled = true;
+            int throws = 0;
+            Action<PlayerController, BombBehavior> onSent = (thrower, _) => throws += thrower == p[0] ? 1 : 0;
+            PlayerBombThrowing.BombSent += onSent;
+
+            // 3 bombs thrown 2 s apart; the next shooting state throws the first bomb back (4 s after its explosion)
+            HostGame.RunUntil(() => false, 4.5f);
+            int shotsOfTheFirstState = throws;
+            HostGame.RunUntil(() => false, 3.5f);
+            PlayerBombThrowing.BombSent -= onSent;
+
+            Assert.Equal((3, 4), (shotsOfTheFirstState, throws));
+        }
+
+        [Fact]
         public void AnExplosionKillsThePlayersInsideItsRadiusOnly()
         {
             PlayerController[] p = StartFight(new HostOptions { Bots = 3, Rounds = 3 });
@@ -127,6 +153,23 @@ namespace OctaFight.Tests
             Assert.Same(p[0], p[1].KilledBy);
             Assert.False(p[0].IsDead);
             Assert.False(p[2].IsDead);
+
+            // a bomb that sets a bomb beside it off at once still kills the players in its own radius
+            p = StartFight(new HostOptions { Bots = 4, Rounds = 3 });
+            PlayerBombThrowing.BombSent += onSent;
+            p[0].PlayerBombThrowing.ThrowBomb(Vector2.up);
+            BombBehavior first = bomb;
+            p[2].PlayerBombThrowing.ThrowBomb(Vector2.up);
+            PlayerBombThrowing.BombSent -= onSent;
+            PlaceOnGround(p[0], -5f);
+            PlaceOnGround(p[1], 4f);
+            PlaceOnGround(p[2], -1.2f);
+            PlaceOnGround(p[3], 0.5f);
+            (first.RigidBody.position, bomb.RigidBody.position, first.ExploseOtherBombsDelay) = (new Vector2(0f, -3.4f), new Vector2(-0.6f, -3.4f), 0f);
+
+            first.Explode();
+
+            Assert.Equal((p[0], p[2]), (p[3].KilledBy, p[2].KilledBy));
         }
     }
 }

@@ -70,9 +70,18 @@ namespace OctaFight.Tests
             Play(3f, "0.15 RightArrow 1", "0.6 RightArrow 0", "1.35 Action3 1", "1.4 LeftStickX 1", "1.45 Action3 0", "1.45 LeftStickX 0",
                 "1.65 Action3 1", "1.75 Action3 0");
             HostGame.RunUntil(() => HostGame.UiState != "Fight", 10f);
-            HostGame.RunUntil(() => HostGame.UiState == "Fight", 30f);
-            Play(3f, "0 LeftArrow 1", "0.55 LeftArrow 0", "1.3 Control 1", "1.35 RightArrow 1", "1.4 Control 0", "1.4 RightArrow 0",
-                "1.6 Control 1", "1.7 Control 0");
+            // round 2 with fire as the second input: its second press sets the thrown bomb off
+            GameplayConfigManager.Config.RightBumpersAndTriggersAreTriggerBomb = false;
+            try
+            {
+                HostGame.RunUntil(() => HostGame.UiState == "Fight", 30f);
+                Play(3f, "0 LeftArrow 1", "0.55 LeftArrow 0", "1.3 Control 1", "1.35 RightArrow 1", "1.4 Control 0", "1.4 RightArrow 0",
+                    "1.6 Control 1", "1.7 Control 0");
+            }
+            finally
+            {
+                GameplayConfigManager.Config.RightBumpersAndTriggersAreTriggerBomb = true;
+            }
 
             Assert.Equal(new[] { ("red (p1)", "blue (p2)"), ("blue (p2)", "red (p1)") }, report.Deaths);
             Assert.Equal(2, report.Throws);
@@ -146,6 +155,27 @@ namespace OctaFight.Tests
             PlaceOnGround(me, 6.4f);
             Press("RightArrow", 1f, 0.2f);
             Assert.True(me.Rigidbody.position.x < -5.5f, "wrapped to the left edge");
+            Press("RightArrow", 0f);
+
+            // a charge cancelled by a bump: the next charge starts from nothing
+            PlaceOnGround(me, 3.5f);
+            Press("Control", 1f, 0.5f);
+            Press("Shift", 1f, 0.05f);
+            Press("Shift", 0f);
+            Press("Control", 0f);
+            Press("Control", 1f, 0.05f);
+            Assert.InRange(me.Animator.GetFloat(AnimatorConsts.ChargeBombDuration), 0f, 0.2f);
+            Run(1.5f);
+
+            // a bomb in the air beside the player (no contact to push at) is bumped away from the player
+            p[1].PlayerBombThrowing.ThrowBomb(Vector2.up);
+            BombBehavior bomb = UnityEngine.Object.FindObjectsOfType<BombBehavior>().Single(b => b.Owner == p[1] && b.gameObject.activeSelf);
+            (bomb.RigidBody.position, bomb.RigidBody.velocity) = (new Vector2(3.8f, -3.2f), Vector2.zero);
+            Press("Shift", 1f, 0.05f);
+            Assert.True(bomb.RigidBody.velocity.x > 0f, $"bumped away {bomb.RigidBody.velocity}");
+            Press("Shift", 0f);
+            Press("Control", 0f);
+
             Assert.Equal(0, EngineRuntime.ExceptionCount);
         }
 
@@ -167,6 +197,12 @@ namespace OctaFight.Tests
             Assert.False(hinge.enabled);
             Assert.Equal(Layers.Player, pad.gameObject.layer);
             Assert.True(pad.Rigidbody.velocity.y > 1f, $"released upwards {pad.Rigidbody.velocity}");
+
+            // the pad unplugged, then plugged back in: the player has it again
+            InputManager.DetachDevice(HostGame.Script.Pads["pad1"]);
+            HostGame.Script = new InputScript(new[] { $"{Time.unscaledTime} pad1 attach" });
+            Run(0.1f);
+            Assert.Same(HostGame.Script.Pads["pad1"], pad.Device);
         }
 
         [DllImport("libc")]

@@ -49,6 +49,14 @@ namespace OctaFight.Tests
             Assert.Equal("NO_SUCH_TEXT", translations.Translate("NO_SUCH_TEXT"));
             translations.SetLanguage("klingon");
             Assert.Equal("Music volume", translations.Translate("MUSIC_VOLUME"));
+
+            // a table without the default language's column: each language still reads its own
+            string path = Path.GetTempFileName();
+            File.WriteAllLines(path, new[] { "id\tfrench\tgerman", "MUSIC_VOLUME\tVolume de la musique\tMusiklautstärke" });
+            translations = ScriptableObject.CreateInstance<TranslationManager>();
+            translations.TranslationFilePath = path;
+            translations.SetLanguage("german");
+            Assert.Equal("Musiklautstärke", translations.Translate("MUSIC_VOLUME"));
         }
 
         [Fact]
