@@ -11,16 +11,6 @@ namespace OctaFight.Tests
     /// <summary>J6 (special bombs) and J7 (the elements arena), with a keyboard p1 and a pad p2.</summary>
     public class ElementsTests : HostTest
     {
-        private static BombBehavior Throw(PlayerController player, Vector2 direction)
-        {
-            BombBehavior bomb = null;
-            Action<PlayerController, BombBehavior> onSent = (_, b) => bomb = b;
-            PlayerBombThrowing.BombSent += onSent;
-            player.PlayerBombThrowing.ThrowBomb(direction);
-            PlayerBombThrowing.BombSent -= onSent;
-            return bomb;
-        }
-
         [Theory]
         [InlineData("Sticky", "StickyBomb of blue (p2) sticks to red (p1)", "red (p1) is killed by blue (p2)")]
         [InlineData("Fragmentation", "MiniBomb of blue (p2) flies out", "MiniBomb of blue (p2) explodes")]

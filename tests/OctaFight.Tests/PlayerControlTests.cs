@@ -31,6 +31,16 @@ namespace OctaFight.Tests
             return PlayerManager.IngamePlayers.ToArray();
         }
 
+        internal static BombBehavior Throw(PlayerController player, Vector2 direction)
+        {
+            BombBehavior bomb = null;
+            Action<PlayerController, BombBehavior> onSent = (_, b) => bomb = b;
+            PlayerBombThrowing.BombSent += onSent;
+            player.PlayerBombThrowing.ThrowBomb(direction);
+            PlayerBombThrowing.BombSent -= onSent;
+            return bomb;
+        }
+
         internal static void Run(float seconds) => HostGame.RunUntil(() => false, seconds);
 
         internal static void Press(string control, float value = 1f, float seconds = 0.1f)
@@ -168,8 +178,7 @@ namespace OctaFight.Tests
             Run(1.5f);
 
             // a bomb in the air beside the player (no contact to push at) is bumped away from the player
-            p[1].PlayerBombThrowing.ThrowBomb(Vector2.up);
-            BombBehavior bomb = UnityEngine.Object.FindObjectsOfType<BombBehavior>().Single(b => b.Owner == p[1] && b.gameObject.activeSelf);
+            BombBehavior bomb = Throw(p[1], Vector2.up);
             (bomb.RigidBody.position, bomb.RigidBody.velocity) = (new Vector2(3.8f, -3.2f), Vector2.zero);
             Press("Shift", 1f, 0.05f);
             Assert.True(bomb.RigidBody.velocity.x > 0f, $"bumped away {bomb.RigidBody.velocity}");
