@@ -1,7 +1,7 @@
 /*
  * Plain stand-in for Windows' user32 GetKeyboardLayoutName, for Linux; not Microsoft's code.
  *
- * The game (003_Consts/src/KeyboardInfo.cs) declares
+ * The game (src/KeyboardInfo.cs) declares
  *     [DllImport("user32.dll")] static extern bool GetKeyboardLayoutName(StringBuilder pwszKLID);
  * with a KL_NAMELENGTH (9) buffer and reads back an 8-hex-digit keyboard layout id such as
  * "00000409" (US English) or "0000040C" (French), whose low word it takes as a culture LCID.
