@@ -765,7 +765,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
     {
         Collider2D groundCollider = _contactAnalyzer.GroundCollider;
 
-        gameObject.layer = 11;
+        gameObject.layer = (int)LayerValue.PlayerGrabbing;
         Rigidbody.AddForce(_jump.JumpForce * GlobalPhysicsFactor * -0.2f * Vector2.up);
 
         yield return Yielders.FixedUpdate;
@@ -774,7 +774,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
             yield return Yielders.FixedUpdate;
         }
 
-        gameObject.layer = 10;
+        gameObject.layer = (int)LayerValue.Player;
     }
 
     void UpdateThrowingDirectionFeedback(Vector2 direction)

@@ -78,7 +78,7 @@ public class PlayerPlatform
 
         _cachedJoint.connectedAnchor = _anchorPoint.position;
         _cachedJoint.enabled = true;
-        CatchBox.gameObject.layer = 2;
+        CatchBox.gameObject.layer = (int)LayerValue.IgnoreRaycast;
         AttachedToPlatform = true;
     }
 
@@ -116,7 +116,7 @@ public class PlayerPlatform
             {
                 if (_playerActions.Grab.WasPressed)
                 {
-                    _playerController.gameObject.layer = 11;
+                    _playerController.gameObject.layer = (int)LayerValue.PlayerGrabbing;
                 }
 
                 if (!_attachedToPlatform)
@@ -131,7 +131,7 @@ public class PlayerPlatform
 
             if (_playerActions.Grab.WasReleased)
             {
-                _playerController.gameObject.layer = 10;
+                _playerController.gameObject.layer = (int)LayerValue.Player;
             }
             
             if (_attachedToPlatform)
@@ -150,7 +150,7 @@ public class PlayerPlatform
     {
         AttachedToPlatform = false;
         _cachedJoint.enabled = false;
-        CatchBox.gameObject.layer = 8;
+        CatchBox.gameObject.layer = (int)LayerValue.CatchBox;
 
         MotorSpeed = _playerController.Rigidbody.velocity.magnitude;
 
