@@ -32,8 +32,8 @@ public class CustomBombSelector : MonoBehaviour
     {
         if (s_indexes == null)
         {
-            s_indexes = new int[8];
-            for (int i = 0; i < 8; i++)
+            s_indexes = new int[PlayerManager.MaxPlayerCount];
+            for (int i = 0; i < PlayerManager.MaxPlayerCount; i++)
             {
                 s_indexes[i] = -1;
             }

@@ -18,7 +18,7 @@ public abstract class GameModeConfig : ScriptableObject
 
     protected virtual void OnValidate()
     {
-        PlayerCount = Mathf.Clamp(PlayerCount, 1, 8);
+        PlayerCount = Mathf.Clamp(PlayerCount, 1, PlayerManager.MaxPlayerCount);
     }
 }
 

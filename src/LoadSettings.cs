@@ -27,9 +27,9 @@ public class LoadSettings : StateMachineBehaviour
         animator.SetBool(VibrationsEnabledId, SettingsManager.VibrationsEnabled);
         int sfxVolume = SettingsManager.SoundEffectsVolume;
         animator.SetInteger(SoundEffectsVolumeId, sfxVolume);
-        AudioHelpers.PlayRTPC(WwiseRTPC.SFX_VOLUME, sfxVolume / 10f);
+        AudioHelpers.PlayRTPC(WwiseRTPC.SFX_VOLUME, sfxVolume / (float)SettingsManager.MaxVolume);
         int musicVolume = SettingsManager.MusicsVolume;
         animator.SetInteger(MusicsVolumeId, SettingsManager.MusicsVolume);
-        AudioHelpers.PlayRTPC(WwiseRTPC.MUSIC_VOLUME, musicVolume / 10f);
+        AudioHelpers.PlayRTPC(WwiseRTPC.MUSIC_VOLUME, musicVolume / (float)SettingsManager.MaxVolume);
     }
 }

@@ -126,7 +126,7 @@ public class MainMenuManager : MonoBehaviour
         if (!s_keyboardPlayer && Input.GetKeyDown(KeyCode.Return))
         {
             var availableCuveIndex = GetAvailableCuveIndex();
-            if (availableCuveIndex < 8)
+            if (availableCuveIndex < PlayerManager.MaxPlayerCount)
             {
                 var cuve = Cuves[availableCuveIndex];
                 var player = cuve.Player;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class MedalManager
 {
-    private static int[] MedalsCount = new int[8];
+    private static int[] MedalsCount = new int[PlayerManager.MaxPlayerCount];
     [Serializable]
     private struct PlayerConsistency
     {

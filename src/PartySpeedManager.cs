@@ -53,7 +53,7 @@ public class PartySpeedManager : MonoBehaviour
     public Sprite GetBombSprite(BombBehavior bomb)
     {
         int playerCount = PlayerManager.IngamePlayers.Count(p => !p.IsDead);
-        if (GameplayUtils.NotInRange(playerCount, 1, 8))
+        if (GameplayUtils.NotInRange(playerCount, 1, PlayerManager.MaxPlayerCount))
         {
             return null;
         }

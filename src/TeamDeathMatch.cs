@@ -12,7 +12,7 @@ public class TeamDeathMatch : DeathBasedGameMode
     private readonly HashSet<Team> _scoringTeams = new HashSet<Team>();
 
     [NotNull]
-    private TeamDeathMathLeaderBoardItem[] _leaderBoard = new TeamDeathMathLeaderBoardItem[8];
+    private TeamDeathMathLeaderBoardItem[] _leaderBoard = new TeamDeathMathLeaderBoardItem[PlayerManager.MaxPlayerCount];
 
     public TeamDeathMatch(TeamDeathMatchConfig config, Team[] teams) : base(config)
     {

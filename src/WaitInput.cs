@@ -66,7 +66,7 @@ public class WaitInput : StateMachineBehaviour {
                 switch (_type) {
                     case AnimatorControllerParameterType.Float:
                         var f = animator.GetFloat(ConditionalParameterNameHash);
-                        return Mathf.Abs(f - CompareValue) < 1e-05f;
+                        return Mathf.Abs(f - CompareValue) < PMaths.Epsilon;
                     case AnimatorControllerParameterType.Int:
                         var i = animator.GetInteger(ConditionalParameterNameHash);
                         return i == (int) CompareValue;
