@@ -27,8 +27,8 @@ public static class AIUtils
         {
             if (weights[i] < 0)
                 throw new ArgumentOutOfRangeException(nameof(weights));
-            int num = (sumOfWeights.Count > 0) ? sumOfWeights[sumOfWeights.Count-1] : 0;
-            int lastSum = checked(num + weights[i]);
+            int previousSum = (sumOfWeights.Count > 0) ? sumOfWeights[sumOfWeights.Count-1] : 0;
+            int lastSum = checked(previousSum + weights[i]);
             sumOfWeights.Add(lastSum);
         }
 

@@ -14,8 +14,8 @@ public class AnimationChangePlayersCursor : StateMachineBehaviour
 
     private void ChangeCursorVisiblity()
     {
-        foreach (var cursor in PlayerManager.Players.WhereNotNull().Select(pd => pd.PlayerController).WhereNotNull())
-            cursor.CursorAnimator.SetBool(AnimatorConsts.Invisible, !Visible);
+        foreach (var player in PlayerManager.Players.WhereNotNull().Select(pd => pd.PlayerController).WhereNotNull())
+            player.CursorAnimator.SetBool(AnimatorConsts.Invisible, !Visible);
     }
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)

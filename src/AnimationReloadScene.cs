@@ -58,7 +58,7 @@ public class AnimationReloadScene : StateMachineBehaviour
         SceneManager.LoadScene(_nextMapBuildIndex);
     }
 
-    private void OnSceneLoaded(Scene loadedScene, LoadSceneMode arg1)
+    private void OnSceneLoaded(Scene loadedScene, LoadSceneMode mode)
     {
         if (loadedScene.buildIndex == _nextMapBuildIndex)
         {

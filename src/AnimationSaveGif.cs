@@ -115,8 +115,8 @@ public class AnimationSaveGif : StateMachineBehaviour
         foreach (var tex in ReplayRecorder.Instance.Frames.OutOf((int) (ReplayRecorder.Instance.FrameRate / GifFrameRate)))
         {
             var textureBytes = tex.EncodeToPNG();
-            var index1 = index;
-            tasks.Add(Task.Factory.StartNew(() => File.WriteAllBytes(Filename(index1), textureBytes)));
+            var fileIndex = index;
+            tasks.Add(Task.Factory.StartNew(() => File.WriteAllBytes(Filename(fileIndex), textureBytes)));
             index++;
         }
 

@@ -59,19 +59,19 @@ public class AnimationSetParameterDelayed<T> : StateMachineBehaviour
         }
     }
 
-    private void SetValue(Animator _targetAnimator)
+    private void SetValue(Animator animator)
     {
         if (typeof(T) == typeof(bool))
         {
-            _targetAnimator.SetBool(ParameterName, (bool)(object)Value);
+            animator.SetBool(ParameterName, (bool)(object)Value);
         }
         else if (typeof(T) == typeof(int))
         {
-            _targetAnimator.SetInteger(ParameterName, (int)(object)Value);
+            animator.SetInteger(ParameterName, (int)(object)Value);
         }
         else if (typeof(T) == typeof(float))
         {
-            _targetAnimator.SetFloat(ParameterName, (float)(object)Value);
+            animator.SetFloat(ParameterName, (float)(object)Value);
         }
     }
 }

@@ -6,7 +6,7 @@ public class AnimationSetPlayerInvincibility : StateMachineBehaviour {
 
     private PlayerController _player;
 
-    private void SetPlayerInputState(Animator animator) {
+    private void SetPlayerInvincibility(Animator animator) {
         if (_player == null) {
             _player = animator.GetComponent<PlayerController>();
         }
@@ -22,13 +22,13 @@ public class AnimationSetPlayerInvincibility : StateMachineBehaviour {
 
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
         if (Time == AnimationActionTime.OnStateEnter) {
-            SetPlayerInputState(animator);    
+            SetPlayerInvincibility(animator);    
         }
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
         if (Time == AnimationActionTime.OnStateExit) {
-            SetPlayerInputState(animator);
+            SetPlayerInvincibility(animator);
         }
     }
 }

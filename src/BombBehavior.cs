@@ -120,11 +120,11 @@ public class BombBehavior : MonoBehaviour, IPoolObject, IInitializable, System.I
         {
             _rigidBody.interpolation = RigidbodyInterpolation2D.None;
             _trail.Stop(true);
-            StartCoroutine(ew());
+            StartCoroutine(ResumeTrailNextFrame());
             _rigidBody.position = to;
         }
 
-        IEnumerator ew()
+        IEnumerator ResumeTrailNextFrame()
         {
             yield return null;
             _trail.Play(true);
@@ -258,7 +258,7 @@ public class BombBehavior : MonoBehaviour, IPoolObject, IInitializable, System.I
         float explosionRadius = BombsScale * (ExplosionRadius - 0.149f);
         Vector3 bombPosition  = _transform.position;
         int numberOfColliders = Physics2D.OverlapBoxNonAlloc(bombPosition, new Vector2(explosionRadius, explosionRadius), _transform.eulerAngles.z, _cacheColliders);
-        List<(PlayerController player, float sqrMagnitude)> playersToDie = new List<(PlayerController player, float sqrMagnitude)>();
+        List<(PlayerController player, float distance)> playersToDie = new List<(PlayerController player, float distance)>();
 
         for (int i = 0; i < numberOfColliders; i++) {
             Collider2D coli     = _cacheColliders[i];
@@ -304,8 +304,8 @@ public class BombBehavior : MonoBehaviour, IPoolObject, IInitializable, System.I
             rb.AddForce(bombToBoyRay * force);
         }
 
-        foreach (var keyValuePair in playersToDie.OrderBy(p => p.sqrMagnitude)) {
-            PlayerController player = keyValuePair.player;
+        foreach (var playerToDie in playersToDie.OrderBy(p => p.distance)) {
+            PlayerController player = playerToDie.player;
             if (PhotonNetwork.InRoom) {
                 player.photonView.RPC("Die", RpcTarget.All, Owner.photonView.ViewID);
             } else {

@@ -67,11 +67,11 @@ public class Bot_Roaming : BaseBehaviorNode
 {
     public Bot_Roaming(IBehaviorOwner owner, RangedFloat distance, float duration) : base(owner, duration)
     {
-        var randomVector = GameplayHelpers.GetRandomElement(new[] {-1f, 1f});
+        var randomSign = GameplayHelpers.GetRandomElement(new[] {-1f, 1f});
 
         Owner.Bot.MoveTarget.position =
             Owner.Bot.BotController.Transform.position.ToVector2()
-            + new Vector2(distance.GetRandomInRange() * randomVector, 0);
+            + new Vector2(distance.GetRandomInRange() * randomSign, 0);
     }
     
     public override void OnFixedUpdate()

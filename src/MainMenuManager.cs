@@ -140,9 +140,9 @@ public class MainMenuManager : MonoBehaviour
 
     private void AddBotOnButtonPress()
     {
-        var active1 = InputManager.ActiveDevice.GetControl(InputControlType.LeftStickButton);
-        var active2 = InputManager.ActiveDevice.GetControl(InputControlType.RightStickButton);
-        if (active1.WasPressed && active2.IsPressed || active1.IsPressed && active2.WasPressed || Input.GetKeyDown(KeyCode.F1))
+        var leftStickButton = InputManager.ActiveDevice.GetControl(InputControlType.LeftStickButton);
+        var rightStickButton = InputManager.ActiveDevice.GetControl(InputControlType.RightStickButton);
+        if (leftStickButton.WasPressed && rightStickButton.IsPressed || leftStickButton.IsPressed && rightStickButton.WasPressed || Input.GetKeyDown(KeyCode.F1))
             AddBot();
     }
 

@@ -31,12 +31,12 @@ public class MedalManager
 
     private void OnPartyStarts()
     {
-        HashSet<PlayerConsistency> currentNames = PlayerManager.Players.WhereNotNull()
+        HashSet<PlayerConsistency> currentColors = PlayerManager.Players.WhereNotNull()
             .Select(p=> new PlayerConsistency(p.PlayerIndex, p.PlayerCustomization.Index))
             .ToHashSet();
-        if (currentNames.Intersect(_colors).Count() != Math.Min(currentNames.Count, _colors.Count))
+        if (currentColors.Intersect(_colors).Count() != Math.Min(currentColors.Count, _colors.Count))
             MedalsCount.SetValues(0);
-        _colors = currentNames;
+        _colors = currentColors;
     }
 
     private void OnRoundEnded(bool partyEnd, bool draw)

@@ -19,13 +19,13 @@ public class NetworkManager : MonoBehaviour
         Photon.Pun.PhotonNetwork.LeaveRoom();
     }
 
-    internal static GameObject Instantiate(string v, Vector3 spawnPos, Quaternion identity)
+    internal static GameObject Instantiate(string prefabName, Vector3 spawnPos, Quaternion rotation)
     {
         return null;
     }
 
-    internal static void WaitForPlayers(Action privateSpawnPlayers, string v)
+    internal static void WaitForPlayers(Action spawnPlayers, string methodName)
     {
-        privateSpawnPlayers();
+        spawnPlayers();
     }
 }

@@ -54,8 +54,8 @@ public class PlayerBombThrowing
         for (int i = 0; i < concreteConfig.DefaultBombCount; i++)
         {
             var bombGO  = BombDispenser.Instance.GetNextBombModel(_player);
-            var bombPrefab = SpawnManager.Instance.GetObject(bombGO);
-            var bomb = bombPrefab.GetComponent<BombBehavior>();
+            var bombInstance = SpawnManager.Instance.GetObject(bombGO);
+            var bomb = bombInstance.GetComponent<BombBehavior>();
             bomb.Model = bombGO;
             AddBomb(bomb);
         }

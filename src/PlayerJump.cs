@@ -35,13 +35,13 @@ public class PlayerJump
             _player.Rigidbody.AddForce(Vector2.right * force);
         }
 
-        float force2 = JumpForce * _player.GlobalPhysicsFactor * factor;
+        float jumpForce = JumpForce * _player.GlobalPhysicsFactor * factor;
         
         
-        _player.Rigidbody.AddForce(Vector2.up * force2);
+        _player.Rigidbody.AddForce(Vector2.up * jumpForce);
         if (_contactAnalyzer.Ground != null)
         {           
-            _contactAnalyzer.Ground.AddForceAtPosition(-Vector2.up * force2, _player.transform.position);
+            _contactAnalyzer.Ground.AddForceAtPosition(-Vector2.up * jumpForce, _player.transform.position);
         }
 
         _player.StartCoroutine(HighJump());

@@ -202,14 +202,14 @@ public class PlayerNameSelector : MonoBehaviour
 
 
     [PunRPC]
-    public void UpdateCustomization(int currentColorIndex)
+    public void UpdateCustomization(int nameIndex)
     {
     }
 
-    public void SetIndex(int currentColorIndex, int nameNameIndex)
+    public void SetIndex(int currentColorIndex, int nameIndex)
     {
-        var customization = Cuve.CurrentColorIndex;
-        NameIndexes[customization] = nameNameIndex;
+        var colorIndex = Cuve.CurrentColorIndex;
+        NameIndexes[colorIndex] = nameIndex;
 
         UpdateName();
     }

@@ -15,7 +15,7 @@ public class SetLanguage : StateMachineBehaviour
     [ReadOnly]
     public int LanguageEnabledIndexHash;
 
-    private UIActions PlayerActionSet;
+    private UIActions _uiActions;
 
     public override void OnStateEnter(
         Animator animator,
@@ -23,7 +23,7 @@ public class SetLanguage : StateMachineBehaviour
         int layerIndex
     )
     {
-        PlayerActionSet = UIActions.Instance;
+        _uiActions = UIActions.Instance;
         TranslationManager.SetLanguage(Language);
         SettingsManager.Language = Language;
     }
@@ -32,12 +32,12 @@ public class SetLanguage : StateMachineBehaviour
     {
         if (!animator.GetBool(LanguageEnabledIndexHash)) return;
 
-        if (PlayerActionSet.Left)
+        if (_uiActions.Left)
         {
             AudioHelpers.PlaySound(WwiseID.PLAY_UI_MOVESELECT, animator.gameObject);
             animator.Play(PreviousAnimation);
         }
-        if (PlayerActionSet.Right)
+        if (_uiActions.Right)
         {
             AudioHelpers.PlaySound(WwiseID.PLAY_UI_MOVESELECT, animator.gameObject);
             animator.Play(NextAnimation);

@@ -38,7 +38,7 @@ public class SpawnManager : MonoBehaviour
 
         if (!GameManagers.IsDebug)
         {
-            SpawnPlayersCount();
+            ShuffleSpawnIndexes();
         }
         else
         {
@@ -46,7 +46,7 @@ public class SpawnManager : MonoBehaviour
         }
     }
 
-    private void SpawnPlayersCount()
+    private void ShuffleSpawnIndexes()
     {
         if (LevelInfo != null)
         {
