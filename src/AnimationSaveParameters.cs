@@ -57,8 +57,7 @@ public class AnimationSaveParameters : StateMachineBehaviour {
         _saveData.TryGetValue(SaveDataName, out ParameterInfo[] parameters);
         if(parameters == null) return;
         for (int i = 0; i < parameters.Length; i++) {
-            var parameter = parameters[i];
-            parameter.SetValue(animator);
+            parameters[i].SetValue(animator);
         }
     }
 

@@ -22,9 +22,7 @@ public class Bomb_Network : MonoBehaviour, IPunInstantiateMagicCallback
         {
             var player = PlayerManager.NetPlayers[info.Sender];
 
-            var model = GppConfig.DefaultBombConfig.DefaultBomb;
-
-            BombBehavior.Model = model;
+            BombBehavior.Model = GppConfig.DefaultBombConfig.DefaultBomb;
 
             player.PlayerBombThrowing.AddBomb(BombBehavior);
         }

@@ -32,8 +32,7 @@ public class MainMenuManager_Network : MonoBehaviourPunCallbacks
         {
             var player = PhotonNetwork.Instantiate("Player", cuve.PlayerPosition.transform.position, Quaternion.identity, InstantiateParent);
             player.SetActive(false);
-            var playerController = player.GetComponent<PlayerController>();
-            cuve.Player = playerController;
+            cuve.Player = player.GetComponent<PlayerController>();
         }
     }
 

@@ -989,7 +989,7 @@ public class PlayerController : Photon.Pun.MonoBehaviourPunCallbacks, IDeviceHol
     {
         if (customization.Colors != null)
         {
-            ColorConfig.SetValuesOn((IPlayerCustomizationAppliant)this, customization.Colors);
+            ColorConfig.SetValuesOn(this, customization.Colors);
         }
 
         if (customization.Gradient != null)

@@ -94,8 +94,7 @@ public class TeamDeathMatch : DeathBasedGameMode
         int teamIndex = 0;
         foreach (int customizationIndex in customizationIndexes) {
             var teamPlayers = Players.Where(pd => pd.PlayerCustomization.Index == customizationIndex).ToArray();
-            Team team = new Team(teamPlayers, teamIndex);
-            result[teamIndex] = team;
+            result[teamIndex] = new Team(teamPlayers, teamIndex);
             teamIndex++;
         }
 

@@ -38,7 +38,7 @@ public class TextLinesScaling : MonoBehaviour
         _lines = lines;
         var(top, bottom) = ParentTransform != null
             ? (ParentTransform.rect.yMax * RectTransform.anchorMax.y, ParentTransform.rect.yMin * RectTransform.anchorMax.y)
-            : ((float)Screen.height, 0f);
+            : (Screen.height, 0f);
 
         var offset = top - lines * LineSize;
         if (lines > 0)

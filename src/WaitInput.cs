@@ -54,8 +54,7 @@ public class WaitInput : StateMachineBehaviour {
     }
 
     private void SetTrigger(Animator animator, UIInput input) {
-        var trigger = $"{input.ToString()}";
-        animator.SetTrigger(trigger);
+        animator.SetTrigger(input.ToString());
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
