@@ -89,6 +89,10 @@ namespace OctaFight.Host
                 case "join" when !PhotonNetwork.InRoom:
                     PhotonNetwork.JoinLocalRoom(name, new Hashtable { ["PlayerIndex"] = 0 }, seed: options.Seed);
                     break;
+                case "join" when MainMenuManager.Instance == null:
+                    throw new ArgumentException($"photon join {name}: no lobby in this scene");
+                case "join" when PhotonNetwork.CurrentRoom.PlayerCount >= PlayerManager.MaxPlayerCount:
+                    throw new ArgumentException($"photon join {name}: the room is full ({PlayerManager.MaxPlayerCount} players)");
                 case "join":
                     int index = Enumerable.Range(0, PlayerManager.MaxPlayerCount).First(i => PhotonNetwork.CurrentRoom.Players.Values.All(p => (int)p.CustomProperties["PlayerIndex"] != i));
                     player = PhotonNetwork.AddRemotePlayer(name, new Hashtable { ["PlayerIndex"] = index });
