@@ -89,8 +89,10 @@ namespace OctaFight.Host
                 case "join" when !PhotonNetwork.InRoom:
                     PhotonNetwork.JoinLocalRoom(name, new Hashtable { ["PlayerIndex"] = 0 }, seed: options.Seed);
                     break;
-                case "join" when MainMenuManager.Instance == null:
-                    throw new ArgumentException($"photon join {name}: no lobby in this scene");
+                case "leave" or "release" when player == null:
+                    throw new ArgumentException($"photon {verb} {name}: no such player in the room");
+                case "join" or "release" when MainMenuManager.Instance == null:
+                    throw new ArgumentException($"photon {verb} {name}: no lobby in this scene");
                 case "join" when PhotonNetwork.CurrentRoom.PlayerCount >= PlayerManager.MaxPlayerCount:
                     throw new ArgumentException($"photon join {name}: the room is full ({PlayerManager.MaxPlayerCount} players)");
                 case "join":
@@ -98,10 +100,6 @@ namespace OctaFight.Host
                     player = PhotonNetwork.AddRemotePlayer(name, new Hashtable { ["PlayerIndex"] = index });
                     PhotonNetwork.InstantiateAs(player, "Player", MainMenuManager.Instance.Cuves[index].PlayerPosition.position, Quaternion.identity);
                     break;
-                case "leave" or "release" when player == null:
-                    throw new ArgumentException($"photon {verb} {name}: no such player in the room");
-                case "release" when MainMenuManager.Instance == null:
-                    throw new ArgumentException($"photon release {name}: no lobby in this scene");
                 case "leave":
                     PhotonNetwork.RemoveRemotePlayer(player);
                     break;
